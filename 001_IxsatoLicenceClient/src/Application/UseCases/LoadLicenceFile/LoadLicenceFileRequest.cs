@@ -1,0 +1,12 @@
+using Ixsato.Licence.Client.Application.Contracts;
+
+namespace Ixsato.Licence.Client.Application.UseCases.LoadLicenceFile
+{
+    /// <summary>
+    /// FilePath is passed unchanged to LicenceFileHandler.ReadFile.
+    /// </summary>
+    public class LoadLicenceFileRequest : IUseCaseRequest
+    {
+        public string FilePath { get; set; }
+    }
+}

@@ -1,0 +1,48 @@
+using System.Threading.Tasks;
+using Ixsato.Licence.Client.Application.Contracts;
+using Ixsato.Licence.Client.Application.Shared;
+using Ixsato.Licence.Client.Domain.Answers;
+using Ixsato.Licence.Client.Domain.Enums;
+using Ixsato.Licence.Client.Domain.Exceptions;
+using Ixsato.Licence.Client.Domain.Models;
+
+namespace Ixsato.Licence.Client.Application.UseCases.ReleaseSharedLicence
+{
+    public class ReleaseSharedLicenceUseCase : IUseCase<ReleaseSharedLicenceRequest, ReleaseSharedLicenceResponse>
+    {
+        private readonly LicenceSession _session;
+
+        public ReleaseSharedLicenceUseCase(LicenceSession session)
+        {
+            _session = session;
+        }
+
+        public Task<ReleaseSharedLicenceResponse> ExecuteAsync(ReleaseSharedLicenceRequest request)
+        {
+            // The token state is read before the session calls run, so the error context reports
+            // the state the release started from.
+            Token token = _session.Token;
+            TokenState tokenState = token.TokenState;
+            // This runs synchronously, before the release request is created.
+            _session.SessionReleaseCheckPostBypass();
+            return _session.SessionReleaseCheckCreateGenericTokenFulfillment(AcquismtRelease: true).ContinueWith((Task<RequestResult> task) =>
+            {
+                // The token is read again after the request completes, because the release may
+                // have replaced it.
+                Token token2 = _session.Token;
+                RequestResult result = task.Result;
+                ReleaseSharedLicenceAnswer answer = new ReleaseSharedLicenceAnswer(token2, result);
+                ReleaseSharedLicenceResponse result2 = new ReleaseSharedLicenceResponse(answer);
+                // The answer is built before this check but is discarded when the request fails,
+                // so callers only ever receive answers from non-bad requests.
+                if (result.IsBadRequest)
+                {
+                    string context = string.Format("ReleaseSharedLicenceUseCase from {0} TokenState = {1}", request.ChangeOrigin, tokenState);
+                    throw new IxsatoException(result.ErrorMessage, result.Exception, context);
+                }
+
+                return result2;
+            });
+        }
+    }
+}

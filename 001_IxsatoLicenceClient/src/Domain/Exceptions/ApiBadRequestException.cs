@@ -1,0 +1,9 @@
+namespace Ixsato.Licence.Client.Domain.Exceptions
+{
+    /// <summary>
+    /// Adds no members to ApiException. Catch it before ApiException to single out this case.
+    /// </summary>
+    public class ApiBadRequestException : ApiException
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixsato.Licence.Client.Domain.Exceptions
+{
+    /// <summary>
+    /// Implements IException alongside Exception and adds no members of its own.
+    /// </summary>
+    public class LicenceErrorException : Exception, IException
+    {
+    }
+}

@@ -1,0 +1,49 @@
+using System.Collections.Specialized;
+using Ixsato.Licence.Client.Application.Configuration;
+using Ixsato.Licence.Client.Application.Ports;
+using Ixsato.Licence.Client.Domain.Models;
+using Ixsato.Licence.Client.Shared.Tools;
+
+namespace Ixsato.Licence.Client.Infrastructure.Api;
+
+public class AuthenticationServiceAdapter : RestClientBase, IAuthenticationService
+{
+  /// <summary>
+  /// Credentials go in the request body, not the query string. The returned Token supplies the
+  /// access token and client id that the other adapters put into their URLs.
+  /// </summary>
+  public async Task<Token> LoginAsync(Authenticate authenticate)
+  {
+    var url = GetLibraryApiEndpoint() + UrlQuery.Of(UrlPath.Of("authenticate/login"));
+
+    var parameters = new NameValueCollection
+    {
+      { Field.Username, authenticate.Username },
+      { Field.Password, authenticate.Password }
+    };
+
+    return await ExecuteAsync<Token>(HttpMethod.POST, url, parameters);
+  }
+
+  public async Task LogoutAsync(Token token)
+  {
+    var url = GetAuthenticationApiEndpoint() + UrlQuery.Of(
+      UrlPath.Of("authenticate/logout"),
+      QuerySegment.With(Field.Token, token.AccessToken));
+
+    await ExecuteAsync(HttpMethod.POST, url);
+  }
+
+  /// <summary>
+  /// The access token travels as a query value, and the service's answer is read back as a plain
+  /// boolean.
+  /// </summary>
+  public async Task<bool> ValidateTokenAsync(Token token)
+  {
+    var url = GetAuthenticationApiEndpoint() + UrlQuery.Of(
+      UrlPath.Of("authenticate/validate"),
+      QuerySegment.With(Field.Token, token.AccessToken));
+
+    return await ExecuteAsync<bool>(HttpMethod.POST, url);
+  }
+}

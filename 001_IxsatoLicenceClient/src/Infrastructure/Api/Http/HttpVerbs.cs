@@ -1,0 +1,12 @@
+namespace Ixsato.Licence.Client.Infrastructure.Api.Http;
+
+/// <summary>
+/// Only these four verbs are covered.
+/// </summary>
+public enum HttpVerbs
+{
+    Get,
+    Post,
+    Put,
+    Delete
+}

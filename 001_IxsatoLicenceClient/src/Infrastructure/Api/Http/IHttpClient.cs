@@ -1,0 +1,10 @@
+namespace Ixsato.Licence.Client.Infrastructure.Api.Http;
+
+/// <summary>
+/// Abstraction over HTTP sending so the transport can be replaced; the owner disposes it.
+/// </summary>
+public interface IHttpClient : IDisposable
+{
+    Task<HttpResponseMessage> SendAsync(HttpRequestMessage request);
+    TimeSpan Timeout { get; set; }
+}

@@ -1,0 +1,32 @@
+using System;
+
+namespace Ixsato.Licence.Common.Licence
+{
+    public class ReleaseBorrowedLicenceAnswer
+    {
+        public bool SuccessfullyRelease { get; private set; }
+        
+        public Exception Exception { get; private set; }
+
+        internal ReleaseBorrowedLicenceAnswer()
+        {
+        }
+
+        public static ReleaseBorrowedLicenceAnswer CreateValid()
+        {
+            return new ReleaseBorrowedLicenceAnswer
+            {
+                SuccessfullyRelease = true
+            };
+        }
+
+        public static ReleaseBorrowedLicenceAnswer CreateInvalid(Exception exception)
+        {
+            return new ReleaseBorrowedLicenceAnswer
+            {
+                SuccessfullyRelease = false,
+                Exception = exception
+            };
+        }
+    }
+}
