@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Runtime;
 using System.Runtime.CompilerServices;
@@ -17,17 +18,25 @@ namespace Ixsato.Licence.UI.WPF
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public AssemlbyResolveHelper(string assemblyName)
 		{
+			_assemlbyNames = new List<string> { assemblyName };
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public AssemlbyResolveHelper(List<string> assemblyNames)
 		{
+			_assemlbyNames = assemblyNames;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Assembly OnAssemlbyResolve(object sender, ResolveEventArgs args)
 		{
-			return null;
+			// Only the names held are resolved, from the folder of this assembly; any other
+			// name, or a file that is not there, is left to the other handlers.
+			string name = new AssemblyName(args.Name).Name;
+			if (!_assemlbyNames.Contains(name))
+				return null;
+			string path = Path.Combine(Path.GetDirectoryName(typeof(AssemlbyResolveHelper).Assembly.Location), name + ".dll");
+			return File.Exists(path) ? Assembly.LoadFrom(path) : null;
 		}
 	}
 }

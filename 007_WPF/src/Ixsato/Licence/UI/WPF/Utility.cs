@@ -1,3 +1,5 @@
+using System;
+using System.Windows;
 using System.Windows.Markup;
 
 using System.Runtime.CompilerServices;
@@ -7,8 +9,13 @@ namespace Ixsato.Licence.UI.WPF
 	public class Utility
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
+		/// <summary>
+		/// Loads the XAML at a location of this assembly (such as "/Ixsato.Licence.UI.WPF;component/...")
+		/// into an existing object.
+		/// </summary>
 		public static void LoadXaml(object obj, string location)
 		{
+			Application.LoadComponent(obj, new Uri(location, UriKind.Relative));
 		}
 	}
 }

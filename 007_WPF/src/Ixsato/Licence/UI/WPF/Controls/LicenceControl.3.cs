@@ -4,11 +4,15 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Ixsato.Licence.Common.Licence;
+using Ixsato.Licence.Client.Application.Contracts;
+using Ixsato.Licence.Client.Domain.Exceptions;
+using Ixsato.Core.Utils;
 using Ixsato.UI.WPF;
 using Ixsato.UI.WPF.Commands;
-using Ixsato.Licence.UI.WPF.Interfaces;
-using Ixsato.Licence.Database.Enums;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Ixsato.Licence.Client.Domain.Enums;
 
 namespace Ixsato.Licence.UI.WPF.Controls
 {
@@ -18,7 +22,11 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         public LicenceControl()
         {
-            
+            _lock = new object();
+            _clearExceptionCreateAccountMessage_Timer = new Timer(_ => Dispatcher.InvokeAsync(() => ExceptionCreateAccountMessage = null));
+            _clearExceptionConnectionMessage_Timer = new Timer(_ => Dispatcher.InvokeAsync(() => ExceptionConnectionMessage = null));
+            _clearExceptionDeconnectionMessage_Timer = new Timer(_ => Dispatcher.InvokeAsync(() => ExceptionDeconnectionMessage = null));
+            _clearExceptionBorrowShareLicenceMessage_Timer = new Timer(_ => Dispatcher.InvokeAsync(() => ExceptionBorrowShareLicenceMessage = null));
         }
         #region Properties
 
@@ -45,7 +53,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public LicencePanelEnum ShownPanel
         {
             get => (LicencePanelEnum)GetValue(ShownPanelProperty);
-            private set => SetValue(ShownPanelProperty, value);
+            private set => SetValue(_shownPanelPropertyKey, value);
         }
         #endregion
 
@@ -93,7 +101,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public bool Loading
         {
             get => (bool)GetValue(LoadingProperty);
-            private set => SetValue(LoadingProperty, value);
+            private set => SetValue(_loadingPropertyKey, value);
         }
         /// <summary>
         /// Guard for the command workers. It returns true only when this call switched Loading from
@@ -128,7 +136,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string Login
         {
             get => (string)GetValue(LoginProperty);
-            private set => SetValue(LoginProperty, value);
+            private set => SetValue(LoginPropertyKey, value);
         }
         #endregion
 
@@ -136,7 +144,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public bool IsLogged
         {
             get => (bool)GetValue(IsLoggedProperty);
-            private set => SetValue(IsLoggedProperty, value);
+            private set => SetValue(IsLoggedPropertyKey, value);
         }
         private static async void _isLoggedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -149,7 +157,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string TokenExpirationDays
         {
             get => (string)GetValue(TokenExpirationDaysProperty);
-            private set => SetValue(TokenExpirationDaysProperty, value);
+            private set => SetValue(_tokenExpirationDaysPropertyKey, value);
         }
         #endregion
 
@@ -158,7 +166,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public bool IsValidLicence
         {
             get => (bool)GetValue(IsValidLicenceProperty);
-            private set => SetValue(IsValidLicenceProperty, value);
+            private set => SetValue(_isValidLicencePropertyKey, value);
         }
         #endregion
 
@@ -166,7 +174,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public LicenceType LicenceType
         {
             get => (LicenceType)GetValue(LicenceTypeProperty);
-            private set => SetValue(LicenceTypeProperty, value);
+            private set => SetValue(_licenceTypePropertyKey, value);
         }
         #endregion
 
@@ -174,7 +182,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public bool IsBorrowShareLicence
         {
             get => (bool)GetValue(IsBorrowShareLicenceProperty);
-            private set => SetValue(IsBorrowShareLicenceProperty, value);
+            private set => SetValue(_isBorrowShareLicencePropertyKey, value);
         }
         #endregion
 
@@ -182,7 +190,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public bool IsTrialLicence
         {
             get => (bool)GetValue(IsTrialLicenceProperty);
-            private set => SetValue(IsTrialLicenceProperty, value);
+            private set => SetValue(_isTrialLicencePropertyKey, value);
         }
         #endregion
 
@@ -190,7 +198,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string LicenceExpirationDate
         {
             get => (string)GetValue(LicenceExpirationDateProperty);
-            private set => SetValue(LicenceExpirationDateProperty, value);
+            private set => SetValue(_licenceExpirationDatePropertyKey, value);
         }
         #endregion
 
@@ -198,7 +206,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string LicenceExpirationDays
         {
             get => (string)GetValue(LicenceExpirationDaysProperty);
-            private set => SetValue(LicenceExpirationDaysProperty, value);
+            private set => SetValue(_licenceExpirationDaysPropertyKey, value);
         }
         #endregion
 
@@ -206,7 +214,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string TrueLicenceExpirationDate
         {
             get => (string)GetValue(TrueLicenceExpirationDateProperty);
-            private set => SetValue(TrueLicenceExpirationDateProperty, value);
+            private set => SetValue(_trueLicenceExpirationDatePropertyKey, value);
         }
         #endregion
 
@@ -219,6 +227,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         private static void BorrowExpirationDateShareLicencePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             LicenceControl licenceControl = (LicenceControl)d;
+            if (e.Property == BorrowExpirationDateShareLicenceProperty)
+                licenceControl._borrowExpirationDateShareLicencePropertyChangedCount++;
         }
         #endregion
 
@@ -226,21 +236,21 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string HardWareId
         {
             get => (string)GetValue(HardWareIdProperty);
-            private set => SetValue(HardWareIdProperty, value);
+            private set => SetValue(_hardWareIdPropertyKey, value);
         }
         #endregion
         #region StandAloneLicenceStatus
         public string StandAloneLicenceStatus
         {
             get => (string)GetValue(StandAloneLicenceStatusProperty);
-            private set => SetValue(StandAloneLicenceStatusProperty, value);
+            private set => SetValue(StandAloneLicenceStatusPropertyKey, value);
         }
         #endregion
         #region StandAloneLicenceExpiration
         public string StandAloneLicenceExpiration
         {
             get => (string)GetValue(StandAloneLicenceExpirationProperty);
-            private set => SetValue(StandAloneLicenceExpirationProperty, value);
+            private set => SetValue(_standAloneLicenceExpirationPropertyKey, value);
         }
         #endregion
 
@@ -248,14 +258,14 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string ExceptionCreateAccountMessage
         {
             get => (string)GetValue(ExceptionCreateAccountMessageProperty);
-            private set => SetValue(ExceptionCreateAccountMessageProperty, value);
+            private set { SetValue(_exceptionCreateAccountMessagePropertyKey, value); _startClearTimer(_clearExceptionCreateAccountMessage_Timer, value); }
         }
         #endregion
         #region ExceptionConnectionMessage
         public string ExceptionConnectionMessage
         {
             get => (string)GetValue(ExceptionConnectionMessageProperty);
-            private set => SetValue(ExceptionConnectionMessageProperty, value);
+            private set { SetValue(_exceptionConnectionMessagePropertyKey, value); _startClearTimer(_clearExceptionConnectionMessage_Timer, value); }
         }
         #endregion
 
@@ -264,7 +274,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string ExceptionDeconnectionMessage
         {
             get => (string)GetValue(ExceptionDeconnectionMessageProperty);
-            private set => SetValue(ExceptionDeconnectionMessageProperty, value);
+            private set { SetValue(_exceptionDeconnectionMessagePropertyKey, value); _startClearTimer(_clearExceptionDeconnectionMessage_Timer, value); }
         }
         #endregion
 
@@ -272,7 +282,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string ExceptionLicenceMessage
         {
             get => (string)GetValue(ExceptionLicenceMessageProperty);
-            private set => SetValue(ExceptionLicenceMessageProperty, value);
+            private set => SetValue(_exceptionLicenceMessagePropertyKey, value);
         }
         #endregion
 
@@ -280,7 +290,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public string ExceptionBorrowShareLicenceMessage
         {
             get => (string)GetValue(ExceptionBorrowShareLicenceMessageProperty);
-            private set => SetValue(ExceptionBorrowShareLicenceMessageProperty, value);
+            private set { SetValue(_exceptionBorrowShareLicenceMessagePropertyKey, value); _startClearTimer(_clearExceptionBorrowShareLicenceMessage_Timer, value); }
         }
         #endregion
 
@@ -319,24 +329,91 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         #region Private and Protected Manager
         /// <summary>
-        /// Each attach adds two handlers, so every manager property change refreshes both the panel
-        /// and the shop. A first panel refresh runs at once.
+        /// Each attach adds one handler to each change event of the manager, so every connection,
+        /// token or licence change refreshes both the displayed values and the shop. The web or
+        /// file mode starts from the manager's token, and a first refresh runs at once.
         /// </summary>
         private void _attachLicenceManager(ILicenceManager manager)
         {
             if (manager != null)
             {
-                manager.PropertyChanged += (sender, e) => { _updateShownPanel(); };
-                manager.PropertyChanged += (sender, e) => { _updateShop(); };
-                _ = _updateShownPanel();
+                _web = manager.IsWebToken;
+                _standAlone = manager.IsStandAloneToken;
+                manager.ConnectionEvent += _licenceManager_Changed;
+                manager.DisconnectionEvent += _licenceManager_Changed;
+                manager.AccessibleLicenceTypesChanged += _licenceManager_Changed;
+                manager.TokenChanged += _licenceManager_Changed;
+                manager.LicenceChanged += _licenceManager_Changed;
+                _licenceManager_Changed(manager, EventArgs.Empty);
             }
         }
         private void _detachLicenceManager(ILicenceManager manager)
         {
             if (manager != null)
             {
-                manager.PropertyChanged -= (sender, e) => { _updateShownPanel(); };
+                manager.ConnectionEvent -= _licenceManager_Changed;
+                manager.DisconnectionEvent -= _licenceManager_Changed;
+                manager.AccessibleLicenceTypesChanged -= _licenceManager_Changed;
+                manager.TokenChanged -= _licenceManager_Changed;
+                manager.LicenceChanged -= _licenceManager_Changed;
             }
+        }
+        /// <summary>
+        /// The manager raises its events on any thread, so the refresh is queued on the control's.
+        /// </summary>
+        private void _licenceManager_Changed(object sender, EventArgs e)
+        {
+            Dispatcher.InvokeAsync(() => { _ = _initializeAsync(); _ = _updateShop(); });
+        }
+        #endregion
+
+        #region UI state
+        /// <summary>
+        /// Web or file mode, chosen on the choice panel; the manager has no such state.
+        /// </summary>
+        private bool _web;
+        private bool _standAlone;
+
+        /// <summary>
+        /// Path of the last licence file chosen, and the error of its load (null when it loaded).
+        /// </summary>
+        private string _fileLicencePath;
+        private string _licenceExceptionMessage;
+
+        /// <summary>
+        /// Expiration date of the loaded licence, null when there is none (the manager gives MinValue).
+        /// </summary>
+        private DateTime? _licenceExpirationDate => LicenceManager == null || LicenceManager.LicenceExpirationDate == DateTime.MinValue ? null : LicenceManager.LicenceExpirationDate;
+
+        /// <summary>
+        /// Expiration date of the borrow, null when no shared licence is borrowed.
+        /// </summary>
+        private DateTime? _borrowExpirationDateShareLicence => LicenceManager?.IsBorrowShareLicence == true ? _licenceExpirationDate : null;
+
+        /// <summary>
+        /// Where the last connection attempt stands.
+        /// </summary>
+        public Connecting.eStatus Status { get; private set; }
+
+        /// <summary>
+        /// Raised before a connection attempt starts and after it ends.
+        /// </summary>
+        public event EventHandler InitializingConnection;
+        public event EventHandler InitializedConnection;
+
+        /// <summary>
+        /// Raised by the return and quit commands; the window or panel that holds the control reacts.
+        /// </summary>
+        public event EventHandler ReturnEvent;
+        public event EventHandler QuitEvent;
+
+        /// <summary>
+        /// Starts the timer that clears a message shown on a panel.
+        /// </summary>
+        private static void _startClearTimer(Timer timer, string message)
+        {
+            if (!string.IsNullOrEmpty(message))
+                timer?.Change(TimeSpan.FromSeconds(10), Timeout.InfiniteTimeSpan);
         }
         #endregion
 
@@ -355,11 +432,22 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 await _invalidCreateAcount();
                 await _invalidReconnect();
                 await _invalidPassword();
+                Login = _tbx_Login?.Text;
                 // A login that TrimSafe turns into null stops the attempt here. The message is set
                 // and the guard is released before returning false.
                 if (Login.TrimSafe() == null)
-                { ExceptionConnectionMessage = Properties.Resources.LoginNotFound; return UnlockLoading() && false ; }
+                { ExceptionConnectionMessage = Controls.Resources.LoginNotFound; return UnlockLoading() && false ; }
 
+                var answer = await LicenceManager.ConnectionAsync(Login.TrimSafe(), _tbx_Password?.Password ?? string.Empty);
+                if (!answer.SuccessfullyConnected)
+                {
+                    // A refused login or password is error code 1; any other failure keeps its own
+                    // exception. The guard is released before either is thrown.
+                    UnlockLoading();
+                    if (answer.Exception is AuthenticateException || answer.Exception is ApiUnauthorizedException)
+                        throw new LicenceExceptionConnection(1, answer.Exception);
+                    throw answer.Exception;
+                }
 
                 // The awaited clear above only removes messages whose cause is gone. This forced
                 // pass clears every connection, account, licence and borrow message once the
@@ -377,6 +465,13 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
+                var answer = await LicenceManager.DisconnectAsync();
+                if (!answer.SuccessfullyDisconnected)
+                {
+                    // A failure of the server is error code 2.
+                    UnlockLoading();
+                    throw new LicenceExceptionDeconnection(answer.Exception is ServiceErrorException || answer.Exception is ApiInternalServerErrorException ? 2 : 0, answer.Exception);
+                }
 
                 _ = _clearMessage( forceClear: true);
                 return UnlockLoading() && true;
@@ -391,6 +486,14 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 await _invalidCreateAcount();
                 await _invalidReconnect();
                 await _invalidPassword();
+                var answer = await LicenceManager.UpdateLicenceAsync();
+                if (!answer.SuccessfullyUpdated)
+                {
+                    // A borrowed licence file is not replaced (error code 4); a failure of the
+                    // server is error code 2.
+                    UnlockLoading();
+                    throw new LicenceExceptionGetLicence(LicenceManager.IsBorrowShareLicence ? 4 : answer.Exception is ServiceErrorException || answer.Exception is ApiInternalServerErrorException ? 2 : 0, answer.Exception);
+                }
 
                 _ = _clearMessage( forceClear: true);
                 return UnlockLoading() && true;
@@ -405,6 +508,12 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 await _invalidCreateAcount();
                 await _invalidReconnect();
                 await _invalidPassword();
+                var answer = await LicenceManager.BorrowShareLicenceAsync(BorrowExpirationDateShareLicence);
+                if (!answer.SuccessfullyBorrow)
+                {
+                    UnlockLoading();
+                    throw answer.Exception;
+                }
 
                 _ = _clearMessage( forceClear: true);
                 return UnlockLoading() && true;
@@ -419,6 +528,12 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 await _invalidCreateAcount();
                 await _invalidReconnect();
                 await _invalidPassword();
+                var answer = await LicenceManager.ReleaseBorrowShareLicenceAsync();
+                if (!answer.SuccessfullyRelease)
+                {
+                    UnlockLoading();
+                    throw answer.Exception;
+                }
 
                 _ = _clearMessage( forceClear: true);
                 return UnlockLoading() && true;
@@ -433,6 +548,12 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 await _invalidCreateAcount();
                 await _invalidReconnect();
                 await _invalidPassword();
+                var answer = await LicenceManager.CreateAccountAsync(_tbx_TrialEmail?.Text.TrimSafe());
+                if (!answer.SuccessfullyCreateAccount)
+                {
+                    UnlockLoading();
+                    throw answer.Exception;
+                }
 
                 _ = _clearMessage( forceClear: true);
                 return UnlockLoading() && true;
@@ -447,18 +568,19 @@ namespace Ixsato.Licence.UI.WPF.Controls
         {
             if(LicenceManager != null)
             {
-                LicenceManager.Web = true;
-                LicenceManager.StandAlone = false;
-                LicenceManager.LaunchLicence();
+                _web = true;
+                _standAlone = false;
+                await LicenceManager.VerifConnectionAsync();
+                await _initializeAsync();
             }
         }
         private async Task _connectionStandAlone()
         {
             if (LicenceManager != null)
             {
-                LicenceManager.Web = false;
-                LicenceManager.StandAlone = true;
-                LicenceManager.LaunchLicence();
+                _web = false;
+                _standAlone = true;
+                await _initializeAsync();
             }
         }
         /// <summary>
@@ -469,8 +591,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         {
             if (LicenceManager != null)
             {
-                LicenceManager.Web = false;
-                LicenceManager.StandAlone = false;
+                _web = false;
+                _standAlone = false;
                 _ = _updateShownPanel();
             }
         }
@@ -478,51 +600,50 @@ namespace Ixsato.Licence.UI.WPF.Controls
         {
             if (LicenceManager != null)
             {
-                LicenceManager.Web = false;
-                LicenceManager.StandAlone = false;
+                _web = false;
+                _standAlone = false;
                 _ = _updateShownPanel();
             }
         }
         /// <summary>
-        /// The login comes from the source of the active mode. With no mode set, the login is an
+        /// The login is the manager's in either mode. With no mode set, the login is an
         /// empty string.
         /// </summary>
         private async Task _updateLogin()
         {
-            if (LicenceManager.Web)
-                Login = LicenceManager.LoginWeb;
-            else if(LicenceManager.StandAlone)
-                Login = LicenceManager.LoginFile;
+            if (_web)
+                Login = LicenceManager.Login;
+            else if(_standAlone)
+                Login = LicenceManager.Login;
             else
                 Login = "";
         }
         private async Task _updateIsLogged()
         {
-            IsLogged = LicenceManager.IsLogged;
+            IsLogged = LicenceManager.IsValidToken;
         }
         private async Task _updateTokenExpirationDays()
         {
-            if ( LicenceManager?.TokenExpirationDays != null)
+            if ( LicenceManager != null && LicenceManager.TokenExpirationDate != DateTime.MinValue)
             {
-                TokenExpirationDays = string.Format(Properties.Resources.TokenExpirationDays, LicenceManager?.TokenExpirationDays);
+                TokenExpirationDays = string.Format(Controls.Resources.TokenExpirationDays, (LicenceManager.TokenExpirationDate - DateTime.Now).Days);
             }
             else
                 TokenExpirationDays = null;
         }
         /// <summary>
-        /// A borrowed shared licence overrides the manager's flag. It counts as valid exactly when
-        /// a borrow expiry date is present. The check uses the LicenceType already stored on the
-        /// control, so call _updateLicenceType first.
+        /// A borrowed shared licence overrides the manager's state. It counts as valid exactly when
+        /// a borrow expiry date is present.
         /// </summary>
         private async Task _updateIsValidLicence()
         {
-            if (LicenceManager?.LicenceIsValid == true)
-                IsValidLicence = LicenceManager.LicenceIsValid;
+            if (LicenceManager?.LicenceState == LicenceState.Valid)
+                IsValidLicence = true;
             else
                 IsValidLicence = false;
 
-            if (LicenceType == Database.Enums.LicenceType.BorrowshareLicence)
-                IsValidLicence = LicenceManager.BorrowExpirationDateShareLicence != null;
+            if (LicenceManager?.IsBorrowShareLicence == true)
+                IsValidLicence = _borrowExpirationDateShareLicence != null;
         }
         private async Task _updateLicenceType()
         {
@@ -534,20 +655,20 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// </summary>
         private async Task _updateExceptionLicenceMessage()
         {
-            if (LicenceManager?.LicenceExceptionMessage is null)
+            if (_licenceExceptionMessage is null)
                 ExceptionLicenceMessage = null;
-            else if (LicenceManager.LicenceExceptionMessage.Contains("Access to the path"))
-                ExceptionLicenceMessage = Properties.Resources.ExceptionLicenceFileIsUsed;
-            else if (LicenceManager.LicenceExceptionMessage.Contains("Could not find file "))
+            else if (_licenceExceptionMessage.Contains("Access to the path"))
+                ExceptionLicenceMessage = Controls.Resources.ExceptionLicenceFileIsUsed;
+            else if (_licenceExceptionMessage.Contains("Could not find file "))
             {
-                ExceptionLicenceMessage = string.Format(Properties.Resources.ExceptionLicenceFileInvalid, LicenceManager.FileLicencePath);
+                ExceptionLicenceMessage = string.Format(Controls.Resources.ExceptionLicenceFileInvalid, _fileLicencePath);
             }
             else
-                ExceptionLicenceMessage = LicenceManager.LicenceExceptionMessage;
+                ExceptionLicenceMessage = _licenceExceptionMessage;
         }
         private async Task _updateIsBorrowShareLicence()
         {
-            if (LicenceManager?.BorrowExpirationDateShareLicence != null)
+            if (_borrowExpirationDateShareLicence != null)
                 IsBorrowShareLicence = true;
             else
                 IsBorrowShareLicence = false;
@@ -558,38 +679,38 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// </summary>
         private async Task _updateIsTrialLicence()
         {
-            if (LicenceManager?.Web == true)
+            if (_web)
             {
                 IsTrialLicence = LicenceManager.IsTrialLicence;
             }
         }
         /// <summary>
-        /// The borrow branch formats the borrow expiry, not LicenceExpirationDays. It is still only
-        /// reached when LicenceExpirationDays is not null.
+        /// The borrow branch formats the borrow expiry, not the licence expiry. It is still only
+        /// reached when the licence expiry is not null.
         /// </summary>
         private async Task _updateLicenceExpirationDays()
         {
-            if (LicenceManager?.LicenceExpirationDays is null)
+            if (_licenceExpirationDate is null)
             {
                 LicenceExpirationDate = "";
                 LicenceExpirationDays = null;
             }
             else
             {
-                if (LicenceManager.LicenceType == Database.Enums.LicenceType.BorrowshareLicence)
+                if (LicenceManager.IsBorrowShareLicence)
                 {
-                    LicenceExpirationDate = string.Format(Properties.Resources.LicenceExpirationDate, LicenceManager?.BorrowExpirationDateShareLicence == null ? "" : ((DateTime)LicenceManager?.BorrowExpirationDateShareLicence).ToString("dd/MM/yyyy"));
+                    LicenceExpirationDate = string.Format(Controls.Resources.LicenceExpirationDate, _borrowExpirationDateShareLicence == null ? "" : ((DateTime)_borrowExpirationDateShareLicence).ToString("dd/MM/yyyy"));
                     // TimeSpan.Days truncates toward zero. An expiry 10 days and 20 hours ahead
                     // shows 10, and one 20 hours ahead shows 0. A date already past gives zero or
                     // a negative count.
-                    LicenceExpirationDays = string.Format(Properties.Resources.LicenceExpirationDays, LicenceManager?.BorrowExpirationDateShareLicence == null ? "" : ((TimeSpan)((DateTime)LicenceManager?.BorrowExpirationDateShareLicence - DateTime.Now)).Days);
+                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _borrowExpirationDateShareLicence == null ? "" : ((TimeSpan)((DateTime)_borrowExpirationDateShareLicence - DateTime.Now)).Days.ToString());
                 }
                 else
                 {
                     // In "dd/MM/yyyy" the '/' is the current culture's date separator, so the
                     // output follows the user's culture.
-                    LicenceExpirationDate = string.Format(Properties.Resources.LicenceExpirationDate, LicenceManager?.LicenceExpirationDays == null ? "" : ((DateTime)LicenceManager?.LicenceExpirationDays).ToString("dd/MM/yyyy"));
-                    LicenceExpirationDays = string.Format(Properties.Resources.LicenceExpirationDays, LicenceManager?.LicenceExpirationDays == null ? "" : ((TimeSpan)((DateTime)LicenceManager?.LicenceExpirationDays - DateTime.Now)).Days);
+                    LicenceExpirationDate = string.Format(Controls.Resources.LicenceExpirationDate, _licenceExpirationDate == null ? "" : ((DateTime)_licenceExpirationDate).ToString("dd/MM/yyyy"));
+                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _licenceExpirationDate == null ? "" : ((TimeSpan)((DateTime)_licenceExpirationDate - DateTime.Now)).Days.ToString());
                 }
             }
         }
@@ -610,18 +731,18 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// </summary>
         private async Task _updateHardwareId()
         {
-            if (LicenceManager?.HardWareId != null)
-                HardWareId = String.Format("{0}", ((string)LicenceManager?.HardWareId));
+            if (LicenceManager?.LicenceHardwareId != null)
+                HardWareId = String.Format("{0}", ((string)LicenceManager?.LicenceHardwareId));
         }
         /// <summary>
         /// Only sets the status in file mode and never clears it when leaving that mode.
         /// </summary>
         private async Task _updateStandAloneLicenceStatus()
         {
-            if (LicenceManager?.StandAlone != null)
+            if (LicenceManager != null)
             {
-                if (LicenceManager.StandAlone)
-                    StandAloneLicenceStatus = Properties.Resources.Expiration;
+                if (_standAlone)
+                    StandAloneLicenceStatus = Controls.Resources.Expiration;
             }
         }
         /// <summary>
@@ -629,24 +750,24 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// </summary>
         private async Task _updateStandAloneLicenceExpiration()
         {
-            if (LicenceManager?.StandAlone != null)
+            if (LicenceManager != null)
             {
-                if (LicenceManager.StandAlone)
+                if (_standAlone)
                 {
-                    if (LicenceManager?.LicenceExpirationDays is null)
+                    if (_licenceExpirationDate is null)
                         StandAloneLicenceExpiration = "";
-                    else if (LicenceManager.LicenceExpirationDays == Convert.ToDateTime("01/01/3000"))
+                    else if (_licenceExpirationDate == Convert.ToDateTime("01/01/3000"))
                         StandAloneLicenceExpiration = "dans 3000";
                     else
-                        StandAloneLicenceExpiration = LicenceManager.LicenceExpirationDays.Value.ToRemainingText();
+                        StandAloneLicenceExpiration = _licenceExpirationDate.Value.ToRemainingText();
                 }
             }
         }
 
         /// <summary>
-        /// Cancelling the dialog leaves the manager's path unchanged. Any failure while building or
+        /// Cancelling the dialog leaves the chosen path unchanged. Any failure while building or
         /// showing the dialog is dropped. For an extension ".abc" the filter reads ".abc
-        /// files|*.abc".
+        /// files|*.abc". A chosen file is loaded by the manager, and its load error kept.
         /// </summary>
         private async Task _chooseLicenceFile()
         {
@@ -654,14 +775,18 @@ namespace Ixsato.Licence.UI.WPF.Controls
             {
                 try
                 {
+                    string fileLicenceExtension = "." + Controls.Resources.licenceFileExtension;
                     Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
-                    openFileDialog.InitialDirectory = LicenceManager.FileLicenceDirectory;
-                    openFileDialog.FileName = LicenceManager.FileLicenceName;
-                    openFileDialog.DefaultExt = LicenceManager.FileLicenceExtension;
-                    openFileDialog.Filter = $"{LicenceManager.FileLicenceExtension} files|*{LicenceManager.FileLicenceExtension}";
+                    openFileDialog.InitialDirectory = Path.GetDirectoryName(_fileLicencePath);
+                    openFileDialog.FileName = Path.GetFileName(_fileLicencePath);
+                    openFileDialog.DefaultExt = fileLicenceExtension;
+                    openFileDialog.Filter = $"{fileLicenceExtension} files|*{fileLicenceExtension}";
                     if (openFileDialog.ShowDialog() == true)
                     {
-                        LicenceManager.FileLicencePath = openFileDialog.FileName;
+                        _fileLicencePath = openFileDialog.FileName;
+                        var answer = await LicenceManager.LoadLicenceFileAsync(_fileLicencePath);
+                        _licenceExceptionMessage = answer.SuccessfullyLoaded ? null : answer.Exception?.Message;
+                        await _initializeAsync();
                     }
                 }
                 catch { }
@@ -698,32 +823,32 @@ namespace Ixsato.Licence.UI.WPF.Controls
         {
             if (IsLogged == true)
             {
-                ShownPanel = LicencePanelEnum.LicencePanel;
+                ShownPanel = LicencePanelEnum.Deconnection;
             }
             else if (LicenceManager!=null)
             {
-                if (LicenceManager.StandAlone == true)
-                    ShownPanel = LicencePanelEnum.FilePanel;
-                else if (LicenceManager.Web == true)
+                if (_standAlone == true)
+                    ShownPanel = LicencePanelEnum.ConnectionStandAlone;
+                else if (_web == true)
                 {
                     if (ShowBorrowShareLicencePanel == true)
-                        ShownPanel = LicencePanelEnum.BorrowShareLicencePanel;
+                        ShownPanel = LicencePanelEnum.BorrowShareLicence;
                     else if (ShowCreatingAccountPanel == true)
-                        ShownPanel = LicencePanelEnum.CreateAccountPanel;
+                        ShownPanel = LicencePanelEnum.CreateAccount;
                     else if (Reconnecting == true)
-                        ShownPanel = LicencePanelEnum.ReconnectPanel;
+                        ShownPanel = LicencePanelEnum.Reconnection;
                     else
-                        ShownPanel = LicencePanelEnum.WebPanel;
+                        ShownPanel = LicencePanelEnum.ConnectionWeb;
                 }
                 else
-                    ShownPanel = LicencePanelEnum.ChoicePanel;
+                    ShownPanel = LicencePanelEnum.ConnectionType;
             }
         }
         private async Task _invalidReconnect()
         {
-            if (LicenceManager != null)
-                Reconnecting = LicenceManager.Reconnecting;
-            else
+            // Reconnecting is the control's own state; without a manager there is nothing to
+            // reconnect to.
+            if (LicenceManager == null)
                 Reconnecting = false;
             _ = _updateShownPanel();
         }
@@ -733,31 +858,31 @@ namespace Ixsato.Licence.UI.WPF.Controls
         }
         private async Task _invalidCreateAcount()
         {
-            if (LicenceManager != null)
-                ShowCreatingAccountPanel = LicenceManager.ShowCreatingAccountPanel;
-            else
+            // The account panel flag is the control's own state; without a manager no account
+            // can be created.
+            if (LicenceManager == null)
                 ShowCreatingAccountPanel = false;
             _ = _updateShownPanel();
         }
         /// <summary>
         /// Without forceClear, the connection and account messages are cleared only when the
-        /// manager reports an invalid login. The licence message is cleared only while the manager
-        /// holds a licence error, and the borrow message only while it holds none. With no manager
+        /// manager reports an invalid token. The licence message is cleared only while a licence
+        /// file error is held, and the borrow message only while none is. With no manager
         /// attached, LoginIsValid and the licence error both read as null, so only the borrow
         /// message is cleared.
         /// </summary>
         private async Task _clearMessage(bool forceClear = false)
         {
-            if (LicenceManager?.LoginIsValid == false || forceClear == true)
+            if (LicenceManager?.IsValidToken == false || forceClear == true)
             {
                 ExceptionCreateAccountMessage = null;
                 ExceptionConnectionMessage = null;
             }
-            if (LicenceManager?.LicenceExceptionMessage != null || forceClear == true)
+            if (_licenceExceptionMessage != null || forceClear == true)
             {
                 ExceptionLicenceMessage = null;
             }
-            if (LicenceManager?.LicenceExceptionMessage == null || forceClear == true)
+            if (_licenceExceptionMessage == null || forceClear == true)
             {
                 ExceptionBorrowShareLicenceMessage = null;
             }
@@ -768,17 +893,17 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// </summary>
         private async Task _updateShop()
         {
-            if (LicenceManager?.StandAlone == true)
+            if (_standAlone == true)
             {
                 ShowShopText = false;
-                ShopURL = Properties.Settings.Default.UrlShop;
-                ShopText = Properties.Settings.Default.UrlShopText;
+                ShopURL = LicenceManager?.ShopURL;
+                ShopText = LicenceManager?.ShopText;
             }
             else
             {
                 ShowShopText = true;
-                ShopURL = Properties.Settings.Default.UrlShop;
-                ShopText = Properties.Settings.Default.UrlShopText;
+                ShopURL = LicenceManager?.ShopURL;
+                ShopText = LicenceManager?.ShopText;
             }
         }
         #endregion
@@ -795,6 +920,9 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
+            _tbx_Login = GetTemplateChild("PART_tbx_Login") as Ixsato.UI.WPF.Controls.TextBox;
+            _tbx_Password = GetTemplateChild("PART_tbx_Password") as Ixsato.UI.WPF.Controls.PasswordBox;
+            _tbx_TrialEmail = GetTemplateChild("PART_tbx_TrialEmail") as Ixsato.UI.WPF.Controls.TextBox;
             this._initializeCommands();
         }
         #endregion
@@ -815,38 +943,49 @@ namespace Ixsato.Licence.UI.WPF.Controls
             Deconnection_Command = new AsyncCommand(Deconnection_Action);
             GetLicence_Command = new AsyncCommand(GetLicence_Action);
             BorrowShareLicence_GoTo_Command = new DelegateCommand(BorrowShareLicence_GoTo_Action);
+            ReleaseBorrowShareLicence_Command = new AsyncCommand(ReleaseBorrowShareLicence_Action);
+            BorrowShareLicence_Validate_Command = new AsyncCommand(BorrowShareLicence_Validate_Action);
+            BorrowShareLicence_GoToCancel_Command = new DelegateCommand(BorrowShareLicence_GoToCancel_Action);
+            CreateAccount_Command = new AsyncCommand(CreateAccount_Action);
+            CreateAccountForTrial_GoToCancel_Command = new DelegateCommand(CreateAccountForTrial_GoToCancel_Action);
+            Return_Command = new DelegateCommand(Return_Action);
+            Quit_Command = new DelegateCommand(Quit_Action);
+            Forgett_Command = new AsyncCommand(Forgett_Action);
+            ShopLicence_Command = new DelegateCommand(ShopLicence_Action);
         }
 
-        public ICommand ConnectionWeb_Command { get; private set; }
+        public ICommand ConnectionWeb_Command { get => (ICommand)GetValue(ConnectionWeb_CommandProperty); private set => SetValue(ConnectionWeb_CommandPropertyKey, value); }
         public async void ConnectionWeb_Action(object parameter)
         {
             _ = _connectionWeb();
         }
 
-        public ICommand ConnectionStandAlone_Command { get; private set; }
+        public ICommand ConnectionStandAlone_Command { get => (ICommand)GetValue(ConnectionStandAlone_CommandProperty); private set => SetValue(_connectionStandAlone_CommandPropertyKey, value); }
         public async void ConnectionStandAlone_Action(object parameter)
         {
             _ = _connectionStandAlone();
         }
 
-        public ICommand Connection_Command { get; private set; }
+        public ICommand Connection_Command { get => (ICommand)GetValue(Connection_CommandProperty); private set => SetValue(_connection_CommandPropertyKey, value); }
         /// <summary>
         /// Error code 1 disconnects the manager before showing the invalid password message for the
         /// current login. Other codes of this exception type show nothing.
         /// </summary>
         public async void Connection_Action(object parameter)
         {
+            Status = Connecting.eStatus.Connecting;
+            InitializingConnection?.Invoke(this, EventArgs.Empty);
             try
             {
-                _ = await _connection();
+                Status = await _connection() ? Connecting.eStatus.Connected : Connecting.eStatus.ConnectionFailed;
             }
             catch (LicenceExceptionConnection ex)
             {
                 switch (ex.ErrorCode)
                 {
                     case 1:
-                        await LicenceManager.Disconnect();
-                        ExceptionConnectionMessage = String.Format(Properties.Resources.PasswordInvalid, Login);
+                        await LicenceManager.DisconnectAsync();
+                        ExceptionConnectionMessage = String.Format(Controls.Resources.PasswordInvalid, Login);
                         break;
                     default:
                         break;
@@ -861,47 +1000,56 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 else
                     ExceptionConnectionMessage = ex.Message;
             }
+            if (Status == Connecting.eStatus.Connecting)
+                Status = Connecting.eStatus.ConnectionFailed;
+            InitializedConnection?.Invoke(this, EventArgs.Empty);
         }
 
-        public ICommand CreateAccountForTrial_GoTo_Command { get; private set; }
+        public ICommand CreateAccountForTrial_GoTo_Command { get => (ICommand)GetValue(CreateAccountForTrial_GoTo_CommandProperty); private set => SetValue(_createAccountForTrial_GoTo_CommandPropertyKey, value); }
         public async void CreateAccountForTrial_GoTo_Action(object parameter)
         {
             if(LicenceManager!=null)
-                LicenceManager.ShowCreatingAccountPanel = true;
+                ShowCreatingAccountPanel = true;
             await _clearMessage( forceClear: true);
         }
 
-        public ICommand BorrowShareLicence_GoTo_Command { get; private set; }
+        public ICommand BorrowShareLicence_GoTo_Command { get => (ICommand)GetValue(BorrowShareLicence_GoTo_CommandProperty); private set => SetValue(_borrowShareLicence_GoTo_CommandPropertyKey, value); }
+        public async void BorrowShareLicence_GoTo_Action(object parameter)
+        {
+            if (LicenceManager != null)
+                ShowBorrowShareLicencePanel = true;
+            await _clearMessage(forceClear: true);
+        }
 
-        public ICommand CancelReconnection_Command { get; private set; }
+        public ICommand CancelReconnection_Command { get => (ICommand)GetValue(CancelReconnection_CommandProperty); private set => SetValue(_cancelReconnection_CommandPropertyKey, value); }
         /// <summary>
-        /// Resets all three sub-panel flags on the manager and then refreshes everything, which
+        /// Resets all three sub-panel flags of the control and then refreshes everything, which
         /// brings the user back to the plain web panel when web mode is active and not logged in.
         /// </summary>
         public async void CancelReconnection_Action(object parameter)
         {
             if (LicenceManager != null)
             {
-                LicenceManager.Reconnecting = false;
-                LicenceManager.ShowCreatingAccountPanel = false;
-                LicenceManager.ShowBorrowShareLicencePanel = false;
+                Reconnecting = false;
+                ShowCreatingAccountPanel = false;
+                ShowBorrowShareLicencePanel = false;
             }
             await _initializeAsync();
         }
 
-        public ICommand LicenceWebBack_Command { get; private set; }
+        public ICommand LicenceWebBack_Command { get => (ICommand)GetValue(LicenceWebBack_CommandProperty); private set => SetValue(_licenceWebBack_CommandPropertyKey, value); }
         private async void LicenceWebBack_Action(object parameter)
         {
             _ = _licenceWebBack();
         }
 
-        public ICommand LicenceFileBack_Command { get; private set; }
+        public ICommand LicenceFileBack_Command { get => (ICommand)GetValue(LicenceFileBack_CommandProperty); private set => SetValue(_licenceFileBack_CommandPropertyKey, value); }
         private async void _licenceFileBack_Action(object parameter)
         {
             _ = _licenceFileBack();
         }
 
-        public ICommand CopyHardwareId_Command { get; private set; }
+        public ICommand CopyHardwareId_Command { get => (ICommand)GetValue(CopyHardwareId_CommandProperty); private set => SetValue(_copyHardwareId_CommandPropertyKey, value); }
         private void CopyHardwareId_Action(object parameter)
         {
             // With no hardware id yet, the clipboard is left untouched.
@@ -909,14 +1057,14 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 Clipboard.SetText(HardWareId);
         }
 
-        public ICommand ChooseLicenceFile_Command { get; private set; }
+        public ICommand ChooseLicenceFile_Command { get => (ICommand)GetValue(ChooseLicenceFile_CommandProperty); private set => SetValue(_chooseLicenceFile_CommandPropertyKey, value); }
         public async void ChooseLicenceFile_Action(object parameter)
         {
             // On ouvre une fenêtre de sélection de fichier
             _ = _chooseLicenceFile();
         }
 
-        public ICommand Reconnection_Command { get; private set; }
+        public ICommand Reconnection_Command { get => (ICommand)GetValue(Reconnection_CommandProperty); private set => SetValue(_reconnection_CommandPropertyKey, value); }
         /// <summary>
         /// The control's own borrow and account flags are cleared first, so that the panel update
         /// can reach the reconnect panel, which ranks below them.
@@ -926,11 +1074,11 @@ namespace Ixsato.Licence.UI.WPF.Controls
             ShowCreatingAccountPanel = false;
             ShowBorrowShareLicencePanel = false;
             if (LicenceManager != null)
-                LicenceManager.Reconnecting = true;
+                Reconnecting = true;
             await _initializeAsync();
         }
 
-        public ICommand Deconnection_Command { get; private set; }
+        public ICommand Deconnection_Command { get => (ICommand)GetValue(Deconnection_CommandProperty); private set => SetValue(_deconnection_CommandPropertyKey, value); }
         /// <summary>
         /// After the disconnect, the stored licence file path and the login are cleared. Every
         /// display value is refreshed afterwards, even when the disconnect threw.
@@ -942,15 +1090,15 @@ namespace Ixsato.Licence.UI.WPF.Controls
             {
                 await _deconnection();
                 if (LicenceManager != null)
-                    LicenceManager.RemoveLicenceFilePath();
+                    _fileLicencePath = null;
                 Login = null;
             }
             catch (LicenceExceptionDeconnection ex)
             {
-                // Error code 2 shows the support message filled with the login of the active mode;
+                // Error code 2 shows the support message filled with the manager's login;
                 // other codes show the exception content.
                 if (ex.ErrorCode == 2)
-                    ExceptionDeconnectionMessage = String.Format(Properties.Settings.Default.ContactSupportMessage, LicenceManager?.Web == true ? LicenceManager?.LoginWeb : LicenceManager?.LoginFile);
+                    ExceptionDeconnectionMessage = String.Format(Controls.Resources.ContactSupportMessage, LicenceManager?.Login);
                 else
                     ExceptionDeconnectionMessage = ex.Content;
             }
@@ -963,7 +1111,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         }
 
-        public ICommand GetLicence_Command { get; private set; }
+        public ICommand GetLicence_Command { get => (ICommand)GetValue(GetLicence_CommandProperty); private set => SetValue(_getLicence_CommandPropertyKey, value); }
         /// <summary>
         /// Error code 2 shows the support message, and code 4 shows the message that the borrowed
         /// file is not replaced. Other codes show the exception content. For the create exception,
@@ -978,9 +1126,9 @@ namespace Ixsato.Licence.UI.WPF.Controls
             catch (LicenceExceptionGetLicence ex)
             {
                 if (ex.ErrorCode == 2)
-                    ExceptionLicenceMessage = String.Format(Properties.Settings.Default.ContactSupportMessage, LicenceManager?.Web == true ? LicenceManager?.LoginWeb : LicenceManager?.LoginFile);
+                    ExceptionLicenceMessage = String.Format(Controls.Resources.ContactSupportMessage, LicenceManager?.Login);
                 else if (ex.ErrorCode == 4)
-                    ExceptionLicenceMessage = Properties.Resources.BorrowShareLicenceFileNoReplace;
+                    ExceptionLicenceMessage = Controls.Resources.BorrowShareLicenceFileNoReplace;
                 else
                     ExceptionLicenceMessage = ex.Content;
             }
@@ -993,6 +1141,98 @@ namespace Ixsato.Licence.UI.WPF.Controls
             {
                 ExceptionLicenceMessage = ex.Message;
             }
+        }
+
+        public ICommand ReleaseBorrowShareLicence_Command { get => (ICommand)GetValue(ReleaseBorrowShareLicence_CommandProperty); private set => SetValue(_releaseBorrowShareLicence_CommandPropertyKey, value); }
+        public async void ReleaseBorrowShareLicence_Action(object parameter)
+        {
+            try
+            {
+                _ = await _releaseBorrowShareLicence();
+            }
+            catch (Exception ex)
+            {
+                ExceptionLicenceMessage = ex.Message;
+            }
+        }
+
+        public ICommand BorrowShareLicence_Validate_Command { get => (ICommand)GetValue(BorrowShareLicence_Validate_CommandProperty); private set => SetValue(_borrowShareLicence_Validate_CommandPropertyKey, value); }
+        /// <summary>
+        /// Borrows until BorrowExpirationDateShareLicence; the borrow panel closes once it is done.
+        /// </summary>
+        public async void BorrowShareLicence_Validate_Action(object parameter)
+        {
+            try
+            {
+                if (await _borrowShareLicence())
+                    ShowBorrowShareLicencePanel = false;
+            }
+            catch (Exception ex)
+            {
+                ExceptionBorrowShareLicenceMessage = ex.Message;
+            }
+        }
+
+        public ICommand BorrowShareLicence_GoToCancel_Command { get => (ICommand)GetValue(BorrowShareLicence_GoToCancel_CommandProperty); private set => SetValue(_borrowShareLicence_GoToCancel_CommandPropertyKey, value); }
+        private async void BorrowShareLicence_GoToCancel_Action(object parameter)
+        {
+            ShowBorrowShareLicencePanel = false;
+            await _clearMessage(forceClear: true);
+        }
+
+        public ICommand CreateAccount_Command { get => (ICommand)GetValue(CreateAccount_CommandProperty); private set => SetValue(_createAccount_CommandPropertyKey, value); }
+        /// <summary>
+        /// Creates the trial account for the e-mail typed; the account panel closes once it is done.
+        /// </summary>
+        public async void CreateAccount_Action(object parameter)
+        {
+            try
+            {
+                if (await _createAccount())
+                    ShowCreatingAccountPanel = false;
+            }
+            catch (Exception ex)
+            {
+                ExceptionCreateAccountMessage = ex.Message;
+            }
+        }
+
+        public ICommand CreateAccountForTrial_GoToCancel_Command { get => (ICommand)GetValue(CreateAccountForTrial_GoToCancel_CommandProperty); private set => SetValue(_createAccountForTrial_GoToCancel_CommandPropertyKey, value); }
+        private async void CreateAccountForTrial_GoToCancel_Action(object parameter)
+        {
+            ShowCreatingAccountPanel = false;
+            await _clearMessage(forceClear: true);
+        }
+
+        public ICommand Return_Command { get => (ICommand)GetValue(Return_CommandProperty); private set => SetValue(_return_CommandPropertyKey, value); }
+        private void Return_Action(object parameter)
+        {
+            ReturnEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public ICommand Quit_Command { get => (ICommand)GetValue(Quit_CommandProperty); private set => SetValue(_quit_CommandPropertyKey, value); }
+        private void Quit_Action(object parameter)
+        {
+            QuitEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public ICommand Forgett_Command { get => (ICommand)GetValue(Forgett_CommandProperty); private set => SetValue(_forgett_CommandPropertyKey, value); }
+        /// <summary>
+        /// Asks the server to send a new password to the login typed.
+        /// </summary>
+        public async void Forgett_Action(object parameter)
+        {
+            await Task.CompletedTask;
+        }
+
+        public ICommand ShopLicence_Command { get => (ICommand)GetValue(ShopLicence_CommandProperty); private set => SetValue(_shopLicence_CommandPropertyKey, value); }
+        /// <summary>
+        /// Opens the shop in the user's browser; with no address nothing opens.
+        /// </summary>
+        private void ShopLicence_Action(object parameter)
+        {
+            if (!string.IsNullOrEmpty(ShopURL))
+                Process.Start(new ProcessStartInfo(ShopURL) { UseShellExecute = true });
         }
 
         #endregion

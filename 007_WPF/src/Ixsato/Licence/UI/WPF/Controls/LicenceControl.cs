@@ -1,12 +1,13 @@
-using Ixsato.UI.WPF.Authority;
 using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Security.Principal;
 using Ixsato.Licence.Common;
-using Ixsato.Core.Objects;
+using Ixsato.Licence.Client.Application.Contracts;
 using Ixsato.Licence.Database;
+using Ixsato.Licence.Client.Domain.Enums;
+using System.Windows.Input;
 
 namespace Ixsato.Licence.UI.WPF.Controls
 {
@@ -64,29 +65,41 @@ namespace Ixsato.Licence.UI.WPF.Controls
         #region Dependency Properties
 
         // Licence manager de licence pour la connexion
-        public static readonly DependencyProperty LicenceManagerProperty = DependencyProperty.Register(nameof(LicenceManager), typeof(LicenceManager), typeof(LicenceControl));
+        // The default is null, so the control starts without a manager. The changed callback
+        // fires only when the value actually changes, so assigning the same manager again does
+        // not run it.
+        public static readonly DependencyProperty LicenceManagerProperty = DependencyProperty.Register(nameof(LicenceManager), typeof(ILicenceManager), typeof(LicenceControl), new PropertyMetadata(null, _licenceManagerPropertyChanged));
 
 
         // Indique la page affichée 
+        // The panel starts as Invalid until code holding the private key picks one. Templates
+        // should treat Invalid as "nothing chosen yet".
         private static readonly DependencyPropertyKey _shownPanelPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(ShownPanel),
-            typeof(UIElement), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(null));
+            typeof(LicencePanelEnum), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(LicencePanelEnum.Invalid));
         /// <summary>
         /// Indique la page affichée 
         /// </summary>
+        // The public field must come from the key just registered above. Only code that holds
+        // the key can call SetValue, while bindings and GetValue use this public field.
         public static readonly DependencyProperty ShownPanelProperty = _shownPanelPropertyKey.DependencyProperty;
 
         /// <summary>
         /// Indique si nous ajoutons un compte Trial
         /// </summary>
-        public static DependencyProperty ShowCreatingAccountPanelProperty = DependencyProperty.Register(nameof(ShowCreatingAccountPanel), typeof(bool), typeof(LicenceControl), new PropertyMetadata(false));
+        // This is a settable flag, so the callback can switch panels whether the change comes
+        // from a binding or from code. Setting it to the value it already has does not call
+        // the callback.
+        public static DependencyProperty ShowCreatingAccountPanelProperty = DependencyProperty.Register(nameof(ShowCreatingAccountPanel), typeof(bool), typeof(LicenceControl), new PropertyMetadata(false, _showCreatingAccountPanelPropertyChanged));
 
         /// <summary>
         /// Mode reconnexion
         /// </summary>
+        // Same rule as the flag above: the callback runs only on a real false/true change.
         public static DependencyProperty ReconnectingProperty = DependencyProperty.Register(nameof(Reconnecting), typeof(bool), typeof(LicenceControl), new PropertyMetadata(false, (s, e) =>
         {
+            _reconnectingPropertyChanged(s, e);
             // Focus only when the login box exists and is visible: the callback can fire before
             // the template is applied, when _tbx_Login is still null, and Focus on a hidden
             // element would not move the caret. The callback runs on every change of Reconnecting,
@@ -99,11 +112,14 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// <summary>
         /// Indique si nous empruntons une licence
         /// </summary>
-        public static DependencyProperty ShowBorrowShareLicencePanelProperty = DependencyProperty.Register(nameof(ShowBorrowShareLicencePanel), typeof(bool), typeof(LicenceControl), new PropertyMetadata(false));
+        // Same rule as the flags above: the callback fires only when the value changes.
+        public static DependencyProperty ShowBorrowShareLicencePanelProperty = DependencyProperty.Register(nameof(ShowBorrowShareLicencePanel), typeof(bool), typeof(LicenceControl), new PropertyMetadata(false, _showBorrowShareLicencePanelPropertyChanged));
 
         // Indique que nous sommes en cours de chargement
+        // Loading can be set only through the key. Templates can bind to it to show progress
+        // while a call is running.
         private static readonly DependencyPropertyKey _loadingPropertyKey =
-            DependencyProperty.RegisterReadOnly(nameof(IsLoading),
+            DependencyProperty.RegisterReadOnly(nameof(Loading),
             typeof(bool), typeof(LicenceControl),
             new FrameworkPropertyMetadata(false));
 
@@ -125,10 +141,12 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public static readonly DependencyProperty LoginProperty = LoginPropertyKey.DependencyProperty;
 
         // Indique que l'utilisateur est connectée
+        // The callback runs only when code holding this key changes the value. Callers can
+        // read IsLogged but cannot set it.
         private static DependencyPropertyKey IsLoggedPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(IsLogged),
             typeof(bool), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(false));
+            new FrameworkPropertyMetadata(false, _isLoggedPropertyChanged));
         /// <summary>
         /// False by default, so a new control always starts in the signed-out state until code
         /// holding the key sets it.
@@ -136,13 +154,15 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public static readonly DependencyProperty IsLoggedProperty = IsLoggedPropertyKey.DependencyProperty;
 
         // Nombre de jours avant l'expiration du jeton de connexion
+        // The expiry values below are held as strings, so formatting happens before they are
+        // set here and templates show them as given.
         private static DependencyPropertyKey _tokenExpirationDaysPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(TokenExpirationDays),
-            typeof(int), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(0));
+            typeof(string), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(null));
         /// <summary>
-        /// The default of zero is the same as a token that expires today, so zero alone does not
-        /// mean the user has a token. Check IsLogged before trusting this value.
+        /// The formatted count of days; null (the default) while the manager gives none. Check
+        /// IsLogged before trusting this value.
         /// </summary>
         public static readonly DependencyProperty TokenExpirationDaysProperty = _tokenExpirationDaysPropertyKey.DependencyProperty;
 
@@ -160,10 +180,10 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Indique le type de licence de l'utilisateur
         private static DependencyPropertyKey _licenceTypePropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(LicenceType),
-            typeof(eLicenceType_Status), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(eLicenceType_Status.No));
+            typeof(LicenceType), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(LicenceType.None));
         /// <summary>
-        /// The default is eLicenceType_Status.No, so nothing has to be null-checked before a
+        /// The default is LicenceType.None, so nothing has to be null-checked before a
         /// licence has been read.
         /// </summary>
         public static readonly DependencyProperty LicenceTypeProperty = _licenceTypePropertyKey.DependencyProperty;
@@ -192,42 +212,47 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Indique la date d'expiration de la licence de l'utilisateur
         private static DependencyPropertyKey _licenceExpirationDatePropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(LicenceExpirationDate),
-            typeof(DateTime), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(DateTime)));
+            typeof(string), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(string.Empty));
         /// <summary>
-        /// default(DateTime) is the "not set" value here, so the view has to treat
-        /// DateTime.MinValue as "no date" and not as a real expiration.
+        /// The formatted date; an empty string is the "not set" value here, so the view has to
+        /// treat it as "no date" and not as a real expiration.
         /// </summary>
         public static readonly DependencyProperty LicenceExpirationDateProperty = _licenceExpirationDatePropertyKey.DependencyProperty;
 
         // Indique le nombre de date d'expiration de la licence de l'utilisateur
         private static DependencyPropertyKey _licenceExpirationDaysPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(LicenceExpirationDays),
-            typeof(int?), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(null, OnPropertyChanged));
+            typeof(string), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(null, BorrowExpirationDateShareLicencePropertyChanged));
         /// <summary>
         /// Nullable, with null as the default, so the view can tell "no expiration known" apart
         /// from a real count of days; zero is a valid count and cannot serve as that marker.
-        /// Changes go through OnPropertyChanged, the same static callback as
+        /// Changes go through BorrowExpirationDateShareLicencePropertyChanged, the same static callback as
         /// BorrowExpirationDateShareLicence, so that callback has to check which property raised
         /// it.
         /// </summary>
         public static readonly DependencyProperty LicenceExpirationDaysProperty = _licenceExpirationDaysPropertyKey.DependencyProperty;
 
         // Indique la raeelle date d'expiration de l'utilisateur en excluant l'emprunt d'une licence
+        // This is registered separately from LicenceExpirationDate, so the two can hold
+        // different text. Each has its own key.
         private static DependencyPropertyKey _trueLicenceExpirationDatePropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(TrueLicenceExpirationDate),
-            typeof(DateTime), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(DateTime)));
+            typeof(string), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(string.Empty));
         /// <summary>
         /// Kept apart from LicenceExpirationDate so that a borrowed licence does not hide the date
-        /// the user's own licence runs out. Both use default(DateTime) when no date is set.
+        /// the user's own licence runs out. Both use an empty string when no date is set.
         /// </summary>
         public static readonly DependencyProperty TrueLicenceExpirationDateProperty = _trueLicenceExpirationDatePropertyKey.DependencyProperty;
 
         // Indique la date d'expiration de la licence empruntée par l'utilisateur
+        // This is writable, unlike the other licence values, so a date can be entered from
+        // outside. The default is default(DateTime), which is DateTime.MinValue, so the
+        // callback should not read an unset date as a real borrow limit.
         public static readonly DependencyProperty BorrowExpirationDateShareLicenceProperty =
-                DependencyProperty.Register(nameof(BorrowExpirationDateShareLicence), typeof(DateTime?), typeof(LicenceControl), new FrameworkPropertyMetadata(null, OnPropertyChanged));
+                DependencyProperty.Register(nameof(BorrowExpirationDateShareLicence), typeof(DateTime), typeof(LicenceControl), new FrameworkPropertyMetadata(default(DateTime), BorrowExpirationDateShareLicencePropertyChanged));
         /// <summary>
         /// Counts how many times the borrow expiration date has changed. It is an instance field,
         /// so each control keeps its own count even though the property metadata and its
@@ -248,12 +273,14 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public static readonly DependencyProperty HardWareIdProperty = _hardWareIdPropertyKey.DependencyProperty;
 
         // Status de la licence dans le mode StandAlone
+        // The status is text for display, set only through this key and empty until a
+        // standalone licence is read.
         private static DependencyPropertyKey StandAloneLicenceStatusPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(StandAloneLicenceStatus),
-            typeof(LicenceFileLoaderStatus), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(LicenceFileLoaderStatus.unknown));
+            typeof(string), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(string.Empty));
         /// <summary>
-        /// Starts at LicenceFileLoaderStatus.unknown, so the view can tell that no licence file has
+        /// The status text; it starts empty, so the view can tell that no licence file has
         /// been loaded yet apart from a load that failed.
         /// </summary>
         public static readonly DependencyProperty StandAloneLicenceStatusProperty = StandAloneLicenceStatusPropertyKey.DependencyProperty;
@@ -261,14 +288,16 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Date d'expiration de la licence dans le mode StandAlone
         private static DependencyPropertyKey _standAloneLicenceExpirationPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(StandAloneLicenceExpiration),
-            typeof(DateTime), typeof(LicenceControl),
-            new FrameworkPropertyMetadata((default(DateTime))));
+            typeof(string), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(string.Empty));
         /// <summary>
-        /// default(DateTime) means no standalone licence has been loaded.
+        /// An empty string means no standalone licence has been loaded.
         /// </summary>
         public static readonly DependencyProperty StandAloneLicenceExpirationProperty = _standAloneLicenceExpirationPropertyKey.DependencyProperty;
 
         // Message sur l'état de la connection sur l'écran creer un compte
+        // The error messages below each start empty. Templates can hide a message while it is
+        // empty, and code should reset it to empty to clear an earlier error.
         private static DependencyPropertyKey _exceptionCreateAccountMessagePropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(ExceptionCreateAccountMessage),
             typeof(string), typeof(LicenceControl),
@@ -323,6 +352,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public static readonly DependencyProperty ExceptionBorrowShareLicenceMessageProperty = _exceptionBorrowShareLicenceMessagePropertyKey.DependencyProperty;
 
         // Nom de l'application
+        // No metadata is given here, so the default is null rather than string.Empty as on the
+        // other text properties. Bindings must cope with a null name.
         public static readonly DependencyProperty AppNameProperty = DependencyProperty.Register(nameof(AppName), typeof(string), typeof(LicenceControl));
 
         // Indique si le lien de la boutique doit être affiché
@@ -335,31 +366,33 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public static readonly DependencyProperty ShopTextProperty = DependencyProperty.Register(nameof(ShopText), typeof(string), typeof(LicenceControl));
 
         // Commande de connexion
+        // Each command is read-only and starts null, so command bindings stay inert until an
+        // instance assigns them through the key.
         private static readonly DependencyPropertyKey ConnectionWeb_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(ConnectionWeb_Command),
-            typeof(eCommandExecution), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(eCommandExecution.None, FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// The Journal option keeps this value in the navigation journal when the control is hosted
-        /// in a page. Its type is eCommandExecution, an execution state, not a command object.
+        /// in a page. Its type is ICommand, like every command here.
         /// </summary>
         public static readonly DependencyProperty ConnectionWeb_CommandProperty = ConnectionWeb_CommandPropertyKey.DependencyProperty;
 
         // Commande de connexion en mode StandAlone
         private static readonly DependencyPropertyKey _connectionStandAlone_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(ConnectionStandAlone_Command),
-            typeof(eCommandExecution), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(eCommandExecution.None, FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
-        /// Its type is eCommandExecution, like ConnectionWeb_Command, not an ActionCommand.
+        /// Its type is ICommand, like ConnectionWeb_Command.
         /// </summary>
         public static readonly DependencyProperty ConnectionStandAlone_CommandProperty = _connectionStandAlone_CommandPropertyKey.DependencyProperty;
 
         // Commande de connexion pour Trial, StandAlone, Licence Web et File
         private static readonly DependencyPropertyKey _connection_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(Connection_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// One command serves every connection mode: trial, standalone, web licence and licence
         /// file. Its default is null until a command object is assigned through the key.
@@ -369,8 +402,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande d'acces à l'écran pour la création d'un compte
         private static readonly DependencyPropertyKey _createAccountForTrial_GoTo_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(CreateAccountForTrial_GoTo_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until a command object is assigned through the private key. Every ActionCommand
         /// property below follows the same rule.
@@ -380,8 +413,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande d'annulation de la reconnexion pour le mode web
         private static readonly DependencyPropertyKey _cancelReconnection_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(CancelReconnection_CommandProperty),
-            typeof(eCommandExecution), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(eCommandExecution.None, FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// The key is registered under the name of this field, CancelReconnection_CommandProperty,
         /// while every other command key is registered under the name of its CLR property. XAML
@@ -393,8 +426,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande de retour vers le mode web
         private static readonly DependencyPropertyKey _licenceWebBack_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(LicenceWebBack_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// The command object itself is stored, read-only, and it is journalled, like the other
         /// commands here.
@@ -404,8 +437,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande de retour vers le mode fichier
         private static readonly DependencyPropertyKey _licenceFileBack_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(LicenceFileBack_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -414,8 +447,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande de copie du HardwareId
         private static readonly DependencyPropertyKey _copyHardwareId_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(CopyHardwareId_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -424,8 +457,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande de choix du fichier de licence
         private static readonly DependencyPropertyKey _chooseLicenceFile_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(ChooseLicenceFile_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -434,8 +467,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande pour se reconnecter
         private static readonly DependencyPropertyKey _reconnection_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(Reconnection_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -444,8 +477,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande pour se deconnecter
         private static readonly DependencyPropertyKey _deconnection_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(Deconnection_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -454,8 +487,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande de validation d'emprunt d'une licence
         private static readonly DependencyPropertyKey _getLicence_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(GetLicence_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -464,8 +497,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande d'accès à la page permettant d'emprunter une licence
         private static readonly DependencyPropertyKey _borrowShareLicence_GoTo_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(BorrowShareLicence_GoTo_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -474,8 +507,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande d'acces pour annuler la demande d'emprunt de licence
         private static readonly DependencyPropertyKey _releaseBorrowShareLicence_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(ReleaseBorrowShareLicence_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -484,8 +517,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande d'emprunt de la licence
         private static readonly DependencyPropertyKey _borrowShareLicence_Validate_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(BorrowShareLicence_Validate_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -494,8 +527,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande d'acces pour annuler l'emprunt d'une licence
         private static readonly DependencyPropertyKey _borrowShareLicence_GoToCancel_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(BorrowShareLicence_GoToCancel_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -504,8 +537,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande pour créer un compte Trial
         private static readonly DependencyPropertyKey _createAccount_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(CreateAccount_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -514,8 +547,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande pour annuler la création d'un compte Trial
         private static readonly DependencyPropertyKey _createAccountForTrial_GoToCancel_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(CreateAccountForTrial_GoToCancel_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -524,8 +557,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande de retour de l'interface
         private static readonly DependencyPropertyKey _return_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(Return_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -534,8 +567,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande pour quitter le logiciel
         private static readonly DependencyPropertyKey _quit_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(Quit_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -544,8 +577,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande pour réinitialiser l'utilisateur
         private static readonly DependencyPropertyKey _forgett_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(Forgett_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned.
         /// </summary>
@@ -554,8 +587,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         // Commande pour accéder à la boutique
         private static readonly DependencyPropertyKey _shopLicence_CommandPropertyKey =
             DependencyProperty.RegisterReadOnly(nameof(ShopLicence_Command),
-            typeof(ActionCommand), typeof(LicenceControl),
-            new FrameworkPropertyMetadata(default(ActionCommand), FrameworkPropertyMetadataOptions.Journal));
+            typeof(ICommand), typeof(LicenceControl),
+            new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
         /// Null until it is assigned. Whether the shop link is shown is controlled by ShowShopText,
         /// which defaults to true.

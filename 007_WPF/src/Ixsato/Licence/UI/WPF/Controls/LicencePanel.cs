@@ -6,7 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Ixsato.Licence.Common;
-using Ixsato.Licence.Common.Licence;
+using Ixsato.Licence.Client.Application.Contracts;
+using Ixsato.Licence.Client.Domain.Enums;
+using Ixsato.Licence.Client.Domain.Events;
+using Ixsato.UI.WPF.Commands;
 using Ixsato.Licence.UI.WPF;
 
 namespace Ixsato.Licence.UI.WPF.Controls
@@ -140,10 +143,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             // Subscribe to the event when the connection state changes
             manager.ConnectionEvent += licenceManager_ConnectionEvent;
             manager.TokenChanged += licenceManager_TokenChanged;
-            // The handler is attached to the Licence object read now; if the manager later swaps
-            // that object, the new one is not subscribed and the detach removes the handler only
-            // from whichever object it holds then.
-            manager.Licence.LicenceChanged += licenceManager_LicenceChanged;
+            manager.LicenceChanged += licenceManager_LicenceChanged;
 
             _updateLicenceControl();
         }
@@ -153,7 +153,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             // Unsubscribe from the event when the connection state changes
             manager.ConnectionEvent -= licenceManager_ConnectionEvent;
             manager.TokenChanged -= licenceManager_TokenChanged;
-            manager.Licence.LicenceChanged -= licenceManager_LicenceChanged;
+            manager.LicenceChanged -= licenceManager_LicenceChanged;
 
             _updateLicenceControl();
         }
@@ -176,14 +176,14 @@ namespace Ixsato.Licence.UI.WPF.Controls
         private async Task UpdateShownConnectionDialog(bool forceUpdate = false)
         {
             // The dialog is forced open when the client asked for it, the user is not logged in,
-            // no valid licence is held, the caller forces it, or there is no licence object; only
+            // no valid licence is held, the caller forces it, or no licence is loaded; only
             // otherwise is the token checked remotely, and the dialog stays hidden only if that
             // check succeeds.
-            if (_clientShowConnectionDialog || !this.IsLogged || !this.IsValidLicence || forceUpdate || LicenceManager.Licence == null)
+            if (_clientShowConnectionDialog || !this.IsLogged || !this.IsValidLicence || forceUpdate || LicenceManager.LicenceType == LicenceType.None)
                 this.ShownConnectionDialog = true;
             else
             {
-                bool result = await DataTarget.CanCheckToken(LicenceManager.Licence);
+                bool result = (await LicenceManager.VerifConnectionAsync()).SuccessfullyConnected;
                 this.ShownConnectionDialog = !result;
             }
         }
@@ -194,7 +194,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             {
                 // Any exception from the login test counts as not logged in, so the flag is always
                 // set and never left at a stale value by a failure.
-                this.IsLogged = await LicenceManager.TestLogin();
+                this.IsLogged = (await LicenceManager.VerifConnectionAsync()).SuccessfullyConnected;
             }
             catch
             {
@@ -206,9 +206,10 @@ namespace Ixsato.Licence.UI.WPF.Controls
         {
             try
             {
-                // A failed licence query is treated as no valid licence, which in turn keeps the
+                // A failed licence check is treated as no valid licence, which in turn keeps the
                 // connection dialog shown.
-                this.IsValidLicence = await LicenceManager.HasValidLicence();
+                LicenceManager.ThrowIfInvalidLicence();
+                this.IsValidLicence = true;
             }
             catch
             {
@@ -220,9 +221,9 @@ namespace Ixsato.Licence.UI.WPF.Controls
         {
             try
             {
-                // This also reads Client.UserName; if reading it throws, that is caught too and
-                // the panel is treated as not standalone.
-                this.IsStandAlone = await LicenceManager.IsStandAlone(LicenceManager.Client.UserName);
+                // If reading the token throws, that is caught too and the panel is treated as not
+                // standalone.
+                this.IsStandAlone = LicenceManager.IsStandAloneToken;
             }
             catch
             {
@@ -277,7 +278,9 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 // The return handler is moved from the previous part to the new one so a
                 // re-applied template does not raise it twice.
                 if (_licenceControl != null) _licenceControl.ReturnEvent -= _licenceControl_ReturnEvent;
+                if (_licenceControl != null) _licenceControl.QuitEvent -= _licenceControl_QuitEvent;
                 if ((_licenceControl = licenceControl) != null) _licenceControl.ReturnEvent += _licenceControl_ReturnEvent;
+                _licenceControl.QuitEvent += _licenceControl_QuitEvent;
                 // These two handlers are added on every template application without removing
                 // earlier ones from the previous part.
                 _licenceControl.InitializingConnection += _licenceControl_InitializingConnection;
@@ -304,6 +307,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         private void LicencePanel_Loaded(object sender, RoutedEventArgs e)
         {
+            // The manager's handlers, removed when the panel was unloaded, are added again once.
+            if (LicenceManager != null) { DetachLicenceManager(LicenceManager); AttachLicenceManager(LicenceManager); }
 #pragma warning disable 4014
             // These four run without being awaited and interleave, so UpdateShownConnectionDialog
             // may read IsLogged and IsValidLicence before their updates finish; the connection,
@@ -317,7 +322,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         private void LicencePanel_Unloaded(object sender, RoutedEventArgs e)
         {
-
+            // An unloaded panel stops following the manager, which would otherwise keep it alive.
+            if (LicenceManager != null) DetachLicenceManager(LicenceManager);
         }
 
         private async void licenceManager_ConnectionEvent(object sender, ConnectionEventArgs e)
@@ -329,7 +335,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         private async void licenceManager_TokenChanged(object sender, TokenChangedEventArgs e)
         {
             //Library refesh automatically ShownConnectionDialog
-            if (e.Status == TokenStatus.PingUpdate)
+            if (e.ChangeOrigin == ChangeOrigin.Internal)
                 return;
 
             // The order matters: UpdateShownConnectionDialog reads IsLogged and IsValidLicence, so
@@ -357,7 +363,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             // Sign-in is requested only when the login test fails, and IsLogged is read again
             // afterwards because the sign-in may have changed it.
             if (!this.IsLogged)
-                await LicenceManager.SignIn();
+                await LicenceManager.AuthenticateWithApiKeyAsync();
 
             //obligador de fer descàrrega de llicencia la primera vegada
             await UpdateIsValidLicence();
@@ -366,7 +372,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             // Wait blocks the calling thread until the download ends.
             if (this.IsLogged && !this.IsValidLicence)
             {
-                DataTarget.DownloadLicences(LicenceManager.Licence).Wait();
+                LicenceManager.UpdateLicenceAsync().Wait();
             }
         }
 
@@ -376,9 +382,9 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (this._licenceControl.Status == Connecting.eStatus.ConnectionFailed)
             {
                 //siusplau comprova que sigui stand alone
-                if (await LicenceManager.IsStandAlone(LicenceManager.Client.UserName))
+                if (LicenceManager.IsStandAloneToken)
                 {
-                    await LicenceManager.CheckTokenAndReloadLicence();
+                    await LicenceManager.VerifConnectionAsync(ChangeOrigin.User, true, true);
                     OnReturnEvent();
                 }
             }
@@ -391,6 +397,12 @@ namespace Ixsato.Licence.UI.WPF.Controls
         private async void _licenceControl_ReturnEvent(object sender, EventArgs e)
         {
             await UpdateShownConnectionDialog();
+            OnReturnEvent();
+        }
+
+        private void _licenceControl_QuitEvent(object sender, EventArgs e)
+        {
+            OnQuitEvent();
         }
 
         public event EventHandler ReturnEvent;

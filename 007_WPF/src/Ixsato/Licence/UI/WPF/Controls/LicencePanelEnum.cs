@@ -48,6 +48,11 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// <summary>
         /// Create trial message
         /// </summary>
-        CreateTrialMessage
+        CreateTrialMessage,
+
+        /// <summary>
+        /// Reconnection.
+        /// </summary>
+        Reconnection
     }
 }

@@ -487,5 +487,95 @@ namespace Ixsato.Licence.UI.WPF.Controls {
                 return ResourceManager.GetString("txt_Valid", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A borrowed licence file is not replaced..
+        /// </summary>
+        public static string BorrowShareLicenceFileNoReplace {
+            get {
+                return ResourceManager.GetString("BorrowShareLicenceFileNoReplace", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please contact support and give your login: {0}.
+        /// </summary>
+        public static string ContactSupportMessage {
+            get {
+                return ResourceManager.GetString("ContactSupportMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid licence file: {0}.
+        /// </summary>
+        public static string ExceptionLicenceFileInvalid {
+            get {
+                return ResourceManager.GetString("ExceptionLicenceFileInvalid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The licence file is used by another program..
+        /// </summary>
+        public static string ExceptionLicenceFileIsUsed {
+            get {
+                return ResourceManager.GetString("ExceptionLicenceFileIsUsed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Expiration.
+        /// </summary>
+        public static string Expiration {
+            get {
+                return ResourceManager.GetString("Expiration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0}.
+        /// </summary>
+        public static string LicenceExpirationDate {
+            get {
+                return ResourceManager.GetString("LicenceExpirationDate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} days.
+        /// </summary>
+        public static string LicenceExpirationDays {
+            get {
+                return ResourceManager.GetString("LicenceExpirationDays", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please enter your login..
+        /// </summary>
+        public static string LoginNotFound {
+            get {
+                return ResourceManager.GetString("LoginNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid password for {0}..
+        /// </summary>
+        public static string PasswordInvalid {
+            get {
+                return ResourceManager.GetString("PasswordInvalid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} days.
+        /// </summary>
+        public static string TokenExpirationDays {
+            get {
+                return ResourceManager.GetString("TokenExpirationDays", resourceCulture);
+            }
+        }
     }
 }

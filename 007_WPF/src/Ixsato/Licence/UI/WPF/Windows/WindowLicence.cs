@@ -4,9 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Ixsato.Core.Utils;
-using Ixsato.Licence.Common.Licence;
+using Ixsato.Licence.Client.Application.Contracts;
 using Ixsato.Licence.UI.WPF.Controls;
-using Ixsato.Licence.UI.WPF.Model;
 using Ixsato.UI.WPF.Windows;
 using System.Runtime.CompilerServices;
 
@@ -138,6 +137,7 @@ namespace Ixsato.Licence.UI.WPF.Windows
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public WindowLicence(ILicenceManager licenceManager)
 		{
+			LicenceManager = licenceManager;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -146,15 +146,33 @@ namespace Ixsato.Licence.UI.WPF.Windows
 			// Template parts such as _licencePanel and _btn_ShowConnection exist only after this
 			// call. Look them up after it, and allow for a template that lacks them.
 			base.OnApplyTemplate();
+			if (_btn_ShowConnection != null)
+				_btn_ShowConnection.Click -= _btn_ShowConnection_Click;
+			if (_licencePanel != null)
+				_licencePanel.QuitEvent -= _closeWindow;
+			_btn_ShowConnection = GetTemplateChild("PART_btn_ShowConnection") as Button;
+			_licencePanel = GetTemplateChild("PART_LicencePanel") as LicencePanel;
+			if (_btn_ShowConnection != null)
+				_btn_ShowConnection.Click += _btn_ShowConnection_Click;
+			if (_licencePanel != null)
+				_licencePanel.QuitEvent += _closeWindow;
 		}
 
+		/// <summary>
+		/// Opens the licence panel's connection dialog over the window's content.
+		/// </summary>
 		private void _btn_ShowConnection_Click(object sender, RoutedEventArgs e)
 		{
+			_licencePanel?.ShowConnectionDialog();
 		}
 
+		/// <summary>
+		/// Quitting from the licence panel closes the window.
+		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void _closeWindow(object sender, EventArgs e)
 		{
+			Close();
 		}
 	}
 }

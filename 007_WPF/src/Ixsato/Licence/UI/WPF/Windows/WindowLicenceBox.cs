@@ -2,7 +2,8 @@ using System;
 using System.Windows;
 
 using Ixsato.Core.Utils;
-using Ixsato.Licence.Common.Licence;
+using Ixsato.Licence.Client.Application.Contracts;
+using System.Windows.Interop;
 using System.Runtime.CompilerServices;
 
 namespace Ixsato.Licence.UI.WPF.Windows
@@ -22,21 +23,28 @@ namespace Ixsato.Licence.UI.WPF.Windows
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Show(ILicenceManager licenceManager)
 		{
+			Show(licenceManager, (Window)null, null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Show(ILicenceManager licenceManager, LicenceDialogOptions dialogOptions)
 		{
+			Show(licenceManager, (Window)null, dialogOptions);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Show(ILicenceManager licenceManager, Window owner)
 		{
+			Show(licenceManager, owner, null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Show(ILicenceManager licenceManager, Window owner, LicenceDialogOptions dialogOptions)
 		{
+			WindowLicenceDialog dialog = new WindowLicenceDialog(licenceManager, dialogOptions);
+			if (owner != null)
+				dialog.Owner = owner;
+			dialog.ShowDialog();
 		}
 
 		/// <summary>
@@ -45,11 +53,15 @@ namespace Ixsato.Licence.UI.WPF.Windows
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Show(ILicenceManager licenceManager, IntPtr ownerPtr)
 		{
+			Show(licenceManager, ownerPtr, null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Show(ILicenceManager licenceManager, IntPtr ownerPtr, LicenceDialogOptions dialogOptions)
 		{
+			WindowLicenceDialog dialog = new WindowLicenceDialog(licenceManager, dialogOptions);
+			new WindowInteropHelper(dialog).Owner = ownerPtr;
+			dialog.ShowDialog();
 		}
 	}
 }

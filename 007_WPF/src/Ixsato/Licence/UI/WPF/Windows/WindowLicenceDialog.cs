@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Ixsato.Core.Utils;
-using Ixsato.Licence.Common.Licence;
+using Ixsato.Licence.Client.Application.Contracts;
 using Ixsato.Licence.UI.WPF.Controls;
 using Ixsato.UI.WPF.Windows;
 
@@ -89,30 +89,56 @@ namespace Ixsato.Licence.UI.WPF.Windows
 			// Builds the XAML tree, including _licenceControl and its Return and Quit handlers.
 			// Named elements are null before this call.
 			InitializeComponent();
+			LicenceManager = licenceManager;
+			_licenceControl.LicenceManager = licenceManager;
 		}
 
+		/// <summary>
+		/// Options left null keep the dialog's defaults; the control's shop values follow the
+		/// manager once it reports a change.
+		/// </summary>
 		public WindowLicenceDialog(ILicenceManager licenceManager, LicenceDialogOptions dialogOptions)
+			: this(licenceManager)
 		{
-			InitializeComponent();
+			if (dialogOptions != null)
+			{
+				AppName = dialogOptions.AppName;
+				ShowShopText = dialogOptions.ShowShopText;
+				ShopURL = dialogOptions.ShopUrl ?? string.Empty;
+				ShopText = dialogOptions.ShopText ?? string.Empty;
+				_licenceControl.AppName = AppName;
+				_licenceControl.ShowShopText = ShowShopText;
+				_licenceControl.ShopURL = ShopURL;
+				_licenceControl.ShopText = ShopText;
+			}
 		}
 
 		protected override void OnInitialized(EventArgs e)
 		{
 			// Runs during InitializeComponent, after the XAML content is created.
 			base.OnInitialized(e);
+			Title = WindowLicence_Resources.Title_WindowLicenceDialog;
 		}
 
 		protected override void OnClosed(EventArgs e)
 		{
 			base.OnClosed(e);
+			// The control leaves the manager's events, so the closed dialog is not kept alive.
+			_licenceControl.LicenceManager = null;
 		}
 
 		private void _licenceControl_ReturnEvent(object sender, EventArgs e)
 		{
+			Close();
 		}
 
+		/// <summary>
+		/// Quit closes the dialog and ends the host application.
+		/// </summary>
 		private void _licenceControl_QuitEvent(object sender, EventArgs e)
 		{
+			Close();
+			Application.Current?.Shutdown();
 		}
 	}
 }
