@@ -9,18 +9,18 @@ namespace Ixsato.Licence.Services.Exceptions
     {
         // 400 BAD REQUEST - Default
         [ExceptionFactory(ExceptionType.BadRequestException_Default)]
-        private static ApiBadRequestException Default(ApiResponseException response) => new(response.ExceptionType);
+        private static ApiBadRequestException Default(ApiResponseException response) => new(response.Type);
 
         // 400 BAD REQUEST - Invalid argument
         [ExceptionFactory(ExceptionType.BadRequestException_ArgumentInvalid)]
-        private static ApiBadRequestException ArgumentInvalid(ApiResponseException response) => new(response.ExceptionType, $"Invalid argument.");
+        private static ApiBadRequestException ArgumentInvalid(ApiResponseException response) => new(response.Type, $"Invalid argument.");
 
         // 400 BAD REQUEST - Invalid argument
         public static ApiBadRequestException ArgumentInvalid (string paramName, [CallerMemberName] string methodName = null) => new(ExceptionType.BadRequestException_ArgumentInvalid, $"Argument '{paramName}' is invalid in method '{methodName}'.");
 
         // 400 BAD REQUEST - Argument null
         [ExceptionFactory(ExceptionType.BadRequestException_ArgumentNull)]
-        private static ApiBadRequestException ArgumentNull(ApiResponseException response) => new(response.ExceptionType, $"Invalid argument.");
+        private static ApiBadRequestException ArgumentNull(ApiResponseException response) => new(response.Type, $"Invalid argument.");
 
         // 400 BAD REQUEST - Argument null
         public static ApiBadRequestException ArgumentNull (string paramName, [CallerMemberName] string methodName = null) => new(ExceptionType.BadRequestException_ArgumentNull, $"Argument '{paramName}' cannot be null in method '{methodName}'.");
@@ -51,7 +51,7 @@ namespace Ixsato.Licence.Services.Exceptions
 
         // 400 BAD REQUEST - Invalid email
         [ExceptionFactory(ExceptionType.BadRequestException_InvalidEmail)]
-        private static ApiBadRequestException InvalidEmail(ApiResponseException response) => new(response.ExceptionType, response.Message);
+        private static ApiBadRequestException InvalidEmail(ApiResponseException response) => new(response.Type, response.Message);
 
         // 400 BAD REQUEST - Invalid email
         public static ApiBadRequestException InvalidEmail(string email) => new(ExceptionType.BadRequestException_InvalidEmail, $"Email '{email}' is invalid.");
@@ -78,7 +78,7 @@ namespace Ixsato.Licence.Services.Exceptions
 
         // 400 BAD REQUEST - Licence type not permit
         [ExceptionFactory(ExceptionType.BadRequestException_PackageNotAcceptLicenceType)]
-        private static ApiBadRequestException PackageNotAcceptLicenceType(ApiResponseException response) => new(response.ExceptionType, response.Message);
+        private static ApiBadRequestException PackageNotAcceptLicenceType(ApiResponseException response) => new(response.Type, response.Message);
 
         // 400 BAD REQUEST - Licence type not permit
         public static ApiBadRequestException PackageNotAcceptLicenceType(LicenceType licenceType) => new(ExceptionType.BadRequestException_PackageNotAcceptLicenceType, $"Package doesn't accept licence type '{licenceType}'.");

@@ -8,7 +8,7 @@ namespace Ixsato.Licence.Services.Exceptions
     /// <summary>
     /// The base class for client and server exception
     /// </summary>
-    public abstract class ApiException : Exception
+    public abstract partial class ApiException : Exception
     {
         /// <summary>
         /// StatusCode reads its value from this response, so reading StatusCode on an instance

@@ -73,10 +73,10 @@ namespace Ixsato.Licence.Services.Exceptions
             // no arguments lists all five roles in the message and in the data.
             if (unexpectedRoles == null || !unexpectedRoles.Any())
             {
-                unexpectedRoles = new[] { RoleType.Admin, RoleType.Service, RoleType.Reseller, RoleType.Customer, RoleType.User };
+                unexpectedRoles = new[] { RoleType.SuperAdministrator, RoleType.Administrator, RoleType.Developper, RoleType.Commercial, RoleType.Client };
             }
-            // The message joins the roles with ", or ", so Admin and User give "role Admin, or
-            // User". The roles are stored as strings under "UnexpectedRoles".
+            // The message joins the roles with ", or ", so Administrator and Client give "role Administrator, or
+            // Client". The roles are stored as strings under "UnexpectedRoles".
             return new ApiUnauthorizedException
             (
                     http401, 

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Diagnostics.Contracts;
 using Ixsato.Licence.Database.Enums;
-using JetBrains.Annotations;
 
 namespace Ixsato.Licence.Services.Models
 {

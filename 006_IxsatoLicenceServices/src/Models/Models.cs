@@ -28,6 +28,17 @@ namespace Ixsato.Licence.Services.Models
         public DateTime ExpirationDate { get; set; }
         public bool IsAccepted { get; set; }
         public byte[] PrivateToken { get; set; }
+
+        /// <summary>
+        /// The token as the requests carry it: PrivateToken in Base64, as JSON carries a byte array;
+        /// null while PrivateToken is.
+        /// </summary>
+        public string TokenString => PrivateToken is null ? null : Convert.ToBase64String(PrivateToken);
+
+        /// <summary>
+        /// The token value a REST request sends (the same as TokenString).
+        /// </summary>
+        public string LICENCEINFOID => TokenString;
     }
 
     [Serializable]

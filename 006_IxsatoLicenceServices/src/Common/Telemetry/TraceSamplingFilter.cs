@@ -66,17 +66,17 @@ namespace Ixsato.Licence.Services.Common.Telemetry
 
         /// <summary>
         /// Only severities below the minimum reach here; anything not matched, including Verbose,
-        /// uses VerboseSamplingRate.
+        /// uses the Verbose rate.
         /// </summary>
         private double GetSamplingRateForSeverity(SeverityLevel severity)
         {
             return severity switch
             {
-                SeverityLevel.Critical => _settings.CriticalSamplingRate,
-                SeverityLevel.Error => _settings.ErrorSamplingRate,
-                SeverityLevel.Warning => _settings.WarningSamplingRate,
-                SeverityLevel.Information => _settings.InformationSamplingRate,
-                _ => _settings.VerboseSamplingRate
+                SeverityLevel.Critical => _settings.SeverityLevelSamplingLevel.Critical,
+                SeverityLevel.Error => _settings.SeverityLevelSamplingLevel.Error,
+                SeverityLevel.Warning => _settings.SeverityLevelSamplingLevel.Warning,
+                SeverityLevel.Information => _settings.SeverityLevelSamplingLevel.Information,
+                _ => _settings.SeverityLevelSamplingLevel.Verbose
             };
         }
 

@@ -1,0 +1,18 @@
+using System.Net;
+
+namespace Ixsato.Licence.Services.Exceptions
+{
+    /// <summary>
+    /// A client error that no other exception names.
+    /// </summary>
+    public class ApiClientException : ApiException
+    {
+        /// <summary>
+        /// Initializes a new instance; fallbackMessage is used when message is null.
+        /// </summary>
+        public ApiClientException(HttpStatusCode httpStatusCode, string code, string? message, string fallbackMessage)
+            : base(httpStatusCode, code, message ?? fallbackMessage)
+        {
+        }
+    }
+}
