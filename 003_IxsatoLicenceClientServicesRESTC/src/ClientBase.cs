@@ -10,7 +10,7 @@ namespace Ixsato.Licence.ClientServices.REST.Common;
 /// Provides an abstract base client implementation for the Logija REST API.
 /// Allows to make api request for the service with flexible routes and optional tokens.
 /// </summary>
-public abstract class ClientBase : IDisposable
+public abstract partial class ClientBase : IDisposable
 {
     private IHttpClient _httpClient;
     private RestApiServiceOptions _options;

@@ -17,7 +17,7 @@ using Newtonsoft.Json;
 
 namespace Ixsato.Licence.ClientServices.REST.Common
 {
-    public class RestRequest : IDisposable
+    public partial class RestRequest : IDisposable
     {
         #region Fields
 
@@ -37,7 +37,7 @@ namespace Ixsato.Licence.ClientServices.REST.Common
         #region Properties
 
         public HttpVerbs Verb { get { return _verb; } private set { _verb = value; } }
-        public string    Route { get { return _route; } private set { _route = value; } }
+        public string    Route { get { return _route; } set { _route = value; } }
         public Dictionary<string, string> Headers { get { return _headers; } }
         public Dictionary<string, string[]> QueryParameters { get { return _queryParameters; } }
         public HttpContent               Body { get { return _body; } private set { _body = value; } }
@@ -58,7 +58,7 @@ namespace Ixsato.Licence.ClientServices.REST.Common
                 {
                     _timeout = value;
 
-                    _client.Timeout = value;
+                    _client.Timeout = TimeSpan.FromSeconds(value);
                 }
             }
         }
@@ -71,11 +71,11 @@ namespace Ixsato.Licence.ClientServices.REST.Common
         {
             _hostname        = hostname;
             // The request owns this client, including one passed in, and disposes it in Dispose.
-            this._client     = client ?? new HttpClientHandler();
+            this._client     = client ?? new RestHttpClient();
 
             _headers         = new Dictionary<string, string>();
             _queryParameters = new Dictionary<string, string[]>();
-            Verb             = HttpVerbs.GET;
+            Verb             = HttpVerbs.Get;
         }
 
         #endregion
@@ -139,7 +139,7 @@ namespace Ixsato.Licence.ClientServices.REST.Common
         public RestRequest SetQueryParameters(Dictionary<string, object> queryParameters)
         {
             Encoding unicode = Encoding.Unicode;
-            Encoding utf8 = Encoding.ASCII;
+            Encoding utf8 = Encoding.UTF8;
 
             // Each call replaces every earlier query parameter, not just matching keys.
             _queryParameters.Clear();
@@ -149,9 +149,8 @@ namespace Ixsato.Licence.ClientServices.REST.Common
                 bool valid = false;
                 if (o.Value != null && o.Value.GetType().IsArray)
                 {
-                    // Only arrays of reference types cast to object[]. An int[] gives null here
-                    // and its key is dropped without notice.
-                    var tmp = o.Value as object[];
+                    // Every array, an int[] as well, is read item by item.
+                    var tmp = ((Array)o.Value).Cast<object>().ToArray();
                     if (tmp != null)
                     {
                         // An empty array adds no key.
@@ -174,10 +173,9 @@ namespace Ixsato.Licence.ClientServices.REST.Common
                     {
                         if (!string.IsNullOrEmpty((string)o.Value))
                         {
-                            // The value is re-encoded with the Encoding.ASCII instance held in
-                            // utf8, and the 1980 limit counts those bytes: a 1980-character string
-                            // is kept, a 1981-character one falls through to escaping. Strings
-                            // kept here are stored without escaping.
+                            // The value is re-encoded as UTF-8, and the 1980 limit counts those
+                            // bytes: a string of up to 1980 bytes is kept, a longer one falls
+                            // through to escaping. Strings kept here are stored without escaping.
                             byte[]        bytes     = Encoding.Convert(unicode, utf8, unicode.GetBytes((string)o.Value));
                             var maxRequestLength = 1980;
                             string str = utf8.GetString(bytes);
@@ -210,27 +208,38 @@ namespace Ixsato.Licence.ClientServices.REST.Common
 
         public async Task<T> ExecuteAsync<T>()
         {
-            using (HttpRequestMessage request = HttpHelper.CreateHttpRequestMessage(_computeUrl(), Verb))
+            using (HttpRequestMessage request = CreateRequestMessage())
             {
-                foreach (KeyValuePair<string, string> o in _headers)
-                {
-                    request.Headers.Add(o.Key, o.Value);
-                }
+                return await SendAsync<T>(request);
+            }
+        }
 
-                // Disposing the request message also disposes this content, so a Body cannot be
-                // sent by a second Execute call.
-                if (Body != null)
-                    request.Content = Body;
+        public HttpRequestMessage CreateRequestMessage()
+        {
+            HttpRequestMessage request = HttpHelper.CreateHttpRequestMessage(_computeUrl(), Verb);
+            foreach (KeyValuePair<string, string> o in _headers)
+            {
+                request.Headers.Add(o.Key, o.Value);
+            }
 
-                using (HttpResponseMessage response = await _client.SendAsync(request))
-                {
-                    // A non-success status throws before the body is read, so error replies are
-                    // never deserialized.
-                    if (!response.IsSuccessStatusCode)
-                        throw _getException(response);
+            // Disposing the request message also disposes this content, so a Body cannot be
+            // sent by a second Execute call.
+            if (Body != null)
+                request.Content = Body;
 
-                    return await _getResponseResult<T>(response);
-                }
+            return request;
+        }
+
+        public async Task<T> SendAsync<T>(HttpRequestMessage request)
+        {
+            using (HttpResponseMessage response = await _client.SendAsync(request))
+            {
+                // A non-success status is mapped to an exception from its status and body; only
+                // a successful reply is read as T.
+                if (!response.IsSuccessStatusCode)
+                    throw _getException(response);
+
+                return await _getResponseResult<T>(response);
             }
         }
 
@@ -244,9 +253,15 @@ namespace Ixsato.Licence.ClientServices.REST.Common
         private string _computeUrl()
         {
             var sb = new StringBuilder();
-            // Hostname and route are joined as they are, so one of them must supply the separating
-            // slash.
-            sb.Append(_hostname + _route);
+            // Hostname and route are joined by one slash.
+            sb.Append(_hostname.TrimEnd('/') + "/" + _route);
+            sb.Append(_computeQuery());
+            return sb.ToString();
+        }
+
+        private string _computeQuery()
+        {
+            var sb = new StringBuilder();
             bool    isFirst = true;
 
             bool IsFirstParameter(ref bool first)
@@ -306,10 +321,10 @@ namespace Ixsato.Licence.ClientServices.REST.Common
                 if (value.StartsWith("ERROR-"))
                     return new LicenceException(value.Substring(6));
 
-                return new ApiException(value);
+                return ApiException.Default(response.StatusCode, value);
             }
             else
-                return new ApiException(response.StatusCode);
+                return _getException(response.StatusCode, response.Content?.ReadAsStringAsync().GetAwaiter().GetResult());
         }
 
         public void Dispose()

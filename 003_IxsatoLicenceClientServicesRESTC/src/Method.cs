@@ -1,0 +1,13 @@
+namespace Ixsato.Licence.ClientServices.REST.Common;
+
+/// <summary>
+/// Request methods as the clients name them; each stands for the <see cref="HttpVerbs"/> of the same value.
+/// </summary>
+public enum Method
+{
+    GET = (int)HttpVerbs.Get,
+    POST = (int)HttpVerbs.Post,
+    PUT = (int)HttpVerbs.Put,
+    DELETE = (int)HttpVerbs.Delete,
+    Post = POST
+}
