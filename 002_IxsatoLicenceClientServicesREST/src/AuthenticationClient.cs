@@ -9,6 +9,14 @@ namespace Ixsato.Licence.ClientServices.REST
     [Common.ApiVersion("2.0")]
     public class AuthenticationClient : ClientBase
     {
+        /// <summary>
+        /// A client of the sign-in calls under api/2.0/Authentication on the host the options name.
+        /// </summary>
+        public AuthenticationClient(RestApiServiceOptions options, IHttpClient httpClient = null)
+            : base(options, $"api/{ApiVersionAttribute.GetVersion<AuthenticationClient>()}/Authentication", httpClient)
+        {
+        }
+
         #region Login
 
         /// <summary>

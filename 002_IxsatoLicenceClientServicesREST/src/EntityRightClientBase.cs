@@ -14,6 +14,11 @@ namespace Ixsato.Licence.ClientServices.REST
     /// </summary>
     public abstract class EntityRightClientBase<TRightEnum> : ClientBase
     {
+        protected EntityRightClientBase(RestApiServiceOptions options, string routeBase, IHttpClient httpClient = null)
+            : base(options, routeBase, httpClient)
+        {
+        }
+
         #region 1.h. *** UserRights: liefern aller Benutzerrechte für Benutzer ***
 
         /// <summary>

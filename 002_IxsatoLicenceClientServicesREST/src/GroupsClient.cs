@@ -9,6 +9,14 @@ namespace Ixsato.Licence.ClientServices.REST
     [ApiVersion("2.0")]
     public class GroupsClient : ClientBase
     {
+        /// <summary>
+        /// A client of the group calls under api/2.0 on the host the options name.
+        /// </summary>
+        public GroupsClient(RestApiServiceOptions options, IHttpClient httpClient = null)
+            : base(options, null, httpClient)
+        {
+        }
+
         #region Group Administration
 
         /// <summary>

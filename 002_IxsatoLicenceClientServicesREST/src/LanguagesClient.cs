@@ -8,6 +8,14 @@ namespace Ixsato.Licence.ClientServices.REST
     public class LanguagesClient : ClientBase
     {
         /// <summary>
+        /// A client of the language calls under api/2.0 on the host the options name.
+        /// </summary>
+        public LanguagesClient(RestApiServiceOptions options, IHttpClient httpClient = null)
+            : base(options, null, httpClient)
+        {
+        }
+
+        /// <summary>
         /// Returns all languages.
         /// </summary>
         /// <returns></returns>

@@ -13,6 +13,14 @@ namespace Ixsato.Licence.ClientServices.REST
     public class LicencesClient
         : ClientBase
     {
+        /// <summary>
+        /// A client of the licence calls under api/2.0/Licences on the host the options name.
+        /// </summary>
+        public LicencesClient(RestApiServiceOptions options, IHttpClient httpClient = null)
+            : base(options, $"api/{ApiVersionAttribute.GetVersion<LicencesClient>()}/Licences", httpClient)
+        {
+        }
+
         #region 2.0
 
         /// <summary>
@@ -39,7 +47,7 @@ namespace Ixsato.Licence.ClientServices.REST
                                               bool? includePackage = null,
                                               int? skip = null,
                                               int? take = null)
-            => this.Get<Database.Models.Licence[], int[], int[], string[], string[], bool?, bool?, bool?, int?, int?>(token,
+            => this.Get<Database.Models.Licence[], Token, int[], int[], string[], string[], bool?, bool?, bool?, int?, int?>(token,
                                                                                                                        ids,
                                                                                                                        orderIds,
                                                                                                                        userIds,
@@ -74,7 +82,7 @@ namespace Ixsato.Licence.ClientServices.REST
                                                          bool? includePackage = null,
                                                          int? skip = null,
                                                          int? take = null)
-            => this.GetAsync<Database.Models.Licence[], int[], int[], string[], string[], bool?, bool?, bool?, int?, int?>(token,
+            => this.GetAsync<Database.Models.Licence[], Token, int[], int[], string[], string[], bool?, bool?, bool?, int?, int?>(token,
                                                                                                                            ids,
                                                                                                                            orderIds,
                                                                                                                            userIds,

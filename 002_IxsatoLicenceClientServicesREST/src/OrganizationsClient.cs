@@ -14,6 +14,14 @@ namespace Ixsato.Licence.ClientServices.REST
   public class OrganizationsClient : EntityRightClientBase<OrganizationRightType>
   {
     /// <summary>
+    /// A client of the organization calls under api/2.0 on the host the options name.
+    /// </summary>
+    public OrganizationsClient(RestApiServiceOptions options, IHttpClient httpClient = null)
+      : base(options, null, httpClient)
+    {
+    }
+
+    /// <summary>
     /// Gets the organizations.
     /// </summary>
     /// <remarks>

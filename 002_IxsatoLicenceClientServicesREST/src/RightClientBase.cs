@@ -15,6 +15,11 @@ namespace Ixsato.Licence.ClientServices.REST
   /// </summary>
   public abstract class RightClientBase<TRightEnum> : Common.ClientBase
   {
+    protected RightClientBase(Common.RestApiServiceOptions options, string routeBase, Common.IHttpClient httpClient = null)
+      : base(options, routeBase, httpClient)
+    {
+    }
+
     #region Users
 
     /// <summary>

@@ -9,6 +9,15 @@ namespace Ixsato.Licence.ClientServices.REST
 	[ApiVersion("2.0")]
 	public class UsersClient : RightClientBase<RightType>
 	{
+        /// <summary>
+        /// A client of the user calls: their routes name their version (api/v2/users), the rights
+        /// routes none (api/rights/users).
+        /// </summary>
+        public UsersClient(RestApiServiceOptions options, IHttpClient httpClient = null)
+            : base(options, "api", httpClient)
+        {
+        }
+
         public User GetUser(Token token, string userId)
         {
             // Blocks the calling thread until the request finishes. Do not call this from a
