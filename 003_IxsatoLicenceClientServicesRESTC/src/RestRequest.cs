@@ -175,13 +175,14 @@ namespace Ixsato.Licence.ClientServices.REST.Common
                         {
                             // The value is re-encoded as UTF-8, and the 1980 limit counts those
                             // bytes: a string of up to 1980 bytes is kept, a longer one falls
-                            // through to escaping. Strings kept here are stored without escaping.
+                            // through to escaping. Strings kept here are escaped as well, so that
+                            // '&', '+' or '#' in a value stay in it.
                             byte[]        bytes     = Encoding.Convert(unicode, utf8, unicode.GetBytes((string)o.Value));
                             var maxRequestLength = 1980;
                             string str = utf8.GetString(bytes);
                             if (bytes.Length <= maxRequestLength)
                             {
-                                _queryParameters.Add(o.Key, new[] { str });
+                                _queryParameters.Add(o.Key, new[] { _escapeSpecialCharacters(str) });
                                 valid = true;
                             }
                         }
@@ -282,11 +283,11 @@ namespace Ixsato.Licence.ClientServices.REST.Common
         private async Task<T> _getResponseResult<T>(HttpResponseMessage response)
         {
             // Octet-stream replies are returned as raw bytes, so T must be byte[] or object. Any
-            // other T fails in ChangeType with an InvalidCastException.
+            // other T fails in the cast with an InvalidCastException.
             if (response.Content?.Headers.Any(x => x.Key == "Content-Type" && x.Value.Contains("application/octet-stream")) == true)
             {
                 byte[] o = await response.Content.ReadAsByteArrayAsync();
-                return (T)Convert.ChangeType(o, typeof(T));
+                return (T)(object)o;
             }
             else
             {
