@@ -7,6 +7,10 @@ using System.Windows.Input;
 using Ixsato.Licence.Client.Application.Contracts;
 using Ixsato.Licence.Client.Domain.Exceptions;
 using Ixsato.Core.Utils;
+using Ixsato.Licence.Client.Infrastructure.Api;
+using Ixsato.Licence.ClientServices.REST;
+using Ixsato.Licence.ClientServices.REST.Common;
+using Ixsato.Licence.Services.Models;
 using Ixsato.UI.WPF;
 using Ixsato.UI.WPF.Commands;
 using System.Diagnostics;
@@ -1222,7 +1226,16 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// </summary>
         public async void Forgett_Action(object parameter)
         {
-            await Task.CompletedTask;
+            try
+            {
+                // The licence server's address is the manager's setting (ApiConfiguration.Options).
+                using AuthenticationClient client = new AuthenticationClient(new RestApiServiceOptions { Hostname = ApiConfiguration.Options.Hostname });
+                await client.ForgotPasswordAsync(new ForgotPassword { Email = _tbx_Login?.Text.TrimSafe() });
+            }
+            catch (Exception ex)
+            {
+                ExceptionConnectionMessage = ex.Message;
+            }
         }
 
         public ICommand ShopLicence_Command { get => (ICommand)GetValue(ShopLicence_CommandProperty); private set => SetValue(_shopLicence_CommandPropertyKey, value); }
