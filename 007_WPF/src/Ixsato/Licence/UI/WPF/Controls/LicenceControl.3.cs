@@ -725,7 +725,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// </summary>
         private async Task _updateTrueLicenceExpirationDate()
         {
-            if (LicenceManager?.TrueLicenceExpirationDate == null)
+            if (LicenceManager?.TrueLicenceExpirationDate == null || LicenceManager.TrueLicenceExpirationDate == DateTime.MinValue)
                 TrueLicenceExpirationDate = "";
             else
                 TrueLicenceExpirationDate = String.Format("{0:dd/MM/yyyy}, ", ((DateTime)LicenceManager?.TrueLicenceExpirationDate));
