@@ -48,9 +48,14 @@ public partial class LicenceFile
         _lock = @lock;
         _fileInfo = new FileInfo(filePath);
 
+        if (!_fileInfo.Directory!.Exists)
+        {
+            return;
+        }
+
         StartFileWatcher();
 
-        if (!_fileInfo.Directory!.Exists)
+        if (!OperatingSystem.IsWindows())
         {
             return;
         }
@@ -182,6 +187,13 @@ public partial class LicenceFile
             var stream = new MemoryStream();
             Serialize(stream, this);
 
+            if (!OperatingSystem.IsWindows())
+            {
+                _fileInfo.Directory?.Create();
+                using var file = _fileInfo.Open(FileMode.OpenOrCreate);
+                file.Write(stream.GetBuffer(), 0, (int)stream.Length);
+                return;
+            }
 
             var fileSecurity = new FileSecurity();
 

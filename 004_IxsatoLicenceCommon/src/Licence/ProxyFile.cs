@@ -37,7 +37,7 @@ namespace Ixsato.Licence.Common.Licence
         {
             get
             {
-                Update();
+                UpdateFromFile();
                 return _server;
             }
             set
@@ -51,7 +51,7 @@ namespace Ixsato.Licence.Common.Licence
         {
             get
             {
-                Update();
+                UpdateFromFile();
                 return _port;
             }
             set
@@ -65,7 +65,7 @@ namespace Ixsato.Licence.Common.Licence
         {
             get
             {
-                Update();
+                UpdateFromFile();
                 return _login;
             }
             set
@@ -79,7 +79,7 @@ namespace Ixsato.Licence.Common.Licence
         {
             get
             {
-                Update();
+                UpdateFromFile();
                 return _password;
             }
             set
@@ -176,6 +176,9 @@ namespace Ixsato.Licence.Common.Licence
                         Serialize(stream, this);
                     }
                     _fileInfo.Refresh();
+
+                    if (!OperatingSystem.IsWindows())
+                        return;
 
                     var accessControl = _fileInfo.GetAccessControl();
                     var currentidentity = WindowsIdentity.GetCurrent().User;

@@ -1,4 +1,4 @@
-using Ixsato.Licence.Common.System.IO;
+using Ixsato.Licence.Common.IO;
 
 namespace Ixsato.Licence.Common.Licence
 {

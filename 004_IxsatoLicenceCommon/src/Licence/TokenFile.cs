@@ -157,7 +157,7 @@ namespace Ixsato.Licence.Common.Licence
 
             lock (_lock)
             {
-                var fileMutex = new Mutex(false, _fileInfo.FullName.Replace('\\', '_'));
+                var fileMutex = new Mutex(false, _fileInfo.FullName.Replace(Path.DirectorySeparatorChar, '_'));
                 if (!fileMutex.WaitOne(10000))
                     throw new IOException(_fileInfo.FullName);
                 try
@@ -166,6 +166,9 @@ namespace Ixsato.Licence.Common.Licence
                     Serialize(stream, this);
 
                     _fileInfo.Refresh();
+                    if (!OperatingSystem.IsWindows())
+                        return;
+
                     var accessControl = _fileInfo.GetAccessControl();
                     var currentidentity = WindowsIdentity.GetCurrent().User;
                     bool exists = accessControl.GetAccessRules(true, true, typeof(SecurityIdentifier)).OfType<FileSystemAccessRule>().Any(a => a.IdentityReference == currentidentity && a.AccessControlType == AccessControlType.Allow && a.FileSystemRights == FileSystemRights.FullControl);
@@ -221,16 +224,16 @@ namespace Ixsato.Licence.Common.Licence
             if (_fileInfo == null)
                 return null;
 
-            var fileMutex = new Mutex(false, _fileInfo.FullName.Replace('\\', '_'));
+            var fileMutex = new Mutex(false, _fileInfo.FullName.Replace(Path.DirectorySeparatorChar, '_'));
             fileMutex.WaitOne(TokenFile.MutexTimeout, true);
-
-            _fileInfo.Refresh();
-
-            if (_fileInfo.Length <= 0L)
-                return null;
 
             try
             {
+                _fileInfo.Refresh();
+
+                if (_fileInfo.Length <= 0L)
+                    return null;
+
                 using Stream stream = _fileInfo.OpenRead();
                 return Deserialize(stream);
             }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Ixsato.Licence.Common.Utils.Logging;
 
 namespace Ixsato.Licence.Common.Utils
 {
@@ -65,7 +66,8 @@ namespace Ixsato.Licence.Common.Utils
                 catch (IOException ex)
                 {
                     var cantOpenMessage = "Impossible to open '" + fileInfo.FullName + "'. Error : '" + ex.Message + "'. Try again...";
-                    Logger.Data.Information(cantOpenMessage);
+                    if (LicenceLoggerFactory.IsInitialized)
+                        LicenceLoggerFactory.Logger.Info(cantOpenMessage);
 
                     // This HResult ends the retries at once and rethrows with the message. Any
                     // other IOException is logged and retried.

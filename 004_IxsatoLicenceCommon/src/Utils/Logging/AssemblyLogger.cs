@@ -227,7 +227,7 @@ namespace Ixsato.Licence.Common.Utils.Logging
         public string EntryAssemblyLocation { get; set; } = string.Empty;
     }
 
-    public class AssemblyInfo
+    public partial class AssemblyInfo
     {
         public string Name { get; set; } = string.Empty;
         public string Version { get; set; } = string.Empty;

@@ -100,12 +100,12 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         var defaultLogFile = Path.Combine(logDir, searchPattern);
         FileOperationWatcher.CollectiveLogFilePath = defaultLogFile;
 
-        // A foreground thread keeps the process alive until Dispose completes the queue and the
-        // loop ends.
+        // A background thread, so a process that never calls Shutdown can still exit; Dispose
+        // completes the queue and lets the loop drain it.
         _writerThread = new Thread(WriterLoop)
                         {
                             Name = $"LicenceFileLogger_Writer_{applicationId}",
-                            IsBackground = false
+                            IsBackground = true
                         };
         _writerThread.Start();
 

@@ -1,0 +1,17 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace Ixsato.Licence.Common.Licence;
+
+public partial class ApiKeyFile
+{
+    #region OnChanged
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OnChanged(EventArgs e)
+    {
+        Changed?.Invoke(this, e);
+    }
+
+    #endregion
+}
