@@ -99,7 +99,8 @@ public partial class ApiKeyFile
                                     | NotifyFilters.CreationTime
                                     | NotifyFilters.DirectoryName
                                     | NotifyFilters.FileName
-                                    | NotifyFilters.LastAccess
+                                    // On Linux every read is an access, so the watcher's own reads would raise Changed without end.
+                                    | (OperatingSystem.IsWindows() ? NotifyFilters.LastAccess : default)
                                     | NotifyFilters.LastWrite
                                     | NotifyFilters.Security
                                     | NotifyFilters.Size;

@@ -8,6 +8,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading;
 using Ixsato.Licence.Common.Licence.Helper;
+using Ixsato.Licence.Common.Utils;
 using Ixsato.Licence.Database.Models;
 using Ixsato.Licence.Services.Common.Services;
 
@@ -135,7 +136,8 @@ public partial class LicenceFile
                                     | NotifyFilters.CreationTime
                                     | NotifyFilters.DirectoryName
                                     | NotifyFilters.FileName
-                                    | NotifyFilters.LastAccess
+                                    // On Linux every read is an access, so the watcher's own reads would raise Changed without end.
+                                    | (OperatingSystem.IsWindows() ? NotifyFilters.LastAccess : default)
                                     | NotifyFilters.LastWrite
                                     | NotifyFilters.Security
                                     | NotifyFilters.Size;
@@ -351,7 +353,8 @@ public partial class LicenceFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     private LicenceFile? ReadFile()
     {
-        using var stream = _fileInfo.OpenRead();
+        // Waits while the writer still holds the file it has just changed.
+        using var stream = _fileInfo.Open(FileMode.Open, FileAccess.Read, TimeSpan.FromSeconds(2)).GetAwaiter().GetResult();
         return Deserialize(stream);
     }
 

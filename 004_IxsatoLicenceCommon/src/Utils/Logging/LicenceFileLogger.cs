@@ -109,8 +109,8 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
                         };
         _writerThread.Start();
 
-        // Runs after the writer thread has started, so the writer and this call may both open the
-        // day's file.
+        // Runs after the writer thread has started; the file lock keeps the writer and this call
+        // from using the day's file at the same time.
         WriteStartupHeader();
     }
 
@@ -188,9 +188,10 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
                              IsFlushSignal = true
                          };
         // The writer skips flush signals; the actual flush is the direct FlushWriter call below,
-        // which runs on the caller's thread alongside the writer.
+        // which runs on the caller's thread under the file lock, between two entries of the writer.
         _logQueue.TryAdd(flushEntry);
-        FlushWriter();
+        lock (_fileLock)
+            FlushWriter();
     }
 
     /// <summary>
@@ -217,8 +218,9 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         foreach (var info in sorted)
         {
             // Assemblies already listed in the startup header or by a load event are skipped.
-            if (!_loggedAssemblies.Add(info.Name))
-                continue;
+            lock (_loggedAssemblies)
+                if (!_loggedAssemblies.Add(info.Name))
+                    continue;
             // Level Error on raw entries means these lines are written even when verbose is off.
             EnqueueRawMessage($"  {info.Name,-45} Version: {info.Version,-15} PEVersion: {info.PEVersion,-15} Location: {info.Location.Replace("\\", "/")}");
         }
@@ -241,8 +243,9 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
     private void OnAssemblyLoad(object? sender, AssemblyLoadEventArgs args)
     {
         var info = AssemblyInfo.FromAssembly(args.LoadedAssembly);
-        // The HashSet is touched from whatever thread loads the assembly, without a lock.
-        if (!_loggedAssemblies.Add(info.Name)) return;
+        // The HashSet is touched from whatever thread loads the assembly, so only under its lock.
+        lock (_loggedAssemblies)
+            if (!_loggedAssemblies.Add(info.Name)) return;
 
         var entry = new LogEntry
                     {
@@ -343,7 +346,8 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
                 if (entry.IsFlushSignal)
                     continue;
 
-                WriteLogEntry(entry);
+                lock (_fileLock)
+                    WriteLogEntry(entry);
             }
             catch (OperationCanceledException)
             {
@@ -590,8 +594,8 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         {
             lock (_fileLock)
             {
-                // Opens today's file on the constructor thread; the lock is not taken by the
-                // writer thread, so the two can open writers concurrently.
+                // Opens today's file on the constructor thread; the writer thread takes the same
+                // lock for each entry.
                 OpenNewLogFile(DateTime.Now);
                 _currentWriter!.Write(header);
                 _currentWriter.WriteLine();
@@ -647,7 +651,8 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         {
             sb.AppendLine($"  {info.Name,-45} Version: {info.Version,-15} PEVersion: {info.PEVersion,-15} Location: {info.Location.Replace("\\", "/")}");
             // Marks these assemblies as logged so later listings and load events skip them.
-            _loggedAssemblies.Add(info.Name);
+            lock (_loggedAssemblies)
+                _loggedAssemblies.Add(info.Name);
         }
 
         sb.AppendLine();
