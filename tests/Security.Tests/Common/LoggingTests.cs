@@ -1,0 +1,53 @@
+using Ixsato.Licence.Common.Utils.Logging;
+using Xunit;
+
+namespace Security.Tests.Common;
+
+[Collection("LicenceLogger")]
+public class LoggingTests : IDisposable
+{
+    private readonly string _dir = Directory.CreateTempSubdirectory("licence-log-").FullName;
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("IXSATO_LICENCE_DEBUG", null);
+        Directory.Delete(_dir, true);
+    }
+
+    private string DayFile(string applicationId) => File.ReadAllText(Path.Combine(_dir, $"{applicationId}_{DateTime.Now:yyyyMMdd}.log"));
+
+    [Fact]
+    public void VerboseLoggerWritesEachLevelToTheDaysFile()
+    {
+        Environment.SetEnvironmentVariable("IXSATO_LICENCE_DEBUG", "1");
+        var logger = LicenceLoggerFactory.Initialize("VerboseTest", _dir);
+        logger.Debug("debug line");
+        logger.Info("info line", "Files");
+        logger.Warn("warn line", new IOException("disk full"));
+        logger.Error("error line");
+        LicenceLoggerFactory.Flush();
+        LicenceLoggerFactory.Shutdown();
+
+        var text = DayFile("VerboseTest");
+        Assert.Contains("DEBUG 'VerboseTest' debug line", text);
+        Assert.Contains("INFO 'VerboseTest.Files' info line", text);
+        Assert.Contains("WARN 'VerboseTest' warn line", text);
+        Assert.Contains("System.IO.IOException: disk full", text);
+        Assert.Contains("ERROR 'VerboseTest' error line", text);
+        Assert.Throws<InvalidOperationException>(() => LicenceLoggerFactory.Logger);
+    }
+
+    [Fact]
+    public void QuietLoggerWritesErrorsOnly()
+    {
+        using (var logger = new LicenceFileLogger("QuietTest", _dir))
+        {
+            logger.Info("info line");
+            logger.Error("error line");
+        }
+
+        var text = DayFile("QuietTest");
+        Assert.Contains("ERROR 'QuietTest' error line", text);
+        Assert.DoesNotContain("info line", text);
+    }
+}
