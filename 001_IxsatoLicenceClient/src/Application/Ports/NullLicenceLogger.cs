@@ -1,4 +1,3 @@
-using Ixsato.Licence.Client.Application.Common.DTO;
 using System;
 
 namespace Ixsato.Licence.Client.Application.Ports;

@@ -1,3 +1,5 @@
+using Ixsato.Licence.Client.Domain.Enums;
+
 namespace Ixsato.Licence.Client.Domain.Answers
 {
     public class ConnectionAnswer
@@ -9,8 +11,19 @@ namespace Ixsato.Licence.Client.Domain.Answers
         {
         }
 
+        /// <summary>
+        /// The answer of a finished request, with the licence types the user can reach after it.
+        /// </summary>
+        public ConnectionAnswer(RequestResult requestResult, LicenceType[]? accessibleLicenceTypes = null)
+        {
+            SuccessfullyConnected = requestResult.Success;
+            Exception = requestResult.Exception;
+            AccessibleLicenceTypes = accessibleLicenceTypes ?? [];
+        }
+
         public bool SuccessfullyConnected { get; private set; } = false;
         public Exception Exception { get; private set; } = null!;
+        public LicenceType[] AccessibleLicenceTypes { get; private set; } = [];
 
         /// <summary>
         /// Exception stays null on success despite null!, so check SuccessfullyConnected first.

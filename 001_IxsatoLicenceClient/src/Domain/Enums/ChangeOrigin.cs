@@ -35,5 +35,45 @@ public enum ChangeOrigin
     /// <summary>
     /// The origin is not visible.
     /// </summary>
-    Other
+    Other,
+
+    /// <summary>
+    /// Change made through the API key or its file.
+    /// </summary>
+    ApiKey,
+
+    /// <summary>
+    /// Sign-in with an API key.
+    /// </summary>
+    ApiAuthentication,
+
+    /// <summary>
+    /// Sign-in with login and password.
+    /// </summary>
+    Credentials,
+
+    /// <summary>
+    /// Disconnection asked for by the user.
+    /// </summary>
+    UserInitiatedLogout,
+
+    /// <summary>
+    /// Disconnection that brings the session in line with the stored state.
+    /// </summary>
+    InternalStateSync,
+
+    /// <summary>
+    /// Call made by the host's code without a given origin.
+    /// </summary>
+    Code,
+
+    /// <summary>
+    /// Update that follows a connection.
+    /// </summary>
+    Connection,
+
+    /// <summary>
+    /// Change made by the licence manager itself (borrow and release of a shared licence).
+    /// </summary>
+    Application
 }

@@ -10,4 +10,5 @@ public enum LicenceType
     Single = 1,
     Share = 2,
     StandAlone = 4,
+    Trial = 8,
 }

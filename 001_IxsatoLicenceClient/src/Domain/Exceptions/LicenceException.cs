@@ -5,5 +5,9 @@ namespace Ixsato.Licence.Client.Domain.Exceptions
     /// </summary>
     public class LicenceException : Exception, IException
     {
+        public LicenceException(string message)
+            : base(message)
+        {
+        }
     }
 }

@@ -19,6 +19,18 @@ namespace Ixsato.Licence.Client.Domain.Models
 
         /// <summary>Validade em segundos.</summary>
         public Int32 ExpiresIn { get; set; }
+
+        /// <summary>Indica se a autenticação teve sucesso.</summary>
+        public Boolean IsSuccess { get; set; }
+
+        /// <summary>Mensagem de erro (quando falha).</summary>
+        public String? ErrorMessage { get; set; }
+
+        /// <summary>Tipo do token (token_type).</summary>
+        public String? TokenType { get; set; }
+
+        /// <summary>Data de expiração do token de acesso.</summary>
+        public DateTimeOffset ExpiresAt { get; set; }
     }
 
     /// <summary>Pedido de autenticação (login/password ou API Key).</summary>
@@ -43,13 +55,25 @@ namespace Ixsato.Licence.Client.Domain.Models
         /// <summary>Cria request de autenticação com login/password para um aplicativo.</summary>
         public static Authenticate CreateForApplication (String login, String password, String hardwareId)
         {
-            return null;
+            return new Authenticate
+            {
+                ConnectionType = ConnectionType.Application,
+                Login = login,
+                Password = password,
+                HardwareId = hardwareId
+            };
         }
 
         /// <summary>Cria request de autenticação com API Key para um aplicativo.</summary>
         public static Authenticate CreateForApiKey(String login, String apiKey, String? hardwareId = null)
         {
-            return null;
+            return new Authenticate
+            {
+                ConnectionType = ConnectionType.ApiKey,
+                Login = login,
+                ApiKey = apiKey,
+                HardwareId = hardwareId
+            };
         }
     }
 

@@ -1,0 +1,44 @@
+namespace Ixsato.Licence.Client.Domain.Models
+{
+    /// <summary>
+    /// The licence loaded in the session: what the validator read from the stored licence. Inside
+    /// Ixsato.Licence.Client.* write Domain.Models.Licence, since a bare Licence names the namespace
+    /// Ixsato.Licence.
+    /// </summary>
+    public partial class Licence
+    {
+        /// <summary>
+        /// Hardware id the licence is bound to.
+        /// </summary>
+        public string? HardwareId { get; set; }
+
+        public string? ShopURL { get; set; }
+
+        public string? ShopText { get; set; }
+
+        /// <summary>
+        /// DateTime.MinValue while no licence is loaded.
+        /// </summary>
+        public DateTime ExpirationDate { get; set; } = DateTime.MinValue;
+
+        /// <summary>
+        /// The licence's custom fields (KEY:Name:Value in the licence file), in file order.
+        /// </summary>
+        public CustomField[] CustomFields { get; set; } = [];
+
+        /// <summary>
+        /// The custom fields by name, ignoring case. Where a name repeats, the first field wins, as
+        /// in LicenceManager.TryGetCustomField.
+        /// </summary>
+        public Dictionary<string, string> GetCustomFields()
+        {
+            var customFields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (var customField in CustomFields)
+            {
+                customFields.TryAdd(customField.Name, customField.Value);
+            }
+
+            return customFields;
+        }
+    }
+}
