@@ -27,6 +27,13 @@ public class LoadLicenceFileAnswer
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    public LoadLicenceFileAnswer(RequestResult requestResult)
+    {
+        SuccessfullyLoaded = requestResult.Success;
+        Exception = requestResult.Exception;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static LoadLicenceFileAnswer CreateValid()
     {
         var entity = new LoadLicenceFileAnswer();

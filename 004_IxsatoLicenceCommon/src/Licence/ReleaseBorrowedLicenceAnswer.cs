@@ -12,6 +12,12 @@ namespace Ixsato.Licence.Common.Licence
         {
         }
 
+        public ReleaseBorrowedLicenceAnswer(RequestResult requestResult)
+        {
+            SuccessfullyRelease = requestResult.Success;
+            Exception = requestResult.Exception;
+        }
+
         public static ReleaseBorrowedLicenceAnswer CreateValid()
         {
             return new ReleaseBorrowedLicenceAnswer
