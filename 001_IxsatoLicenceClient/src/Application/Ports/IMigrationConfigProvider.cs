@@ -16,6 +16,11 @@ public interface IMigrationConfigProvider
     MigrationConfig GetConfig();
 
     /// <summary>
+    /// Address of the login-session API (the configuration's BffBaseUrl); null when it is not set.
+    /// </summary>
+    string? LoginApiUrl { get; }
+
+    /// <summary>
     /// Routes one user, identified by email and app, to the legacy or ten-duke backend.
     /// </summary>
     MigrationTarget GetTargetForUser(string email, int appId);
