@@ -16,22 +16,22 @@ public interface ITenDukeService
     Task ReleaseLicenceAsync(string tenDukeUrl, string accessToken, string licensedItem);
 
     /// <summary>
-    /// True when the user (email or API key) is routed to ten-duke for this application.
+    /// Whether this user (email or API key) is routed to the ten-duke backend for this app.
     /// </summary>
     bool IsTenDukeRoutedUser(string email, int appId);
 
     /// <summary>
-    /// True when this process may run only after its licence has been validated.
+    /// Whether starting the process requires the licence check for this API key.
     /// </summary>
     bool RequireValidationForProcessExecution(string apiKey);
 
     /// <summary>
-    /// True when a failed validation of this key is already on record; failure then tells it.
+    /// Gives an earlier validation failure that excuses this refused result, if one is kept.
     /// </summary>
     bool TryGetLastValidationFailure(string apiKey, RequestResult result, out string? failure);
 
     /// <summary>
-    /// True when the first run may open although the validation failed.
+    /// Whether a first run may open when the licence cannot be validated.
     /// </summary>
     bool AllowFirstRunOpenOnValidationFailure();
 }
