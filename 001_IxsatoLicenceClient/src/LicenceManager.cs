@@ -1,9 +1,9 @@
 using Ixsato.Licence.Client.Application.Contracts;
+using Ixsato.Licence.Client.Application.Helpers;
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Application.Shared;
 using Ixsato.Licence.Client.Application.UseCases.BorrowSharedLicence;
 using Ixsato.Licence.Client.Application.UseCases.Connect;
-using Ixsato.Licence.Client.Application.UseCases.ConnectWithApiKey;
 using Ixsato.Licence.Client.Application.UseCases.ConnectWithBrowser;
 using Ixsato.Licence.Client.Application.UseCases.CreateAccount;
 using Ixsato.Licence.Client.Application.UseCases.Disconnect;
@@ -292,9 +292,11 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
       apiKeyStorage,
       validator,
       logger,
-      configuration.AppId,
       licenceFileParser,
-      configuration.FileRoot
+      configuration.AppId,
+      configuration.ShopURL,
+      configuration.ShopText,
+      configuration.LicensedItem
     );
 
     // Each optional dependency falls back to a default built from the same configuration. Tests
@@ -311,11 +313,13 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
     {
       // The token file is watched only when FileRoot is null or empty. With FileRoot set,
       // TokenChanged is never raised from the file.
-      _session.TokenStorage.WatchTokenFileChange(OnTokenFileChanged);
+      _session.TokenStorage.Changed += OnTokenFileChanged;
+      _session.TokenStorage.StartFileWatcher();
     }
     // The API key file is watched in every configuration, so OnApiKeyFileChanged can run on a
     // watcher thread at any time after construction.
-    _session.ApiKeyStorage.WatchApiKeyFileChange(OnApiKeyFileChanged);
+    _session.ApiKeyStorage.Changed += OnApiKeyFileChanged;
+    _session.ApiKeyStorage.StartFileWatcher();
   }
   #endregion
 
@@ -339,7 +343,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   public string? Login
   {
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    get => _session.Token?.Login;
+    get => _session.Token?.UserMail;
   }
   #endregion
 
@@ -569,11 +573,11 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   {
     ThrowIfTenDukeRouted(email);
 
-    var createAccountResponse = await new CreateAccountUseCase()
-      .ExecuteAsync(new CreateAccountRequest(_session, email))
+    var (createAccountResponse, exception) = await RunAsync(() => new CreateAccountUseCase(_session)
+      .ExecuteAsync(new CreateAccountRequest { Email = email }))
       .ConfigureAwait(false);
 
-    return new CreateAccountAnswer(createAccountResponse.RequestResult);
+    return createAccountResponse?.Answer ?? CreateAccountAnswer.CreateInvalid(exception!);
   }
   #endregion
 
@@ -588,12 +592,12 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   {
     ThrowIfTenDukeRouted(apiKeyOrLogin);
 
-    var response = await new ConnectWithBrowserUseCase()
-      .ExecuteAsync(new ConnectWithBrowserRequest(_session, apiKeyOrLogin))
+    var (response, exception) = await RunAsync(() => new ConnectWithBrowserUseCase(_session)
+      .ExecuteAsync(new ConnectWithBrowserRequest { Email = apiKeyOrLogin }))
       .ConfigureAwait(false);
-    if (!response.RequestResult.IsOk)
+    if (response?.Answer.SuccessfullyConnected != true)
     {
-      return new ConnectionAnswer(response.RequestResult);
+      return response?.Answer ?? ConnectionAnswer.CreateInvalid(exception!);
     }
     // Connecting by browser always refreshes both the licence types and the licence. There are no
     // flags like the other overloads have.
@@ -615,7 +619,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   public async Task<ConnectionAnswer> ConnectionAsync(string apikey, bool updateAccessibleLicenceTypes, bool updateLicence)
   {
     ThrowIfTenDukeRouted(apikey);
-    var request = new ConnectWithApiKeyRequest(_session, apikey);
+    var request = ConnectRequest.WithApiKey(apikey);
     return await ConnectAndUpdateAsync(request, updateAccessibleLicenceTypes, updateLicence).ConfigureAwait(false);
   }
   #endregion
@@ -647,7 +651,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   public async Task<ConnectionAnswer> ConnectionAsync(string login, string password, bool updateAccessibleLicenceTypes, bool updateLicence)
   {
     ThrowIfTenDukeRouted(login);
-    var request = new ConnectRequest(_session, login, password);
+    var request = ConnectRequest.WithCredentials(login, password);
     return await ConnectAndUpdateAsync(request, updateAccessibleLicenceTypes, updateLicence).ConfigureAwait(false);
   }
   #endregion
@@ -704,10 +708,10 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public async Task<DisconnectionAnswer> DisconnectAsync()
   {
-    var disconnectResponse = await new DisconnectUseCase()
-      .ExecuteAsync(new DisconnectRequest(_session))
+    var (disconnectResponse, exception) = await RunAsync(() => new DisconnectUseCase(_session)
+      .ExecuteAsync(new DisconnectRequest()))
       .ConfigureAwait(false);
-    return new DisconnectionAnswer(disconnectResponse.RequestResult);
+    return disconnectResponse?.Answer ?? DisconnectionAnswer.CreateInvalid(exception!);
   }
   #endregion
 
@@ -728,27 +732,28 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public async Task<RefreshAccessibleLicenceTypesAnswer> UpdateAccessibleLicenceTypesAsync(ChangeOrigin changeOrigin, bool updateLicence)
   {
-    var response = await new RefreshAccessibleLicenceTypesUseCase().ExecuteAsync(
-      new RefreshAccessibleLicenceTypesRequest(_session, updateLicence)
-    ).ConfigureAwait(false);
-    if (response.RequestResult.IsOk)
+    var (response, exception) = await RunAsync(() => new RefreshAccessibleLicenceTypesUseCase(_session).ExecuteAsync(
+      new RefreshAccessibleLicenceTypesRequest { ChangeOrigin = changeOrigin }
+    )).ConfigureAwait(false);
+    var answer = response?.Answer ?? RefreshAccessibleLicenceTypesAnswer.CreateInvalid(exception!);
+    if (answer.SuccessfullyUpdate)
     {
       // The types event is raised before the licence update. LicenceChanged fires only when both
       // the refresh and the update succeed.
-      _session.AccessibleLicenceTypesChanged(this, new (changeOrigin));
+      _session.RaiseAccessibleLicenceTypesChanged(new (changeOrigin, _session.AccessibleLicenceTypes));
       if (updateLicence)
       {
-        var updateLicenceResponse = await new UpdateLicenceUseCase()
-          .ExecuteAsync(new UpdateLicenceRequest(_session))
+        var (updateLicenceResponse, _) = await RunAsync(() => new UpdateLicenceUseCase(_session)
+          .ExecuteAsync(new UpdateLicenceRequest { ChangeOrigin = changeOrigin }))
           .ConfigureAwait(false);
-        if (updateLicenceResponse.RequestResult.IsOk)
+        if (updateLicenceResponse?.Answer.SuccessfullyUpdated == true)
         {
-          _session.LicenceChanged(this, new (changeOrigin));
+          _session.RaiseLicenceChanged(new (changeOrigin, _session.LicenceState));
         }
       }
     }
     // The answer reflects only the refresh result. A failed licence update does not change it.
-    return new RefreshAccessibleLicenceTypesAnswer(response.RequestResult, _session.AccessibleLicenceTypes);
+    return answer;
   }
   #endregion
 
@@ -789,24 +794,25 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public async Task<BorrowSharedLicenceAnswer> BorrowShareLicenceAsync(DateTime expirationDate)
   {
-    var borrowSharedLicenceResponse = await new BorrowSharedLicenceUseCase()
-      .ExecuteAsync(new BorrowSharedLicenceRequest(_session, expirationDate))
+    var (borrowSharedLicenceResponse, exception) = await RunAsync(() => new BorrowSharedLicenceUseCase(_session)
+      .ExecuteAsync(new BorrowSharedLicenceRequest { ExpirationDate = expirationDate }))
       .ConfigureAwait(false);
-    if (borrowSharedLicenceResponse.RequestResult.IsOk)
+    var answer = borrowSharedLicenceResponse?.Answer ?? BorrowSharedLicenceAnswer.CreateInvalid(exception!);
+    if (answer.SuccessfullyBorrow)
     {
       // A successful borrow is always reported with ChangeOrigin.Application, whatever triggered
       // it.
-      _session.AccessibleLicenceTypesChanged(this, new (ChangeOrigin.Application));
-      var updateLicenceResponse = await new UpdateLicenceUseCase()
-        .ExecuteAsync(new UpdateLicenceRequest(_session))
+      _session.RaiseAccessibleLicenceTypesChanged(new (ChangeOrigin.Application, _session.AccessibleLicenceTypes));
+      var (updateLicenceResponse, _) = await RunAsync(() => new UpdateLicenceUseCase(_session)
+        .ExecuteAsync(new UpdateLicenceRequest { ChangeOrigin = ChangeOrigin.Application }))
         .ConfigureAwait(false);
-      if (updateLicenceResponse.RequestResult.IsOk)
+      if (updateLicenceResponse?.Answer.SuccessfullyUpdated == true)
       {
-        _session.LicenceChanged(this, new (ChangeOrigin.Application));
+        _session.RaiseLicenceChanged(new (ChangeOrigin.Application, _session.LicenceState));
       }
     }
 
-    return new BorrowSharedLicenceAnswer(borrowSharedLicenceResponse.RequestResult, _session.AccessibleLicenceTypes);
+    return answer;
   }
   #endregion
 
@@ -823,16 +829,17 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public async Task<ReleaseBorrowedLicenceAnswer> ReleaseBorrowShareLicenceAsync()
   {
-    var releaseSharedLicenceResponse = await new ReleaseSharedLicenceUseCase()
-      .ExecuteAsync(new ReleaseSharedLicenceRequest(_session))
+    var (releaseSharedLicenceResponse, exception) = await RunAsync(() => new ReleaseSharedLicenceUseCase(_session)
+      .ExecuteAsync(new ReleaseSharedLicenceRequest()))
       .ConfigureAwait(false);
-    if (releaseSharedLicenceResponse.RequestResult.IsOk)
+    var answer = releaseSharedLicenceResponse?.Answer ?? ReleaseBorrowedLicenceAnswer.CreateInvalid(exception!);
+    if (answer.SuccessfullyRelease)
     {
       // Release raises only the types event. The licence is not refreshed here.
-      _session.AccessibleLicenceTypesChanged(this, new(ChangeOrigin.Application));
+      _session.RaiseAccessibleLicenceTypesChanged(new(ChangeOrigin.Application, _session.AccessibleLicenceTypes));
     }
 
-    return new ReleaseBorrowedLicenceAnswer(releaseSharedLicenceResponse.RequestResult);
+    return answer;
   }
   #endregion
 
@@ -851,14 +858,15 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public async Task<UpdateLicenceAnswer> UpdateLicenceAsync()
   {
-    var updateLicenceResponse = await new UpdateLicenceUseCase()
-      .ExecuteAsync(new UpdateLicenceRequest(_session))
+    var (updateLicenceResponse, exception) = await RunAsync(() => new UpdateLicenceUseCase(_session)
+      .ExecuteAsync(new UpdateLicenceRequest { ChangeOrigin = ChangeOrigin.Code }))
       .ConfigureAwait(false);
-    if (updateLicenceResponse.RequestResult.IsOk)
+    var answer = updateLicenceResponse?.Answer ?? UpdateLicenceAnswer.CreateInvalid(exception!);
+    if (answer.SuccessfullyUpdated)
     {
-      _session.LicenceChanged(this, new (ChangeOrigin.Code));
+      _session.RaiseLicenceChanged(new (ChangeOrigin.Code, _session.LicenceState));
     }
-    return new UpdateLicenceAnswer(updateLicenceResponse.RequestResult);
+    return answer;
   }
   #endregion
 
@@ -878,14 +886,15 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public async Task<UpdateLicenceAnswer> UpdateLicenceAsync(ChangeOrigin changeOrigin)
   {
-    var updateLicenceResponse = await new UpdateLicenceUseCase()
-      .ExecuteAsync(new UpdateLicenceRequest(_session))
+    var (updateLicenceResponse, exception) = await RunAsync(() => new UpdateLicenceUseCase(_session)
+      .ExecuteAsync(new UpdateLicenceRequest { ChangeOrigin = changeOrigin }))
       .ConfigureAwait(false);
-    if (updateLicenceResponse.RequestResult.IsOk)
+    var answer = updateLicenceResponse?.Answer ?? UpdateLicenceAnswer.CreateInvalid(exception!);
+    if (answer.SuccessfullyUpdated)
     {
-      _session.LicenceChanged(this, new (changeOrigin));
+      _session.RaiseLicenceChanged(new (changeOrigin, _session.LicenceState));
     }
-    return new UpdateLicenceAnswer(updateLicenceResponse.RequestResult);
+    return answer;
   }
   #endregion
 
@@ -904,11 +913,11 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public async Task<LoadLicenceFileAnswer> LoadLicenceFileAsync(string filePath)
   {
-    var loadLicenceFileResponse = await new LoadLicenceFileUseCase()
-      .ExecuteAsync(new LoadLicenceFileRequest(_session, filePath))
+    var (loadLicenceFileResponse, exception) = await RunAsync(() => new LoadLicenceFileUseCase(_session)
+      .ExecuteAsync(new LoadLicenceFileRequest { FilePath = filePath }))
       .ConfigureAwait(false);
 
-    return new LoadLicenceFileAnswer(loadLicenceFileResponse.RequestResult);
+    return loadLicenceFileResponse?.Answer ?? LoadLicenceFileAnswer.CreateInvalid(exception!);
   }
   #endregion
 
@@ -927,10 +936,10 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public async Task<RequestResult> LoadApiKeyFileAsync(string filePath)
   {
-    var useCaseResponse = await new LoadApiKeyFileUseCase()
-      .ExecuteAsync(new LoadApiKeyFileRequest(_session, filePath))
+    var (useCaseResponse, exception) = await RunAsync(() => new LoadApiKeyFileUseCase(_session)
+      .ExecuteAsync(new LoadApiKeyFileRequest { FilePath = filePath }))
       .ConfigureAwait(false);
-    return useCaseResponse.RequestResult;
+    return (useCaseResponse ?? new LoadApiKeyFileResponse(false, exception!.Message, exception)).ToRequestResult();
   }
   #endregion
 
@@ -987,7 +996,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   {
     // A missing or unreadable key file throws, while a readable but whitespace key returns without
     // connecting.
-    var readResult = _session.ApiKeyStorage.TryRead(out var apiKey);
+    var readResult = TryReadApiKey(out var apiKey);
     if (!readResult)
     {
       throw new ApiKeyNotFoundException();
@@ -1034,10 +1043,10 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   public event EventHandler<ConnectionEventArgs>? ConnectionEvent
   {
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    add => _session.Connection += value;
+    add => _session.ConnectionEvent += value;
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    remove => _session.Connection -= value;
+    remove => _session.ConnectionEvent -= value;
   }
   #endregion
 
@@ -1048,10 +1057,10 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   public event EventHandler<DisconnectionEventArgs>? DisconnectionEvent
   {
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    add => _session.Disconnection += value;
+    add => _session.DisconnectionEvent += value;
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    remove => _session.Disconnection -= value;
+    remove => _session.DisconnectionEvent -= value;
   }
   #endregion
 
@@ -1104,15 +1113,16 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private async Task<ConnectionAnswer> ConnectAndUpdateAsync(ConnectRequest request, bool updateTypes, bool updateLicence)
   {
-    var response = await new ConnectUseCase().ExecuteAsync(request).ConfigureAwait(false);
+    var (response, exception) = await RunAsync(() => new ConnectUseCase(_session).ExecuteAsync(request)).ConfigureAwait(false);
+    var answer = response?.Answer ?? ConnectionAnswer.CreateInvalid(exception!);
     // The licence is refreshed only together with the types. When updateTypes is false,
     // updateLicence has no effect.
-    if (updateTypes && response.RequestResult.IsOk)
+    if (updateTypes && answer.SuccessfullyConnected)
     {
       var licenceTypes = await UpdateAccessibleLicenceTypesAsync(ChangeOrigin.Connection, updateLicence).ConfigureAwait(false);
       return new ConnectionAnswer(licenceTypes.RequestResult, _session.AccessibleLicenceTypes);
     }
-    return new ConnectionAnswer(response.RequestResult);
+    return answer;
   }
   #endregion
 
@@ -1124,15 +1134,16 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private async Task<ConnectionAnswer> VerifyAndUpdateAsync(ChangeOrigin changeOrigin, bool updateTypes, bool updateLicence)
   {
-    var response = await new VerifyConnectionUseCase().ExecuteAsync(new VerifyConnectionRequest(_session)).ConfigureAwait(false);
+    var (response, exception) = await RunAsync(() => new VerifyConnectionUseCase(_session).ExecuteAsync(new VerifyConnectionRequest { ChangeOrigin = changeOrigin })).ConfigureAwait(false);
+    var answer = response?.Answer ?? ConnectionAnswer.CreateInvalid(exception!);
     // Same rule as in ConnectAndUpdateAsync. updateLicence matters only when updateTypes is true
     // and verification succeeded.
-    if (updateTypes && response.RequestResult.IsOk)
+    if (updateTypes && answer.SuccessfullyConnected)
     {
       var licenceTypes = await UpdateAccessibleLicenceTypesAsync(changeOrigin, updateLicence).ConfigureAwait(false);
       return new ConnectionAnswer(licenceTypes.RequestResult, _session.AccessibleLicenceTypes);
     }
-    return new ConnectionAnswer(response.RequestResult);
+    return answer;
   }
   #endregion
 
@@ -1143,21 +1154,59 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private async Task<RefreshAccessibleLicenceTypesAnswer> UpdateAccessibleLicenceTypesWithLicenceAsync(ChangeOrigin changeOrigin)
   {
-    var response = await new RefreshAccessibleLicenceTypesUseCase()
-      .ExecuteAsync(new RefreshAccessibleLicenceTypesRequest(_session, true))
+    var (response, exception) = await RunAsync(() => new RefreshAccessibleLicenceTypesUseCase(_session)
+      .ExecuteAsync(new RefreshAccessibleLicenceTypesRequest { ChangeOrigin = changeOrigin }))
       .ConfigureAwait(false);
-    if (response.RequestResult.IsOk)
+    var answer = response?.Answer ?? RefreshAccessibleLicenceTypesAnswer.CreateInvalid(exception!);
+    if (answer.SuccessfullyUpdate)
     {
-      _session.AccessibleLicenceTypesChanged(this, new (changeOrigin));
-      var updateLicenceResponse = await new UpdateLicenceUseCase()
-        .ExecuteAsync(new UpdateLicenceRequest(_session))
+      _session.RaiseAccessibleLicenceTypesChanged(new (changeOrigin, _session.AccessibleLicenceTypes));
+      var (updateLicenceResponse, _) = await RunAsync(() => new UpdateLicenceUseCase(_session)
+        .ExecuteAsync(new UpdateLicenceRequest { ChangeOrigin = changeOrigin }))
         .ConfigureAwait(false);
-      if (updateLicenceResponse.RequestResult.IsOk)
+      if (updateLicenceResponse?.Answer.SuccessfullyUpdated == true)
       {
-        _session.LicenceChanged(this, new (changeOrigin));
+        _session.RaiseLicenceChanged(new (changeOrigin, _session.LicenceState));
       }
     }
-    return new RefreshAccessibleLicenceTypesAnswer(response.RequestResult, _session.AccessibleLicenceTypes);
+    return answer;
+  }
+  #endregion
+
+  #region private static async Task<(TResponse? Response, Exception? Exception)> RunAsync<TResponse>(Func<Task<TResponse>> useCase)
+  /// <summary>
+  /// Runs a use case. Its responses always report success and its failures come as exceptions, so
+  /// a failure is handed back as the exception the answer carries.
+  /// </summary>
+  [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private static async Task<(TResponse? Response, Exception? Exception)> RunAsync<TResponse>(Func<Task<TResponse>> useCase)
+    where TResponse : class
+  {
+    try
+    {
+      return (await useCase().ConfigureAwait(false), null);
+    }
+    catch (AggregateException exception)
+    {
+      // A use case that continues a task fails with the aggregate of the first task's failure.
+      return (null, exception.Flatten().InnerException ?? exception);
+    }
+    catch (Exception exception)
+    {
+      return (null, exception);
+    }
+  }
+  #endregion
+
+  #region private bool TryReadApiKey(out string? apiKey)
+  /// <summary>
+  /// Reads the API key from its storage; false when there is none.
+  /// </summary>
+  [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  private bool TryReadApiKey(out string? apiKey)
+  {
+    apiKey = _session.ApiKeyStorage.ApiKey;
+    return apiKey is not null;
   }
   #endregion
 
@@ -1168,7 +1217,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private void OnTokenFileChanged()
   {
-    _session.TokenChanged(this, new (ChangeOrigin.File));
+    _session.RaiseTokenChanged(new (ChangeOrigin.File, _session.TokenState));
   }
   #endregion
 
@@ -1181,10 +1230,10 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   {
     // TokenChanged is raised on every API key file change, even when the new key is empty or
     // unreadable.
-    _session.TokenChanged(this, new (ChangeOrigin.File));
+    _session.RaiseTokenChanged(new (ChangeOrigin.File, _session.TokenState));
 
     // The read result is ignored. A missing or whitespace key stops after the event above.
-    _ = _session.ApiKeyStorage.TryRead(out var apiKey);
+    _ = TryReadApiKey(out var apiKey);
     if (!string.IsNullOrWhiteSpace(apiKey))
     {
       if (IsTenDukeRouted())
@@ -1239,10 +1288,10 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   internal bool IsTenDukeRouted()
   {
-    var readResult = _session.ApiKeyStorage.TryRead(out var apiKey);
+    var readResult = TryReadApiKey(out var apiKey);
     // If the API key file cannot be read, the user is treated as not routed. The null-forgiving
     // key is passed on only after a successful read.
-    return readResult && _tenDukeService.IsTenDukeRoutedUser(apiKey!, _session.Configuration.AppId);
+    return readResult && _tenDukeService.IsTenDukeRoutedUser(apiKey!, _session.AppId);
   }
   #endregion
 
@@ -1255,7 +1304,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public bool IsTenDukeRoutedUser(string email)
   {
-    return _tenDukeService.IsTenDukeRoutedUser(email, _session.Configuration.AppId);
+    return _tenDukeService.IsTenDukeRoutedUser(email, _session.AppId);
   }
   #endregion
 
@@ -1268,9 +1317,9 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private void ThrowIfTenDukeRouted(string email)
   {
-    if (!_tenDukeService.IsTenDukeRoutedUser(email, _session.Configuration.AppId))
+    if (_tenDukeService.IsTenDukeRoutedUser(email, _session.AppId))
     {
-      return;
+      throw new InvalidOperationException($"{email} is routed to ten-duke: sign in there.");
     }
   }
   #endregion
@@ -1285,9 +1334,9 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   private void ThrowIfInvalidTenDukeLicence()
   {
     // First try to use the already loaded licence
-    _ = _session.ApiKeyStorage.TryRead(out var apiKey);
+    _ = TryReadApiKey(out var apiKey);
 
-    _ = _session.LicenceStorage.TryReadLocal(out var licence);
+    var licence = _session.Licence;
     // A failed read or a null licence maps to DateTime.MinValue. That value fails the check below,
     // so a missing local licence always takes the API path.
     var licenceExpirationDate = licence?.ExpirationDate ?? DateTime.MinValue;
@@ -1313,7 +1362,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
       // the licence types and the licence, and raises the change events. Hitting the timeout
       // surfaces as the TimeoutException caught below.
       var result = AsyncHelper.RunSync(() => UpdateAccessibleLicenceTypesAsync(), ValidationUpdateTimeout);
-      if (result.RequestResult.IsOk)
+      if (result.SuccessfullyUpdate)
       {
         _session.ThrowIfInvalidLicence();
       }

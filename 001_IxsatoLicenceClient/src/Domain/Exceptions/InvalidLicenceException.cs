@@ -9,7 +9,7 @@ namespace Ixsato.Licence.Client.Domain.Exceptions
         private readonly string? _code;
 
         public InvalidLicenceException(string? code)
-            : base($"The licence is not valid ({code}).")
+            : base(code is null ? "The licence is not valid." : $"The licence is not valid ({code}).")
         {
             _code = code;
         }
