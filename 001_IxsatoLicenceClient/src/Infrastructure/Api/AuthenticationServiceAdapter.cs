@@ -2,12 +2,18 @@ using System.Collections.Specialized;
 using Ixsato.Licence.Client.Application.Configuration;
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Models;
+using Ixsato.Licence.Client.Infrastructure.Api;
 using Ixsato.Licence.Client.Shared.Tools;
+using HttpMethod = Ixsato.Licence.Client.Infrastructure.Api.Http.HttpVerbs;
 
-namespace Ixsato.Licence.Client.Infrastructure.Api;
+namespace Ixsato.Licence.Client.Infrastructure.Security;
 
-public class AuthenticationServiceAdapter : RestClientBase, IAuthenticationService
+public class JwtAuthenticationService : RestClientBase, IAuthenticationService
 {
+  public JwtAuthenticationService() : base(ApiConfiguration.Options, string.Empty, string.Empty)
+  {
+  }
+
   /// <summary>
   /// Credentials go in the request body, not the query string. The returned Token supplies the
   /// access token and client id that the other adapters put into their URLs.
@@ -18,7 +24,7 @@ public class AuthenticationServiceAdapter : RestClientBase, IAuthenticationServi
 
     var parameters = new NameValueCollection
     {
-      { Field.Username, authenticate.Username },
+      { Field.Username, authenticate.Login },
       { Field.Password, authenticate.Password }
     };
 

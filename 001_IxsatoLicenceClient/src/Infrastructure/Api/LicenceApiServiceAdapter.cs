@@ -3,12 +3,18 @@ using Ixsato.Licence.Client.Application.Configuration;
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Models;
+using Ixsato.Licence.Client.Infrastructure.Api;
 using Ixsato.Licence.Client.Shared.Tools;
+using HttpMethod = Ixsato.Licence.Client.Infrastructure.Api.Http.HttpVerbs;
 
-namespace Ixsato.Licence.Client.Infrastructure.Api;
+namespace Ixsato.Licence.Client.Infrastructure.ApiGateway;
 
-public class LicenceApiServiceAdapter : RestClientBase, ILicenceApiService
+public class LicenceApiService : RestClientBase, ILicenceApiService
 {
+  public LicenceApiService() : base(ApiConfiguration.Options, string.Empty, string.Empty)
+  {
+  }
+
   /// <summary>
   /// The licence file comes back as raw bytes. The licence type is sent as its enum's integer
   /// value, so renumbering LicenceType changes what the service receives.

@@ -2,6 +2,7 @@ using Ixsato.Licence.Client.Domain.Models;
 using Ixsato.Licence.Client.Infrastructure.Api.Http;
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Threading.Tasks;
 
 namespace Ixsato.Licence.Client.Infrastructure.Api
@@ -108,6 +109,36 @@ namespace Ixsato.Licence.Client.Infrastructure.Api
         request.AddHeader("Token", token.Content);
 
       return await request.ExecuteAsync<T>();
+    }
+
+    /// <summary>
+    /// The library, authentication and licence APIs are all served under the configured hostname.
+    /// </summary>
+    protected string GetLibraryApiEndpoint() => _options.Hostname.TrimEnd('/');
+
+    protected string GetAuthenticationApiEndpoint() => _options.Hostname.TrimEnd('/');
+
+    protected string GetLicenceApiEndpoint() => _options.Hostname.TrimEnd('/');
+
+    /// <summary>
+    /// Sends one request to the full url; the parameters, when given, go in the JSON body as
+    /// name/value pairs.
+    /// </summary>
+    protected async Task<T> ExecuteAsync<T>(HttpVerbs verb, string url, NameValueCollection? parameters = null)
+    {
+      RestRequest request = new RestRequest(url, _httpClient) { Timeout = _options?.ConnectionTimeout ?? 10000 }
+        .SetVerb(verb)
+        .SetBody(parameters?.AllKeys.ToDictionary(key => key!, key => parameters[key]));
+
+      return await request.ExecuteAsync<T>();
+    }
+
+    /// <summary>
+    /// Like ExecuteAsync&lt;T&gt;, for calls whose answer is not read: an error status still throws.
+    /// </summary>
+    protected async Task ExecuteAsync(HttpVerbs verb, string url, NameValueCollection? parameters = null)
+    {
+      await ExecuteAsync<string>(verb, url, parameters);
     }
 
     /// <summary>

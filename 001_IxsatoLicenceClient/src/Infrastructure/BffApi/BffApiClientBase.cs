@@ -1,6 +1,4 @@
-using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Infrastructure.Api.Http;
-using Ixsato.Licence.Client.Infrastructure.Api.Http.Json;
 using Ixsato.Licence.Client.Infrastructure.Api.Http.Responses;
 using Ixsato.Licence.Client.Infrastructure.BffApi.LoginSessions;
 using System;
@@ -8,6 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace Ixsato.Licence.Client.Infrastructure.BffApi
 {
@@ -23,7 +22,7 @@ namespace Ixsato.Licence.Client.Infrastructure.BffApi
         protected BffApiClientBase(BffApiOptions options, IHttpClient httpClient = null)
         {
             Options = options ?? throw new ArgumentNullException(nameof(options));
-            _httpClient = httpClient ?? new RestApiService();
+            _httpClient = httpClient ?? new RestHttpClient();
             // Only a client created here is disposed later. An injected client stays owned by the
             // caller.
             _ownsClient = httpClient == null;
@@ -37,7 +36,7 @@ namespace Ixsato.Licence.Client.Infrastructure.BffApi
         {
             var request = new HttpRequestMessage(HttpMethod.Post, BuildUrl(route));
             request.Content = new StringContent(
-                body == null ? string.Empty : RestApiJsonSerializer.Serialize(body),
+                body == null ? string.Empty : JsonConvert.SerializeObject(body),
                 Encoding.UTF8,
                 "application/json");
 
@@ -51,13 +50,13 @@ namespace Ixsato.Licence.Client.Infrastructure.BffApi
 
         protected async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request)
         {
-            return await _httpClient.SendRequestAsync(request);
+            return await _httpClient.SendAsync(request);
         }
 
         protected async Task<T> ReadJsonAsync<T>(HttpResponseMessage response)
         {
             var content = await response.Content.ReadAsStringAsync();
-            return RestApiJsonSerializer.Deserialize<T>(content);
+            return JsonConvert.DeserializeObject<T>(content);
         }
 
         protected async Task ThrowIfUnexpectedStatusAsync(HttpResponseMessage response)
@@ -93,7 +92,7 @@ namespace Ixsato.Licence.Client.Infrastructure.BffApi
 
             try
             {
-                return RestApiJsonSerializer.Deserialize<RestApiError>(content)?.Message;
+                return JsonConvert.DeserializeObject<RestApiError>(content)?.Message;
             }
             catch
             {

@@ -6,14 +6,15 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using Ixsato.Licence.Client.Application.Ports;
+using Ixsato.Licence.Client.Infrastructure.Logging;
 
-namespace Ixsato.Licence.Client.Infrastructure.Logging;
+namespace Ixsato.Licence.Client.Infrastructure.Storage;
 
 /// <summary>
 /// Logs without blocking: callers enqueue into a bounded queue and one background thread writes
 /// batches to local files.
 /// </summary>
-public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
+public sealed class LicenceLogger : ILicenceLogger, IDisposable
 {
     private readonly BlockingCollection<LogEntry> _queue;
     private readonly Thread _writerThread;
@@ -39,8 +40,8 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         get
         {
             // The pattern is expanded again on every write, so a {timestamp} placeholder gives a
-            // new file name each second.
-            var pattern = _settings.LogFilePattern
+            // new file name each second, and {0} the day's date.
+            var pattern = string.Format(_settings.LogFilePattern, DateTime.UtcNow)
                 .Replace("{appId}", _appId.ToString())
                 .Replace("{version}", _settings.Version)
                 .Replace("{timestamp}", DateTime.UtcNow.ToString("yyyyMMdd_HHmmss"))
@@ -49,14 +50,14 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         }
     }
 
-    public LicenceFileLogger(int appId, LicenceLoggerSettings? settings = null)
+    public LicenceLogger(int appId = 0, LicenceLoggerSettings? settings = null)
     {
         _appId = appId;
         _settings = settings ?? LicenceLoggerSettings.Default;
-        _logDirectory = _settings.LogDirectory;
+        _logDirectory = _settings.LogDirectory ?? LicenceManager.LogsDirectoryPath;
         _minimumLevel = _settings.MinimumLevel;
         InitializeMutexName();
-        _queue = new BlockingCollection<LogEntry>(_settings.QueueCapacity);
+        _queue = new BlockingCollection<LogEntry>(_settings.MaxQueueSize);
         // The verbose trigger file lives in a Settings folder next to the log directory, not
         // inside it.
         _verboseTriggerPath = Path.Combine(
@@ -76,7 +77,7 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
     {
         string computerName;
         string osVersion;
-        lock (typeof(LicenceFileLogger))
+        lock (typeof(LicenceLogger))
         {
             computerName = Environment.MachineName;
             osVersion = Environment.OSVersion.ToString();
@@ -179,11 +180,11 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         {
             try
             {
-                // The take times out after WriteIntervalMs so a part-filled buffer is still
+                // The take times out after FlushIntervalMs so a part-filled buffer is still
                 // written when traffic stops.
-                if (!_queue.TryTake(out var entry, _settings.WriteIntervalMs))
+                if (!_queue.TryTake(out var entry, _settings.FlushIntervalMs))
                 {
-                    if (buffer.Count > 0 && (DateTime.UtcNow - lastWrite).TotalMilliseconds >= _settings.WriteIntervalMs)
+                    if (buffer.Count > 0 && (DateTime.UtcNow - lastWrite).TotalMilliseconds >= _settings.FlushIntervalMs)
                     {
                         // The buffer is copied and cleared before writing, so an exception in one
                         // entry drops the rest of that batch instead of retrying it forever.
@@ -197,9 +198,9 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
 
                 buffer.Add(entry!);
 
-                // A batch is written when it reaches BufferSize or WriteIntervalMs after the last
+                // A batch is written when it reaches BufferSize or FlushIntervalMs after the last
                 // write, whichever comes first.
-                if (buffer.Count >= _settings.BufferSize || (DateTime.UtcNow - lastWrite).TotalMilliseconds >= _settings.WriteIntervalMs)
+                if (buffer.Count >= _settings.BufferSize || (DateTime.UtcNow - lastWrite).TotalMilliseconds >= _settings.FlushIntervalMs)
                 {
                     var pending = buffer.ToArray();
                     buffer.Clear();
@@ -274,7 +275,7 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         }
 
         // Offline guarantee: local files only — never call cloud or remote services
-        lock (typeof(LicenceFileLogger))
+        lock (typeof(LicenceLogger))
         {
             File.AppendAllText(filePath, entryText.ToString() + Environment.NewLine, Encoding.UTF8);
         }
@@ -282,9 +283,9 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
 
     private void CleanupOldFiles()
     {
-        // Deletes files older than RetentionHours, at most once an hour. A file that cannot be
+        // Deletes files older than RetentionDays, at most once an hour. A file that cannot be
         // deleted ends the pass early.
-        var cutoff = DateTime.UtcNow.AddHours(-_settings.RetentionHours);
+        var cutoff = DateTime.UtcNow.AddDays(-_settings.RetentionDays);
         if ((DateTime.UtcNow - _lastCleanup).TotalHours < 1)
             return; // Run cleanup at most once per hour
 
@@ -343,7 +344,7 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
 public static class LicenceLoggerFactory
 {
     private static readonly object _lock = new();
-    private static LicenceFileLogger? _logger;
+    private static LicenceLogger? _logger;
 
     public static ILicenceLogger Logger => _logger ?? throw new InvalidOperationException("Logger not initialized. Call LicenceLoggerFactory.Initialize() first.");
 
@@ -354,7 +355,7 @@ public static class LicenceLoggerFactory
         lock (_lock)
         {
             if (_logger != null) return;
-            _logger = new LicenceFileLogger(applicationId, settings);
+            _logger = new LicenceLogger(applicationId, settings);
         }
     }
 

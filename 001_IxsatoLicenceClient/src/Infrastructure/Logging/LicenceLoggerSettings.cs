@@ -1,3 +1,5 @@
+using Ixsato.Licence.Client.Application.Ports;
+
 namespace Ixsato.Licence.Client.Infrastructure.Logging
 {
     public class LicenceLoggerSettings
@@ -9,6 +11,11 @@ namespace Ixsato.Licence.Client.Infrastructure.Logging
         public string VerboseTriggerFileName { get; set; }
         public string LogFilePattern { get; set; }
         public string LogDirectory { get; set; }
+        public string Version { get; set; }
+        public LogLevel MinimumLevel { get; set; }
+        public int FlushTimeoutMs { get; set; }
+        public int EnqueueTimeoutMs { get; set; }
+        public int BufferSize { get; set; }
         /// <summary>
         /// A new instance on each access, so callers can change it freely. 10 * 1024 * 1024 =
         /// 10,485,760 bytes. LogFilePattern takes the date as {0} in yyyy-MM-dd form, and
@@ -21,7 +28,12 @@ namespace Ixsato.Licence.Client.Infrastructure.Logging
             FlushIntervalMs = 5000,
             MaxQueueSize = 10000,
             VerboseTriggerFileName = "licence.verbose.enable.txt",
-            LogFilePattern = "NewLicenceSystem_{0:yyyy-MM-dd}.log"
+            LogFilePattern = "NewLicenceSystem_{0:yyyy-MM-dd}.log",
+            Version = string.Empty,
+            MinimumLevel = LogLevel.Debug,
+            FlushTimeoutMs = 5000,
+            EnqueueTimeoutMs = 100,
+            BufferSize = 100
         };
     }
 }

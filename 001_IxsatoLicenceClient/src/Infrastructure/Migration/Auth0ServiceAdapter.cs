@@ -11,15 +11,25 @@ using System.Threading.Tasks;
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Models;
 
-namespace Ixsato.Licence.Client.Infrastructure.Migration;
+namespace Ixsato.Licence.Client.Infrastructure.Security;
 
 /// <summary>
 /// Signs the user in through the system browser with the authorization-code flow and PKCE, catching
 /// the redirect on a local HttpListener, and turns every failure into an unsuccessful result
 /// instead of throwing.
 /// </summary>
-public class Auth0ServiceAdapter : IAuth0Service
+public class Auth0Service : IAuth0Service
 {
+    private readonly string _clientId;
+
+    /// <summary>
+    /// Only the client id is kept: the Auth0 URL comes with each call, from the migration settings.
+    /// </summary>
+    public Auth0Service(int appId, string clientId, string domain, string audience)
+    {
+        _clientId = clientId;
+    }
+
     public async Task<Auth0TokenResult> AuthenticateWithBrowserAsync(
         string auth0BaseUrl,
         string redirectUrl,
@@ -135,7 +145,7 @@ public class Auth0ServiceAdapter : IAuth0Service
         var content = new FormUrlEncodedContent(new[]
         {
             new KeyValuePair<string?, string?>("grant_type", "refresh_token"),
-            new KeyValuePair<string?, string?>("client_id", "YOUR_AUTH0_CLIENT_ID"),
+            new KeyValuePair<string?, string?>("client_id", _clientId),
             new KeyValuePair<string?, string?>("refresh_token", refreshToken)
         });
 
@@ -179,7 +189,7 @@ public class Auth0ServiceAdapter : IAuth0Service
         var content = new FormUrlEncodedContent(new[]
         {
             new KeyValuePair<string?, string?>("grant_type", "authorization_code"),
-            new KeyValuePair<string?, string?>("client_id", "YOUR_AUTH0_CLIENT_ID"),
+            new KeyValuePair<string?, string?>("client_id", _clientId),
             new KeyValuePair<string?, string?>("code_verifier", codeVerifier),
             new KeyValuePair<string?, string?>("code", code),
             new KeyValuePair<string?, string?>("redirect_uri", redirectUrl)
@@ -222,7 +232,7 @@ public class Auth0ServiceAdapter : IAuth0Service
         var parts = new[]
         {
             $"{auth0BaseUrl}/authorize?response_type=code",
-            "client_id=YOUR_AUTH0_CLIENT_ID",
+            $"client_id={_clientId}",
             $"audience={audience}",
             "scope=openid%20profile%20offline_access",
             $"redirect_uri={Uri.EscapeDataString(redirectUrl)}",

@@ -1,27 +1,36 @@
 using System;
 using System.IO;
+using System.Linq;
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Models;
 
-namespace Ixsato.Licence.Client.Infrastructure.Migration;
+namespace Ixsato.Licence.Client.Infrastructure.Networking.Providers;
 
 /// <summary>
 /// Reads key=value lines from LicenceManagerConfig.lmc in the data directory and caches the parsed
 /// result until the file's last-write time changes.
 /// </summary>
-public class MigrationConfigFileProvider : IMigrationConfigProvider
+public class MigrationConfigProvider : IMigrationConfigProvider
 {
     private readonly string _configFilePath;
     private MigrationConfig? _cachedConfig;
     private DateTime _lastReadUtc;
 
-    public MigrationConfigFileProvider(string dataDirectoryPath)
+    public MigrationConfigProvider(string dataDirectoryPath)
     {
         _configFilePath = Path.Combine(dataDirectoryPath, "LicenceManagerConfig.lmc");
     }
 
-    public bool IsConfigPresent => true;
+    /// <summary>
+    /// The data directory is fileRoot when it is set, else the one holding the token file.
+    /// </summary>
+    public MigrationConfigProvider(int appId, string? fileRoot)
+        : this(string.IsNullOrEmpty(fileRoot) ? LicenceManager.SourceDirectoryPath : fileRoot)
+    {
+    }
+
+    public bool IsConfigPresent => File.Exists(_configFilePath);
 
     public MigrationConfig GetConfig()
     {
@@ -40,9 +49,14 @@ public class MigrationConfigFileProvider : IMigrationConfigProvider
         return _cachedConfig;
     }
 
+    /// <summary>
+    /// The first entry for this email (case-insensitive) and app id names the target; a user with
+    /// no entry stays on Legacy.
+    /// </summary>
     public MigrationTarget GetTargetForUser(string email, int appId)
     {
-        return MigrationTarget.LicenceServer;
+        var entry = GetConfig().Entries.FirstOrDefault(e => e.AppId == appId && string.Equals(e.Email, email, StringComparison.OrdinalIgnoreCase));
+        return entry?.Target ?? MigrationTarget.Legacy;
     }
 
     internal static MigrationConfig ParseConfigFile(string filePath)
@@ -73,6 +87,18 @@ public class MigrationConfigFileProvider : IMigrationConfigProvider
                 config.TenDukeUrl = tenDukeUrl;
             else if (TryParseKeyValue(trimmed, "Auth0BaseUrl", out var auth0BaseUrl))
                 config.Auth0BaseUrl = auth0BaseUrl;
+            else if (TryParseKeyValue(trimmed, "BffBaseUrl", out var bffBaseUrl))
+                config.BffBaseUrl = bffBaseUrl;
+            else if (TryParseKeyValue(trimmed, "RedirectUrl", out var redirectUrl))
+                config.RedirectUrl = redirectUrl;
+            else if (TryParseKeyValue(trimmed, "MigrationEntry", out var migrationEntry))
+            {
+                // "MigrationEntry = email;appId;target", e.g. "MigrationEntry = a@b.c;1000;TenDuke".
+                // An entry whose app id or target does not parse is skipped.
+                var parts = migrationEntry.Split(';');
+                if (parts.Length == 3 && int.TryParse(parts[1].Trim(), out var entryAppId) && Enum.TryParse<MigrationTarget>(parts[2].Trim(), true, out var target))
+                    config.Entries.Add(new MigrationEntry { Email = parts[0].Trim(), AppId = entryAppId, Target = target });
+            }
             else if (TryParseKeyValue(trimmed, "LicenceServerUrl", out var licenceServerUrl))
                 config.LicenceServerUrl = licenceServerUrl;
             else if (TryParseKeyValue(trimmed, "AlmServerUrl", out var almServerUrl))

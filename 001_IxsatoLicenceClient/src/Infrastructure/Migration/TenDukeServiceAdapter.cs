@@ -2,16 +2,64 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Ixsato.Licence.Client.Application.Ports;
+using Ixsato.Licence.Client.Domain.Enums;
+using Ixsato.Licence.Client.Infrastructure.Networking.Providers;
+using RequestResult = Ixsato.Licence.Common.Licence.RequestResult;
 using Newtonsoft.Json;
 
-namespace Ixsato.Licence.Client.Infrastructure.Migration;
+namespace Ixsato.Licence.Client.Infrastructure.Networking.Http;
 
 /// <summary>
 /// Checks licences out of and back into the licensing service with the user's bearer token, using a
 /// new HttpClient for each call.
 /// </summary>
-public class TenDukeServiceAdapter : ITenDukeService
+public class TenDukeService : ITenDukeService
 {
+    private readonly IMigrationConfigProvider _migrationConfig;
+
+    /// <summary>
+    /// Routes users by LicenceManagerConfig.lmc in the default data directory.
+    /// </summary>
+    public TenDukeService()
+        : this(new MigrationConfigProvider(0, null))
+    {
+    }
+
+    public TenDukeService(IMigrationConfigProvider migrationConfig)
+    {
+        _migrationConfig = migrationConfig;
+    }
+
+    public bool IsTenDukeRoutedUser(string email, int appId)
+    {
+        return _migrationConfig.GetTargetForUser(email, appId) == MigrationTarget.TenDuke;
+    }
+
+    /// <summary>
+    /// Every process start of a routed user goes through the licence check.
+    /// </summary>
+    public bool RequireValidationForProcessExecution(string apiKey)
+    {
+        return true;
+    }
+
+    /// <summary>
+    /// No earlier validation failure is kept, so a refused refresh is never excused by one.
+    /// </summary>
+    public bool TryGetLastValidationFailure(string apiKey, RequestResult result, out string? failure)
+    {
+        failure = null;
+        return false;
+    }
+
+    /// <summary>
+    /// A first run with a refused or unreachable licence server stays closed.
+    /// </summary>
+    public bool AllowFirstRunOpenOnValidationFailure()
+    {
+        return false;
+    }
+
     public async Task<bool> CheckoutLicenceAsync(
         string tenDukeUrl,
         string accessToken,

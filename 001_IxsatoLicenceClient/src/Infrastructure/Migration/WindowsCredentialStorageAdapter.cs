@@ -3,13 +3,13 @@ using System.Runtime.InteropServices;
 using System.Text;
 using Ixsato.Licence.Client.Application.Ports;
 
-namespace Ixsato.Licence.Client.Infrastructure.Migration;
+namespace Ixsato.Licence.Client.Infrastructure.Security;
 
 /// <summary>
 /// Keeps token strings as generic credentials in the Windows credential store, keyed by target name
 /// and encoded as UTF-16.
 /// </summary>
-public class WindowsCredentialStorageAdapter : ICredentialStorage
+public class CredentialStorage : ICredentialStorage
 {
     public void Store(string key, string value)
     {

@@ -5,8 +5,8 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http;
 /// </summary>
 public enum HttpVerbs
 {
-    Get,
-    Post,
-    Put,
-    Delete
+    GET,
+    POST,
+    PUT,
+    DELETE
 }

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using Ixsato.Licence.Client.Application.Ports;
-using Ixsato.Licence.Client.Application.Constants;
-using Ixsato.Licence.Client.Application.Exceptions;
+using Ixsato.Licence.Client.Domain.Exceptions;
 using Newtonsoft.Json;
 
 namespace Ixsato.Licence.Client.Infrastructure.Api.Http

@@ -1,31 +1,39 @@
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Models;
 using Ixsato.Licence.Client.Infrastructure.Api.Http;
-using Ixsato.Licence.Client.Infrastructure.Api.Http.Json;
+using Ixsato.Licence.Client.Infrastructure.BffApi;
+using Ixsato.Licence.Client.Infrastructure.Networking.Providers;
 using System;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace Ixsato.Licence.Client.Infrastructure.BffApi.LoginSessions
+namespace Ixsato.Licence.Client.Infrastructure.Networking.Http
 {
-    public class LoginSessionsApiServiceAdapter : BffApiClientBase, ILoginSessionsApiService
+    public class LoginSessionsApiService : BffApiClientBase, ILoginSessionsApiService
     {
         private readonly IMigrationConfigProvider _migrationConfigProvider;
         /// <summary>
         /// A non-null URL from the config provider wins over the options URL.
         /// </summary>
-        protected override string BaseUrl => _migrationConfigProvider?.LoginApiUrl ?? Options.BaseUrl;
+        protected override string BaseUrl => _migrationConfigProvider?.GetConfig().BffBaseUrl ?? Options.BaseUrl;
 
         /// <summary>
-        /// The base constructor throws when options is null, so a value must be passed despite the
-        /// default.
+        /// Reads the backend URL from LicenceManagerConfig.lmc in the default data directory.
         /// </summary>
-        public LoginSessionsApiServiceAdapter(
+        public LoginSessionsApiService()
+            : this(new MigrationConfigProvider(0, null))
+        {
+        }
+
+        /// <summary>
+        /// With no options, the UAT endpoint is the fallback for a missing BffBaseUrl.
+        /// </summary>
+        public LoginSessionsApiService(
             IMigrationConfigProvider migrationConfigProvider,
             BffApiOptions options = null,
             IHttpClient httpClient = null)
-            : base(options, httpClient)
+            : base(options ?? BffApiOptions.CreateUat(), httpClient)
         {
             _migrationConfigProvider = migrationConfigProvider
                 ?? throw new ArgumentNullException(nameof(migrationConfigProvider));
@@ -84,14 +92,14 @@ namespace Ixsato.Licence.Client.Infrastructure.BffApi.LoginSessions
             if (payload == null)
                 return null;
 
-            var status = LoginSessionExchangeStatus.Pending;
+            var status = LoginSessionStatus.Pending;
 
             // Enum names are matched case-insensitively. An unparsable or null status falls back
             // to Pending.
             if (!Enum.TryParse(payload.Status, true, out status))
                 status = payload.Status == "approved"
-                    ? LoginSessionExchangeStatus.Approved
-                    : LoginSessionExchangeStatus.Pending;
+                    ? LoginSessionStatus.Authenticated
+                    : LoginSessionStatus.Pending;
 
             return new ExchangePollingTokenResponse
             {
