@@ -1,5 +1,3 @@
-using RequestResult = Ixsato.Licence.Common.Licence.RequestResult;
-
 namespace Ixsato.Licence.Client.Application.Ports;
 
 /// <summary>

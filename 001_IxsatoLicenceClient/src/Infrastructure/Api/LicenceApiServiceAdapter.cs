@@ -22,7 +22,7 @@ public class LicenceApiService : RestClientBase, ILicenceApiService
   public async Task<byte[]> GetLicenceTokenAsync(Token token, int appId, LicenceType licenceType)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/downloadToken"),
+      UrlPath.Of("api/" + token.UserId + "/licence/downloadToken"),
       QuerySegment.With(Field.Token, token.AccessToken),
       QuerySegment.With(Field.AppId, appId),
       QuerySegment.With(Field.LicenceType, (int)licenceType));
@@ -33,7 +33,7 @@ public class LicenceApiService : RestClientBase, ILicenceApiService
   public async Task<LicenceType[]> GetAccessibleLicenceTypeAsync(Token token, int appId)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/accessibleLicenceTypes"),
+      UrlPath.Of("api/" + token.UserId + "/licence/accessibleLicenceTypes"),
       QuerySegment.With(Field.Token, token.AccessToken),
       QuerySegment.With(Field.AppId, appId));
 
@@ -47,7 +47,7 @@ public class LicenceApiService : RestClientBase, ILicenceApiService
   public async Task UseSharedLicenceAsync(Token token, int appId, DateTime expirationDate)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/useSharedLicence"),
+      UrlPath.Of("api/" + token.UserId + "/licence/useSharedLicence"),
       QuerySegment.With(Field.Token, token.AccessToken));
 
     var parameters = new NameValueCollection
@@ -66,7 +66,7 @@ public class LicenceApiService : RestClientBase, ILicenceApiService
   public async Task ReleaseSharedLicenceAsync(Token token, int appId)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/releaseSharedLicence"),
+      UrlPath.Of("api/" + token.UserId + "/licence/releaseSharedLicence"),
       QuerySegment.With(Field.Token, token.AccessToken));
 
     var parameters = new NameValueCollection
@@ -84,7 +84,7 @@ public class LicenceApiService : RestClientBase, ILicenceApiService
   public async Task<LicenceInfo> CreateHardwareLicenceAsync(Token token, int orderId, string hardwareId, string hardwareName)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/createHardwareLicence"),
+      UrlPath.Of("api/" + token.UserId + "/licence/createHardwareLicence"),
       QuerySegment.With(Field.Token, token.AccessToken));
 
     var parameters = new NameValueCollection

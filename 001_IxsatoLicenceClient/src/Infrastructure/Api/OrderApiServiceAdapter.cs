@@ -17,7 +17,7 @@ public class OrderApiService : RestClientBase, IOrderApiService
   public async Task<OrderData[]> GetAsync(Token token, string[]? userIds = null)
   {
     var url = GetLibraryApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/orders"),
+      UrlPath.Of("api/" + token.UserId + "/orders"),
       QuerySegment.With(Field.Token, token.AccessToken));
 
     var parameters = new NameValueCollection();

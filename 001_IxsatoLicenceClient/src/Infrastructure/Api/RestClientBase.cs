@@ -48,7 +48,7 @@ namespace Ixsato.Licence.Client.Infrastructure.Api
 
       //add token to header
       if (token != null)
-        request.AddHeader("Token", token.Content);
+        request.AddHeader("Token", token.AccessToken);
 
       return await request.ExecuteAsync<T>();
     }
@@ -77,7 +77,7 @@ namespace Ixsato.Licence.Client.Infrastructure.Api
 
       //add token to header
       if (token != null)
-        request.AddHeader("Token", token.Content);
+        request.AddHeader("Token", token.AccessToken);
 
       return await request.ExecuteAsync<T>();
     }
@@ -92,7 +92,7 @@ namespace Ixsato.Licence.Client.Infrastructure.Api
 
       //add token to header
       if (token != null)
-        request.AddHeader("Token", token.Content);
+        request.AddHeader("Token", token.AccessToken);
 
       return await request.ExecuteAsync<T>();
     }
@@ -106,7 +106,7 @@ namespace Ixsato.Licence.Client.Infrastructure.Api
 
       //add token to header
       if (token != null)
-        request.AddHeader("Token", token.Content);
+        request.AddHeader("Token", token.AccessToken);
 
       return await request.ExecuteAsync<T>();
     }

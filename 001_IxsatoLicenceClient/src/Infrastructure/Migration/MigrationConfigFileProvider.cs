@@ -32,6 +32,8 @@ public class MigrationConfigProvider : IMigrationConfigProvider
 
     public bool IsConfigPresent => File.Exists(_configFilePath);
 
+    public string? LoginApiUrl => GetConfig().BffBaseUrl;
+
     public MigrationConfig GetConfig()
     {
         // A missing file gives an empty default config and leaves the cache as it is.

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Infrastructure.Networking.Providers;
-using RequestResult = Ixsato.Licence.Common.Licence.RequestResult;
 using Newtonsoft.Json;
 
 namespace Ixsato.Licence.Client.Infrastructure.Networking.Http;

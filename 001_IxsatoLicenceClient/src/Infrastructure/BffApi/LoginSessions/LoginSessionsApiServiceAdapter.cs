@@ -16,7 +16,7 @@ namespace Ixsato.Licence.Client.Infrastructure.Networking.Http
         /// <summary>
         /// A non-null URL from the config provider wins over the options URL.
         /// </summary>
-        protected override string BaseUrl => _migrationConfigProvider?.GetConfig().BffBaseUrl ?? Options.BaseUrl;
+        protected override string BaseUrl => _migrationConfigProvider?.LoginApiUrl ?? Options.BaseUrl;
 
         /// <summary>
         /// Reads the backend URL from LicenceManagerConfig.lmc in the default data directory.
