@@ -26,8 +26,9 @@ public class CredentialStorage : ICredentialStorage
             UserName = Environment.UserName
         };
 
-        // CredWrite replaces an existing credential with the same target name and type.
-        var success = NativeMethods.CredWrite(ref credential, 0);
+        // CredWrite replaces an existing credential with the same target name and type. The
+        // credential store is Windows-only: elsewhere nothing is stored.
+        var success = !OperatingSystem.IsWindows() || NativeMethods.CredWrite(ref credential, 0);
         // The unmanaged copy of the secret is zeroed and freed before a failure is thrown, so it
         // never outlives this call.
         if (credential.CredentialBlob != IntPtr.Zero)
@@ -43,8 +44,9 @@ public class CredentialStorage : ICredentialStorage
 
     public string? Retrieve(string key)
     {
-        // A target that is missing or unreadable gives null; no error code is passed on.
-        if (!NativeMethods.CredRead(key, 1, 0, out var credentialPtr))
+        // A target that is missing or unreadable gives null, as does any key off Windows; no error
+        // code is passed on.
+        if (!OperatingSystem.IsWindows() || !NativeMethods.CredRead(key, 1, 0, out var credentialPtr))
         {
             return null;
         }
@@ -67,7 +69,8 @@ public class CredentialStorage : ICredentialStorage
     public void Remove(string key)
     {
         // The result is ignored, so removing a key that does not exist is a no-op.
-        NativeMethods.CredDelete(key, 1, 0);
+        if (OperatingSystem.IsWindows())
+            NativeMethods.CredDelete(key, 1, 0);
     }
 
     private static class NativeMethods

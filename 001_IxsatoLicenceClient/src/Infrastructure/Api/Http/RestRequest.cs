@@ -128,8 +128,8 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http
         throw new ApiException(error.Type, error.StatusCode, $"{httpResponse.ReasonPhrase}:{error.Message}");
       }
 
-      // Bytes are returned whatever the status code, with no error check.
-      if (typeof(T) == typeof(byte[]))
+      // Bytes are returned on success; an error status is read and thrown as below.
+      if (typeof(T) == typeof(byte[]) && httpResponse.IsSuccessStatusCode)
       {
         return (T)(object)await httpResponse.Content.ReadAsByteArrayAsync();
       }
