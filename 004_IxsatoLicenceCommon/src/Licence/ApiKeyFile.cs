@@ -41,6 +41,11 @@ public partial class ApiKeyFile
         _fileInfo = new FileInfo(filePath);
 
         StartFileWatcher();
+
+        if (_fileInfo.Exists)
+        {
+            UpdateFromFile();
+        }
     }
 
     #endregion
@@ -99,7 +104,6 @@ public partial class ApiKeyFile
                                     | NotifyFilters.CreationTime
                                     | NotifyFilters.DirectoryName
                                     | NotifyFilters.FileName
-                                    | NotifyFilters.LastAccess
                                     | NotifyFilters.LastWrite
                                     | NotifyFilters.Security
                                     | NotifyFilters.Size;
@@ -185,11 +189,17 @@ public partial class ApiKeyFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     private ApiKey? ReadFile()
     {
-        var stream = File.OpenRead(_fileInfo!.FullName);
-        var result = Deserialize(stream);
-        stream.Close();
-
-        return result;
+        // A missing, half-written or unreadable file gives null, as in TokenFile, so the watcher
+        // keeps running and the last key read stays.
+        try
+        {
+            using var stream = File.OpenRead(_fileInfo!.FullName);
+            return Deserialize(stream);
+        }
+        catch
+        {
+            return null;
+        }
     }
 
     #endregion

@@ -55,6 +55,11 @@ public partial class LicenceFile
 
         StartFileWatcher();
 
+        if (_fileInfo.Exists)
+        {
+            UpdateFromFile();
+        }
+
         if (!OperatingSystem.IsWindows())
         {
             return;
@@ -135,7 +140,6 @@ public partial class LicenceFile
                                     | NotifyFilters.CreationTime
                                     | NotifyFilters.DirectoryName
                                     | NotifyFilters.FileName
-                                    | NotifyFilters.LastAccess
                                     | NotifyFilters.LastWrite
                                     | NotifyFilters.Security
                                     | NotifyFilters.Size;
@@ -351,8 +355,17 @@ public partial class LicenceFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     private LicenceFile? ReadFile()
     {
-        using var stream = _fileInfo.OpenRead();
-        return Deserialize(stream);
+        // A missing, half-written or unreadable file gives null, as in TokenFile, so the watcher
+        // keeps running and the last licence read stays.
+        try
+        {
+            using var stream = _fileInfo.OpenRead();
+            return Deserialize(stream);
+        }
+        catch
+        {
+            return null;
+        }
     }
 
     #endregion
