@@ -48,9 +48,19 @@ public partial class LicenceFile
         _lock = @lock;
         _fileInfo = new FileInfo(filePath);
 
+        if (!_fileInfo.Directory!.Exists)
+        {
+            return;
+        }
+
         StartFileWatcher();
 
-        if (!_fileInfo.Directory!.Exists)
+        if (_fileInfo.Exists)
+        {
+            UpdateFromFile();
+        }
+
+        if (!OperatingSystem.IsWindows())
         {
             return;
         }
@@ -130,7 +140,6 @@ public partial class LicenceFile
                                     | NotifyFilters.CreationTime
                                     | NotifyFilters.DirectoryName
                                     | NotifyFilters.FileName
-                                    | NotifyFilters.LastAccess
                                     | NotifyFilters.LastWrite
                                     | NotifyFilters.Security
                                     | NotifyFilters.Size;
@@ -182,6 +191,13 @@ public partial class LicenceFile
             var stream = new MemoryStream();
             Serialize(stream, this);
 
+            if (!OperatingSystem.IsWindows())
+            {
+                _fileInfo.Directory?.Create();
+                using var file = _fileInfo.Open(FileMode.OpenOrCreate);
+                file.Write(stream.GetBuffer(), 0, (int)stream.Length);
+                return;
+            }
 
             var fileSecurity = new FileSecurity();
 
@@ -339,8 +355,17 @@ public partial class LicenceFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     private LicenceFile? ReadFile()
     {
-        using var stream = _fileInfo.OpenRead();
-        return Deserialize(stream);
+        // A missing, half-written or unreadable file gives null, as in TokenFile, so the watcher
+        // keeps running and the last licence read stays.
+        try
+        {
+            using var stream = _fileInfo.OpenRead();
+            return Deserialize(stream);
+        }
+        catch
+        {
+            return null;
+        }
     }
 
     #endregion
