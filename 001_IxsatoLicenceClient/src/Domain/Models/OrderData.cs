@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace Ixsato.Licence.Client.Domain.Models
 {
     /// <summary>Dados de um pedido de licenças (listagem de encomendas).</summary>
-    public class OrderData
+    public partial class OrderData
     {
         /// <summary>Identificador do pedido.</summary>
         public Int32 Id { get; set; }
