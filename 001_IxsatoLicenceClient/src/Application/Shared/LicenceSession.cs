@@ -106,7 +106,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         public string Auth0Email { get => _auth0Email; set => _auth0Email = value; }
         public bool UseApiKey { get => _useApiKey; set => _useApiKey = value; }
 
-        public string Login => Token != null ? Token.UserLogin : "";
+        public string Login => Token != null ? Token.UserMail : "";
         /// <summary>
         /// With no token, the expiration reads as one day in the past, so any date comparison
         /// treats the session as expired.
@@ -123,7 +123,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         public LicenceType LicenceType => Token != null ? Token.LicenceType : LicenceType.None;
 
         public bool IsBorrowShareLicence => Token != null ? Token.IsBorrowShareLicence : false;
-        public bool IsTrialLicence => Token != null ? Token.LicenceType == LicenceType.Trial : false;
+        public bool IsTrialLicence => (LicenceType is LicenceType.Share or LicenceType.StandAlone) && TryGetCustomField("Type", out var type) && type == "Trial";
         public string UserId => Login;
 
         public bool IsStandAloneToken => Token != null ? Token.Type == TokenType.StandAlone : false;
@@ -227,7 +227,7 @@ namespace Ixsato.Licence.Client.Application.Shared
             // would load it back.
             if (autoSave)
             {
-                _tokenStorage.Save(Token);
+                SaveToken();
             }
         }
 
@@ -238,7 +238,7 @@ namespace Ixsato.Licence.Client.Application.Shared
 
         public LicenceState UpdateLicence(ChangeOrigin changeOrigin)
         {
-            var licence = _licenceStorage.Load();
+            var licence = LoadLicence();
 
             // If nothing is stored, no validation runs and the previous state is returned
             // unchanged.
@@ -255,14 +255,14 @@ namespace Ixsato.Licence.Client.Application.Shared
         {
             // An empty licence is written first, so storage and the in-memory state agree. A later
             // Load then returns the empty licence, not the old one.
-            _licenceStorage.Save(new Domain.Models.Licence());
+            StoreLicence(new Domain.Models.Licence());
             ExecuteValidate(new Domain.Models.Licence(), forceUpdate: true);
             return _licenceState;
         }
 
         public LicenceState UpdateLicenceState(ChangeOrigin changeOrigin)
         {
-            var licence = _licenceStorage.Load();
+            var licence = LoadLicence();
             // The licence is passed on as loaded, even when null, and validation runs without
             // forceUpdate.
             ExecuteValidate(licence);
@@ -271,7 +271,8 @@ namespace Ixsato.Licence.Client.Application.Shared
 
         public void UpdateToken(ChangeOrigin changeOrigin)
         {
-            Token = _tokenStorage.Load();
+            Token = _tokenStorage.Token;
+            IsConnectedFromFileToken = Token != null;
         }
 
         public bool TryGetCustomField(string customFieldName, out string value)
@@ -280,15 +281,15 @@ namespace Ixsato.Licence.Client.Application.Shared
             // overwrites it with the default, which is null for string.
             value = string.Empty;
 
-            var licence = _licenceStorage.Load();
+            var licence = LoadLicence();
 
             if (licence == null)
             {
                 return false;
             }
 
-            // The lookup follows the comparer of the dictionary returned by GetCustomFields.
-            return licence.GetCustomFields().TryGetValue(customFieldName, out value);
+            // The lookup is the validator's, on the licence LoadLicence left loaded.
+            return _validator.TryGetKeyValue(customFieldName, out value);
         }
 
         public string GetSystemState()
@@ -324,10 +325,10 @@ namespace Ixsato.Licence.Client.Application.Shared
         {
             try
             {
-                var licence = _licenceStorage.Load();
-                // Only the validity flag is used, and the other results are discarded. The
-                // tolerance lets small clock differences pass.
-                var (isValid, reason, _, _) = _validator.Validate(licence, GlobalConstants.TolerancyInSeconds, _appId, LicensedItem);
+                var licence = LoadLicence();
+                // LoadLicence leaves the stored licence loaded in the validator, which tells whether
+                // it is licensed.
+                var isValid = licence != null && _validator.IsLicensed;
                 return isValid;
             }
             catch (Exception ex)
@@ -340,7 +341,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         private bool HardwareMatch()
         {
             var licenceHardwareId = SafeGetHardwareId();
-            var currentHardwareId = _validator.GetCurrentHardwareId();
+            var currentHardwareId = _validator.GetHardwareId();
             // This is an ordinal string comparison. A failed read yields an empty string from
             // SafeGetHardwareId.
             return licenceHardwareId == currentHardwareId;
@@ -349,18 +350,20 @@ namespace Ixsato.Licence.Client.Application.Shared
         private bool ExpirationMatch()
         {
             var licenceExpirationDate = SafeGetExpiration();
-            // The last check time is passed as its tick count in decimal text, for example
-            // 638000000000000000.
-            var tokenValidationResult = _validator.Validate(TokenType, LastCheckLicence.Ticks.ToString(), licenceExpirationDate, GlobalConstants.TolerancyInSeconds);
-            return tokenValidationResult.IsValid;
+            // The licence must not have expired, and the clock must not be set back before the last
+            // check; the tolerance lets small clock differences pass.
+            var now = DateTime.Now;
+            var tokenValidationResult = now.AddSeconds(-GlobalConstants.TolerancyInSeconds) <= licenceExpirationDate &&
+                                        now.AddSeconds(GlobalConstants.TolerancyInSeconds) >= LastCheckLicence;
+            return tokenValidationResult;
         }
 
         private string SafeGetHardwareId()
         {
             try
             {
-                var licence = _licenceStorage.Load();
-                return _validator.GetHardwareId(licence);
+                var licence = LoadLicence();
+                return licence != null ? _validator.LicenceHardwareId : string.Empty;
             }
             catch (Exception ex)
             {
@@ -369,12 +372,12 @@ namespace Ixsato.Licence.Client.Application.Shared
             }
         }
 
-        private string SafeGetExpiration()
+        private DateTime SafeGetExpiration()
         {
             try
             {
-                var licence = _licenceStorage.Load();
-                return _validator.GetExpiration(licence);
+                var licence = LoadLicence();
+                return licence != null ? _validator.ExpirationDate : GlobalConstants.EarliestDate;
             }
             catch (Exception ex)
             {

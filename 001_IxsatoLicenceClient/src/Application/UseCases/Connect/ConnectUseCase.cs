@@ -1,5 +1,6 @@
 using Ixsato.Licence.Client.Application.Contracts;
 using Ixsato.Licence.Client.Application.Shared;
+using Ixsato.Licence.Client.Domain.Answers;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Models;
 
@@ -22,7 +23,7 @@ public class ConnectUseCase(LicenceSession session) : IUseCase<ConnectRequest, C
     private async Task<ConnectResponse> ConnectWithApiKeyAsync(string apiKey)
     {
         ChangeOrigin changeOrigin = ChangeOrigin.ApiAuthentication;
-        Token token = await _session.Service.GetTokenByApiKeyAsync(apiKey);
+        Token token = await _session.AuthService.LoginAsync(Authenticate.CreateForApiKey(string.Empty, apiKey, _session.Validator.GetHardwareId()));
         TokenState tokenState = _session.GetTokenState(token, changeOrigin);
 
         // The key is stored only after the token request has returned, so a failing call leaves it
@@ -33,23 +34,23 @@ public class ConnectUseCase(LicenceSession session) : IUseCase<ConnectRequest, C
         _session.SetTemporaryToken(token, tokenState);
         await _session.TokenChangedAsync(token, tokenState, ChangeOrigin.ApiAuthentication);
 
-        _session.LogMessage($"Success: API key ({token.Host}) as {token.Login}");
+        _session.Logger.Info($"Success: API key ({token.Host}) as {token.UserMail}");
 
-        return new ConnectResponse(new Domain.Answers.ConnectionAnswer());
+        return new ConnectResponse(ConnectionAnswer.CreateValid());
     }
 
     private async Task<ConnectResponse> ConnectWithCredentialsAsync(string login, string password)
     {
         ChangeOrigin changeOrigin = ChangeOrigin.Credentials;
-        Token token = await _session.Service.GetTokenByLoginPasswordAsync(login, password);
+        Token token = await _session.AuthService.LoginAsync(Authenticate.CreateForApplication(login, password, _session.Validator.GetHardwareId()));
         TokenState tokenState = _session.GetTokenState(token, changeOrigin);
 
         // Unlike the API key path, no key is stored; it stays null from the start of ExecuteAsync.
         _session.SetTemporaryToken(token, tokenState);
         await _session.TokenChangedAsync(token, tokenState, ChangeOrigin.Credentials);
 
-        _session.LogMessage($"Success: {login} (login/pass on {token.Host})");
+        _session.Logger.Info($"Success: {login} (login/pass on {token.Host})");
 
-        return new ConnectResponse(new Domain.Answers.ConnectionAnswer());
+        return new ConnectResponse(ConnectionAnswer.CreateValid());
     }
 }

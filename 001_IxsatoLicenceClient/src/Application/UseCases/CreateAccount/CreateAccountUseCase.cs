@@ -1,6 +1,6 @@
 using Ixsato.Licence.Client.Application.Contracts;
 using Ixsato.Licence.Client.Application.Shared;
-using Ixsato.Licence.Client.Domain.Answers;
+using Ixsato.Licence.Client.Domain.Models;
 
 namespace Ixsato.Licence.Client.Application.UseCases.CreateAccount;
 public class CreateAccountUseCase(LicenceSession session) : IUseCase<CreateAccountRequest, CreateAccountResponse>
@@ -9,8 +9,8 @@ public class CreateAccountUseCase(LicenceSession session) : IUseCase<CreateAccou
 
     public async Task<CreateAccountResponse> ExecuteAsync(CreateAccountRequest request)
     {
-        // First() throws when the service returns no answer; only the first answer is kept.
-        IEnumerable<CreateAccountAnswer> result = await _session.Service.CreateNewAccountAsync(request.Email);
-        return new CreateAccountResponse(result.First());
+        // A refused request throws; the account is created once the users service takes it.
+        await _session.UserApi.CreateUsersAsync([new CreateUserInfo { Email = request.Email }]);
+        return new CreateAccountResponse(CreateAccountAnswer.CreateValid());
     }
 }

@@ -28,12 +28,19 @@ public class DisconnectUseCase(LicenceSession session) : IUseCase<DisconnectRequ
         await _session.TokenChangedAsync(token, tokenState, changeOrigin);
 
         // Token may be null when nothing was connected, so login and host then log as empty.
-        _session.LogMessage($"Disconnected {token?.Login} from {token?.Host}");
+        _session.Logger.Info($"Disconnected {token?.UserMail} from {token?.Host}");
         if (changeOrigin == ChangeOrigin.UserInitiatedLogout)
         {
-            _session.LogMessage($"Disconnect by user");
+            _session.Logger.Info($"Disconnect by user");
         }
 
-        return new DisconnectResponse();
+        // The session is closed here whatever the licence server answers; a refused logout comes
+        // out as an exception.
+        if (token != null)
+        {
+            await _session.AuthService.LogoutAsync(token);
+        }
+
+        return new DisconnectResponse(DisconnectionAnswer.CreateValid());
     }
 }

@@ -30,7 +30,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.LoadApiKeyFile
                 }
                 catch (IxsatoException value)
                 {
-                    LoggerService.Log(value);
+                    _session.Logger.Error(value.Message, value, value.Context);
                     throw;
                 }
             });

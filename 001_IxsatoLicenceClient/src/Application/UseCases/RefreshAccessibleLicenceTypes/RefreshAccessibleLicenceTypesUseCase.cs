@@ -22,7 +22,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.RefreshAccessibleLicenceTyp
             // The state is captured up front so the error context shows it as it was before the
             // refresh.
             var token = _session.Token;
-            var tokenState = token.TokenState;
+            var tokenState = _session.TokenState;
             // The bypass is handed to the session rather than run here, so the session decides
             // whether and when it runs.
             var controlledBypass = () =>
@@ -34,12 +34,12 @@ namespace Ixsato.Licence.Client.Application.UseCases.RefreshAccessibleLicenceTyp
             {
                 var result = task.Result;
 
-                var answer = new RefreshAccessibleLicenceTypesAnswer(_session.Token, result);
+                var answer = new RefreshAccessibleLicenceTypesAnswer(result);
                 var response = new RefreshAccessibleLicenceTypesResponse(answer);
 
                 // A bad request throws inside the continuation, so the returned task faults with
                 // IxsatoException rather than completing with a failed response.
-                if (result.IsBadRequest)
+                if (!result.Success)
                 {
                     var context =
                         $"RefreshAccessibleLicenceTypesUseCase from {request.ChangeOrigin} TokenState = {tokenState}";

@@ -22,7 +22,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.ReleaseSharedLicence
             // The token state is read before the session calls run, so the error context reports
             // the state the release started from.
             Token token = _session.Token;
-            TokenState tokenState = token.TokenState;
+            TokenState tokenState = _session.TokenState;
             // This runs synchronously, before the release request is created.
             _session.SessionReleaseCheckPostBypass();
             return _session.SessionReleaseCheckCreateGenericTokenFulfillment(AcquismtRelease: true).ContinueWith((Task<RequestResult> task) =>
@@ -31,11 +31,11 @@ namespace Ixsato.Licence.Client.Application.UseCases.ReleaseSharedLicence
                 // have replaced it.
                 Token token2 = _session.Token;
                 RequestResult result = task.Result;
-                ReleaseSharedLicenceAnswer answer = new ReleaseSharedLicenceAnswer(token2, result);
+                ReleaseBorrowedLicenceAnswer answer = new ReleaseBorrowedLicenceAnswer(result);
                 ReleaseSharedLicenceResponse result2 = new ReleaseSharedLicenceResponse(answer);
                 // The answer is built before this check but is discarded when the request fails,
                 // so callers only ever receive answers from non-bad requests.
-                if (result.IsBadRequest)
+                if (!result.Success)
                 {
                     string context = string.Format("ReleaseSharedLicenceUseCase from {0} TokenState = {1}", request.ChangeOrigin, tokenState);
                     throw new IxsatoException(result.ErrorMessage, result.Exception, context);

@@ -14,5 +14,10 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
         public string Message { get; }
 
         public UpdateLicenceAnswer Answer => _answer;
+
+        /// <summary>
+        /// A licence the update found and left for the caller to handle.
+        /// </summary>
+        public Domain.Models.Licence? Licence { get; init; }
     }
 }

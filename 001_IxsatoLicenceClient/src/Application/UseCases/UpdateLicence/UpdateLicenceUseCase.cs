@@ -1,11 +1,11 @@
 using Ixsato.Licence.Client.Presentation.Util;
 using Ixsato.Licence.Client.Application.Constants;
 using Ixsato.Licence.Client.Application.Contracts;
-using Ixsato.Licence.Client.Application.Protocols.Ssl;
 using Ixsato.Licence.Client.Application.Shared;
-using Ixsato.Licence.Client.Application.UseCases.BorrowLicence;
+using Ixsato.Licence.Client.Application.UseCases.BorrowSharedLicence;
 using Ixsato.Licence.Client.Domain.Answers;
 using Ixsato.Licence.Client.Domain.Enums;
+using Ixsato.Licence.Client.Domain.Exceptions;
 using Ixsato.Licence.Client.Domain.Models;
 using Ixsato.Licence.Client.Domain.Protocol;
 using Newtonsoft.Json;
@@ -19,6 +19,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
     public class UpdateLicenceUseCase(LicenceSession session) : IUseCase<UpdateLicenceRequest, UpdateLicenceResponse>
     {
         private readonly LicenceSession _session = session;
+        private PathProvider PathProvider => _session.PathProvider;
 
         public async Task<UpdateLicenceResponse> ExecuteAsync(UpdateLicenceRequest request)
         {
@@ -95,13 +96,13 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                         }
                 }
 
-            UpdateLicenceAnswer updateLicenceAnswer;
+            UpdateLicenceAnswer? updateLicenceAnswer = null;
 
                 //try to update as an electronic licence
             try
                 {
-                    var existingLicence = _session.Protocol.GetValidLicenceFromLocalDir(token.SerialNumber, token);
-                    var availableLicence = _session.Protocol.GetMostSuitableAvailableLicenceFile(productFeatureset.RequestedType, token.SerialNumber, token);
+                    var existingLicence = _session.ServerProtocol.GetValidLicenceFromLocalDir(token.SerialNumber, token);
+                    var availableLicence = _session.ServerProtocol.GetMostSuitableAvailableLicenceFile(productFeatureset.RequestedType, token.SerialNumber, token);
 
                     if (existingLicence != null)
                     {
@@ -135,7 +136,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
 
                             _session.SetLicenceInCache(availableLicence);
 
-                            updateLicenceAnswer = await _session.Protocol.AskUpdateLicenceAsync(RequestedLicenceObject.NoObject);
+                            updateLicenceAnswer = await _session.ServerProtocol.AskUpdateLicenceAsync(RequestedLicenceObject.NoObject);
                             switch (updateLicenceAnswer.Status)
                             {
                                 case UpdateLicenceAnswer.Success:
@@ -154,7 +155,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                                     {
                                         if (availableLicence is not null && availableLicence.RelativeMass > existingLicence.RelativeMass)
                                         {
-                                            availableLicence.Save(availableLicence.GetLicencePath(PathProvider.LicenceDirectoryPath));
+                                            _session.SaveLicence(availableLicence);
                                         }
 
                                         return new UpdateLicenceResponse(updateLicenceAnswer);
@@ -169,8 +170,8 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                     {
                         // Update when the hardware is enabled
 
-                        var licenceUseCase = new BorrowLicenceUseCase(_session);
-                        var licenceAnswer = await licenceUseCase.ExecuteAsync(new BorrowLicenceRequest()
+                        var licenceUseCase = new BorrowSharedLicenceUseCase(_session);
+                        var licenceAnswer = await licenceUseCase.ExecuteAsync(new BorrowSharedLicenceRequest()
                         {
                             TokenAttributes = token.Attributes,
                             LicenceType = existingLicence?.Type ?? productFeatureset.RequestedType
@@ -245,13 +246,15 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                                 // disabled; it is returned for the caller to handle.
                                 return new UpdateLicenceResponse(new UpdateLicenceAnswer()
                                 {
-                                    Status = UpdateLicenceAnswer.OrderNotDefinedInEntitlement,
+                                    Status = UpdateLicenceAnswer.OrderNotDefinedInEntitlement
+                                })
+                                {
                                     Licence = availableLicence
-                                });
+                                };
                             }
                             else
                             {
-                                availableLicence.Save(availableLicence.GetLicencePath(PathProvider.LicenceDirectoryPath));
+                                _session.SaveLicence(availableLicence);
                                 var entitlementResponse =
                                     await _session.ServerProtocol.AskUpdateLicenceAsync(RequestedLicenceObject.EntitlementOrder);
                                 return new UpdateLicenceResponse(entitlementResponse);
@@ -264,13 +267,13 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                             {
                                 // Only a local licence equal to the existing one and ranking
                                 // higher by its operators replaces it.
-                                foreach (var availableLicenceFile in _session.Protocol.GetLicenceFilesFromLocalDir())
+                                foreach (var availableLicenceFile in _session.ServerProtocol.GetLicenceFilesFromLocalDir())
                                 {
                                     if (availableLicenceFile.Licence.IsValidOrUseable(_session.Logger, token) &&
                                         existingLicence == availableLicenceFile.Licence &&
                                         existingLicence < availableLicenceFile.Licence)
                                     {
-                                        availableLicenceFile.Licence.Save(availableLicenceFile.Licence.GetLicencePath(PathProvider.LicenceDirectoryPath));
+                                        _session.SaveLicence(availableLicenceFile.Licence);
                                         var entitlementResponse =
                                             await _session.ServerProtocol.AskUpdateLicenceAsync(RequestedLicenceObject.EntitlementOrder);
                                         return new UpdateLicenceResponse(entitlementResponse);
@@ -288,9 +291,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                         // Null or empty order data ends the update with NoOrderInEntitlement.
                         if (orderData is null || orderData.Length == 0)
                         {
-                            _session.Logger.Log(typeof(Log4NetLogger),
-                                StringLogLevel.INFO.ToString(),
-                                "No entitlement order(s) found");
+                            _session.Logger.Info("No entitlement order(s) found");
                             return new UpdateLicenceResponse(new UpdateLicenceAnswer
                             {
                                 Status = UpdateLicenceAnswer.NoOrderInEntitlement
@@ -304,9 +305,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
 
                         if (filteredOrders.Length <= 0)
                         {
-                            _session.Logger.Log(typeof(Log4NetLogger),
-                                StringLogLevel.INFO.ToString(),
-                                "No matching entitlement order(s) found");
+                            _session.Logger.Info("No matching entitlement order(s) found");
                             return new UpdateLicenceResponse(new UpdateLicenceAnswer
                             {
                                 Status = UpdateLicenceAnswer.NoOrderInEntitlement
@@ -342,12 +341,8 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                                 {
                                     Status = UpdateLicenceAnswer.HardwareIdsDisabled
                                 };
-                                _session.Logger.Log(typeof(Log4NetLogger),
-                                    StringLogLevel.INFO.ToString(),
-                                    "Licence is not assigned to this workstation");
-                                _session.Logger.Log(typeof(Log4NetLogger),
-                                    StringLogLevel.INFO.ToString(),
-                                    updateLicenceAnswer.Status.ToString());
+                                _session.Logger.Info("Licence is not assigned to this workstation");
+                                _session.Logger.Info(updateLicenceAnswer.Status.ToString());
                                 // NO LICENCE COULD BE CREATED - UPDATELICENCEANSWER STAYS
                                 return new UpdateLicenceResponse(updateLicenceAnswer);
                             }
@@ -365,9 +360,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
 
                         if (filteredLicences.Length <= 0)
                         {
-                            _session.Logger.Log(typeof(Log4NetLogger),
-                                StringLogLevel.INFO.ToString(),
-                                "No matching licence found");
+                            _session.Logger.Info("No matching licence found");
                             return new UpdateLicenceResponse(new UpdateLicenceAnswer
                             {
                                 Status = UpdateLicenceAnswer.NoOrderInEntitlement
@@ -388,13 +381,11 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                             {
                                 Status = UpdateLicenceAnswer.NoLicenceInStock
                             };
-                            _session.Logger.Log(typeof(Log4NetLogger),
-                                StringLogLevel.INFO.ToString(),
-                                updateLicenceAnswer.Status.ToString());
+                            _session.Logger.Info(updateLicenceAnswer.Status.ToString());
                             return new UpdateLicenceResponse(updateLicenceAnswer);
                         }
 
-                        Licence licence = _session.CreateLicence(token, licenceGroup, order);
+                        Domain.Models.Licence licence = _session.CreateLicence(token, licenceGroup, order);
 
                         var duration = DateTime.Now - _session.LastLicenceUpdate;
                         // Updates closer than one second apart create the licence but do not save
@@ -420,7 +411,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                                 var compareResult = productFeatureset.CompareTo(licence);
                                 if (compareResult > 0)
                                 {
-                                    licence.Save(licence.GetLicencePath(PathProvider.LicenceDirectoryPath));
+                                    _session.SaveLicence(licence);
                                     _session.LastDynamicLicenceUpdate = DateTime.Now;
                                     updateLicenceAnswer = new UpdateLicenceAnswer
                                     {
@@ -435,8 +426,12 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                         _session.LastLicenceUpdate = DateTime.Now;
                     }
 
-                    // Reached also after a successful save; the Success answer built above is not
-                    // returned.
+                    // Reached also after a successful save, whose Success answer is returned.
+                    if (updateLicenceAnswer?.Status == UpdateLicenceAnswer.Success)
+                    {
+                        return new UpdateLicenceResponse(updateLicenceAnswer);
+                    }
+
                     return new UpdateLicenceResponse(new UpdateLicenceAnswer()
                     {
                         Status = UpdateLicenceAnswer.NoLicenceInStock,
@@ -490,18 +485,14 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                     if (licenceAssigned.Status == EntitleForLicence.EO_Entitlable)
                     {
                         assignConfirmed = true;
-                        _session.Logger.Log(typeof(Log4NetLogger),
-                            StringLogLevel.INFO.ToString(),
-                            "HardwareIdRegistered");
+                        _session.Logger.Info("HardwareIdRegistered");
                     }
                 }
             }
 
             if (!assignConfirmed)
             {
-                _session.Logger.Log(typeof(Log4NetLogger),
-                    StringLogLevel.INFO.ToString(),
-                    "HardwareIdRegistrationFailed");
+                _session.Logger.Info("HardwareIdRegistrationFailed");
             }
         }
     }

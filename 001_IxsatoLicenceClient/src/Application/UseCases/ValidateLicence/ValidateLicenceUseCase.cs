@@ -1,7 +1,7 @@
 using Ixsato.Licence.Client.Application.Constants;
 using Ixsato.Licence.Client.Application.Contracts;
 using Ixsato.Licence.Client.Application.Shared;
-using Ixsato.Licence.Client.Application.UseCases.BorrowLicence;
+using Ixsato.Licence.Client.Application.UseCases.BorrowSharedLicence;
 using Ixsato.Licence.Client.Application.UseCases.UpdateLicence;
 using Ixsato.Licence.Client.Domain.Answers;
 using Ixsato.Licence.Client.Domain.Enums;
@@ -26,6 +26,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
         /// offline, and a borrowed shared licence.
         /// </summary>
         private readonly LicenceSession _session = session;
+        private PathProvider PathProvider => _session.PathProvider;
 
         public async Task<ValidateLicenceResponse> ExecuteAsync(ValidateLicenceRequest request)
         {
@@ -40,9 +41,9 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
             {
                 // A local file licence whose relative mass is missing or not above the
                 // application's mass forces an update even with matching hardware.
-                if (Licence.Current?.Source == LicenceSource.LocalFile)
+                if (Domain.Models.Licence.Current?.Source == LicenceSource.LocalFile)
                 {
-                    var rm = Licence.Current?.RelativeMass;
+                    var rm = Domain.Models.Licence.Current?.RelativeMass;
                     if (rm is null || rm <= AppVersionProvider.CurrentApplicationMass)
                     {
                         return new ValidateLicenceResponse
@@ -66,7 +67,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
             }
 
             // 1. check if there is a local licence
-            Licence validatedLicence = serverProtocol.GetValidLicenceFromLocalDir(token.SerialNumber, token);
+            Domain.Models.Licence validatedLicence = serverProtocol.GetValidLicenceFromLocalDir(token.SerialNumber, token);
 
             bool localLicenceSuccess = true;
             bool validSharedLicenceExists = false;
@@ -111,7 +112,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
                     .DEVICE_CONFIGURATION_HARDWARE_ID_MISSMATCH))
             {
                 // modified device configuration with active licence
-                _session.Logger.LogInformation("Device Configuration mismatch: attributes changed.");
+                _session.Logger.Info("Device Configuration mismatch: attributes changed.");
                 // A null token makes IsValid skip the hardware comparison for a changed device
                 // configuration.
                 localToken = null;
@@ -120,7 +121,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
             if (validatedLicence is null || !validatedLicence.IsValid(_session.Logger, localToken))
             {
                 // check if there is a shared licence left granted
-                Licence.Current = _session.GetBorrowedLicenceFile()?.Licence;
+                Domain.Models.Licence.Current = _session.GetBorrowedLicenceFile()?.Licence;
                 // The borrowed licence becomes the current licence before the cache is read, so
                 // the cache lookup can return it.
                 validatedLicence = _session.GetLicenceFromCache();
@@ -143,8 +144,8 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
 
                 ProductFeatureSet sessionProduct = PathProvider.GetFeatures();
 
-                BorrowLicenceUseCase borrowLicenceUseCase = new BorrowLicenceUseCase(_session);
-                var response = await borrowLicenceUseCase.ExecuteAsync(new BorrowLicenceRequest()
+                BorrowSharedLicenceUseCase borrowLicenceUseCase = new BorrowSharedLicenceUseCase(_session);
+                var response = await borrowLicenceUseCase.ExecuteAsync(new BorrowSharedLicenceRequest()
                 {
                     LicenceType = validatedLicence?.Type ?? sessionProduct.RequestedType,
                     TokenAttributes = localToken?.Attributes ?? validateHardwareAnswer.AttributesTransmitted
@@ -172,7 +173,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
                                 string.Format(LicenseMessages.NoMoreLicencesInUse, response.AvailableLicences,
                                     response.AllLicences);
                             
-                            _session.Logger.LogInformation(msg);
+                            _session.Logger.Info(msg);
                             return new ValidateLicenceResponse
                             {
                                 IsValid = false,
@@ -206,9 +207,9 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
                         }
                     case BorrowLicenceAnswer.LicenceBorrowingWorkstationNotVerified:
                         {
-                            var msg = _session.Protocol.GetMessage(response.Error);
+                            var msg = _session.ServerProtocol.GetMessage(response.Error);
 
-                            _session.Logger.LogInformation(msg);
+                            _session.Logger.Info(msg);
                             return new ValidateLicenceResponse
                             {
                                 IsValid = false,
@@ -218,9 +219,9 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
                         }
                     default:
                         {
-                            var msg = _session.Protocol.GetMessage(response.Error);
+                            var msg = _session.ServerProtocol.GetMessage(response.Error);
 
-                            _session.Logger.LogInformation(msg);
+                            _session.Logger.Info(msg);
                             return new ValidateLicenceResponse
                             {
                                 IsValid = false,
@@ -283,7 +284,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.ValidateLicence
                             {
                                 IsValid = false,
                                 RequiresImmediateUpdate = false,
-                                Message = _session.Protocol.GetMessage(validateSharedLicenceAnswer.Error)
+                                Message = _session.ServerProtocol.GetMessage(validateSharedLicenceAnswer.Exception)
                             };
                         }
                 }
