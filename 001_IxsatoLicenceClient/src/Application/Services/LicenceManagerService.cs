@@ -15,6 +15,7 @@ using Ixsato.Licence.Client.Application.UseCases.VerifyConnection;
 using Ixsato.Licence.Client.Domain.Answers;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Events;
+using Ixsato.Licence.Client.Domain.Exceptions;
 using Ixsato.Licence.Client.Domain.Models;
 using System;
 using System.IO;
@@ -81,7 +82,11 @@ namespace Ixsato.Licence.Client.Application.Services
             _session = new LicenceSession(
                 authService, licenceApi, orderApi, userApi,
                 tokenStorage, licenceStorage, apiKeyStorage,
-                validator, logger, licenceFileParser, configuration);
+                validator, logger, licenceFileParser,
+                configuration.AppId, configuration.ShopURL, configuration.ShopText, configuration.LicensedItem)
+            {
+                Configuration = configuration
+            };
         }
         #region ILicenceManager - Getters
 
@@ -106,7 +111,7 @@ namespace Ixsato.Licence.Client.Application.Services
         public DateTime TrueLicenceExpirationDate { [MethodImpl(MethodImplOptions.NoInlining)] get => _session.TrueLicenceExpirationDate; }
         public string LicenceHardwareId { [MethodImpl(MethodImplOptions.NoInlining)] get => _session.LicenceHardwareId; }
         public LicenceState LicenceState { [MethodImpl(MethodImplOptions.NoInlining)] get => _session.LicenceState; }
-        public string ShopURL { [MethodImpl(MethodImplOptions.NoInlining)] get => _session.ShopURL; }
+        public string ShopURL { [MethodImpl(MethodImplOptions.NoInlining)] get => _session.ShopUrl; }
         public string ShopText { [MethodImpl(MethodImplOptions.NoInlining)] get => _session.ShopText; }
         public int FeatureCode { [MethodImpl(MethodImplOptions.NoInlining)] get => _session.FeatureCode; }
 
@@ -120,9 +125,9 @@ namespace Ixsato.Licence.Client.Application.Services
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<CreateAccountAnswer> CreateAccountAsync(string email)
         {
-            var request = new CreateAccountRequest(email);
-            var response = await _session.CreateAccountUseCase.ExecuteAsync(request);
-            return new CreateAccountAnswer(response.Result);
+            var request = new CreateAccountRequest { Email = email };
+            var response = await new CreateAccountUseCase(_session).ExecuteAsync(request);
+            return response.Answer;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -130,37 +135,35 @@ namespace Ixsato.Licence.Client.Application.Services
         {
             // With both flags false this only connects. Accessible types and licence are left as
             // they were.
-            return await ConnectAndUpdateAsync(new ConnectWithApiKeyRequest(apikey), false, false);
+            return await ConnectAndUpdateAsync(ConnectRequest.WithApiKey(apikey), false, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<ConnectionAnswer> ConnectionAsync(string apikey, bool updateAccessibleLicenceTypes, bool updateLicence)
         {
-            return await ConnectAndUpdateAsync(new ConnectWithApiKeyRequest(apikey), updateAccessibleLicenceTypes, updateLicence);
+            return await ConnectAndUpdateAsync(ConnectRequest.WithApiKey(apikey), updateAccessibleLicenceTypes, updateLicence);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<ConnectionAnswer> ConnectionAsync(string login, string password)
         {
             // Credentials variant of the plain connect; no updates follow.
-            return await ConnectAndUpdateAsync(new ConnectWithCredentialsRequest(login, password), false, false);
+            return await ConnectAndUpdateAsync(ConnectRequest.WithCredentials(login, password), false, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<ConnectionAnswer> ConnectionAsync(string login, string password, bool updateAccessibleLicenceTypes, bool updateLicence)
         {
-            return await ConnectAndUpdateAsync(new ConnectWithCredentialsRequest(login, password), updateAccessibleLicenceTypes, updateLicence);
+            return await ConnectAndUpdateAsync(ConnectRequest.WithCredentials(login, password), updateAccessibleLicenceTypes, updateLicence);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<ConnectionAnswer> VerifConnectionAsync()
         {
             var request = new VerifyConnectionRequest();
-            var response = await _session.VerifyConnectionUseCase.ExecuteAsync(request);
-            var connectionAnswer = new ConnectionAnswer(response.Result);
-            // The answer is first built from the result and then given the full response. Both
-            // steps are needed for the answer to carry the verification data.
-            connectionAnswer.VerifyAndUpdateResponse(response);
+            var response = await new VerifyConnectionUseCase(_session).ExecuteAsync(request);
+            // The answer carries the verification's result.
+            var connectionAnswer = response.Answer;
             return connectionAnswer;
         }
 
@@ -185,8 +188,8 @@ namespace Ixsato.Licence.Client.Application.Services
         public async Task<DisconnectionAnswer> DisconnectAsync()
         {
             var request = new DisconnectRequest();
-            var response = await _session.DisconnectUseCase.ExecuteAsync(request);
-            return new DisconnectionAnswer(response.Result);
+            var response = await new DisconnectUseCase(_session).ExecuteAsync(request);
+            return response.Answer;
         }
 
         #endregion
@@ -202,8 +205,8 @@ namespace Ixsato.Licence.Client.Application.Services
                 throw new LicenceException("Le token n'est pas valide");
 
             var request = new RefreshAccessibleLicenceTypesRequest();
-            var response = await _session.RefreshAccessibleLicenceTypesUseCase.ExecuteAsync(request);
-            return new RefreshAccessibleLicenceTypesAnswer(response.Result);
+            var response = await new RefreshAccessibleLicenceTypesUseCase(_session).ExecuteAsync(request);
+            return response.Answer;
         }
 
         /// <param name="changeOrigin">Origine du changement (API key ou fichier)</param>
@@ -217,33 +220,33 @@ namespace Ixsato.Licence.Client.Application.Services
                 throw new ArgumentException("Cette méthode est réservée aux callbacks PM afterChangeApiKey et afterChangeFile");
 
             var request = new RefreshAccessibleLicenceTypesRequest();
-            var response = await _session.RefreshAccessibleLicenceTypesUseCase.ExecuteAsync(request);
+            var response = await new RefreshAccessibleLicenceTypesUseCase(_session).ExecuteAsync(request);
 
             // The licence update runs only when the refresh succeeded. Its result is ignored, so
             // the returned answer describes only the refresh.
-            if (updateLicence && response.Result.IsSuccess)
+            if (updateLicence && response.Answer.SuccessfullyUpdate)
             {
-                await _session.UpdateLicenceUseCase.ExecuteAsync(new UpdateLicenceRequest());
+                await new UpdateLicenceUseCase(_session).ExecuteAsync(new UpdateLicenceRequest());
             }
 
-            return new RefreshAccessibleLicenceTypesAnswer(response.Result);
+            return response.Answer;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<BorrowSharedLicenceAnswer> BorrowShareLicenceAsync(DateTime expirationDate)
         {
-            var request = new BorrowSharedLicenceRequest(expirationDate);
+            var request = new BorrowSharedLicenceRequest { ExpirationDate = expirationDate };
             // The expiration date is passed through unchanged. Any check on its range happens in
             // the use case.
-            var response = await _session.BorrowSharedLicenceUseCase.ExecuteAsync(request);
-            var borrowAnswer = new BorrowSharedLicenceAnswer(response.Result);
+            var response = await new BorrowSharedLicenceUseCase(_session).ExecuteAsync(request);
+            var borrowAnswer = response.Answer;
 
             // A successful borrow is followed by a licence update so that the session reflects the
             // borrowed licence. The update's result is not checked and does not change
             // borrowAnswer.
-            if (borrowAnswer.Result.IsSuccess)
+            if (borrowAnswer.SuccessfullyBorrow)
             {
-                await _session.UpdateLicenceUseCase.ExecuteAsync(new UpdateLicenceRequest());
+                await new UpdateLicenceUseCase(_session).ExecuteAsync(new UpdateLicenceRequest());
             }
 
             return borrowAnswer;
@@ -253,8 +256,8 @@ namespace Ixsato.Licence.Client.Application.Services
         public async Task<ReleaseBorrowedLicenceAnswer> ReleaseBorrowShareLicenceAsync()
         {
             var request = new ReleaseSharedLicenceRequest();
-            var response = await _session.ReleaseSharedLicenceUseCase.ExecuteAsync(request);
-            return new ReleaseBorrowedLicenceAnswer(response.Result);
+            var response = await new ReleaseSharedLicenceUseCase(_session).ExecuteAsync(request);
+            return response.Answer;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -265,8 +268,8 @@ namespace Ixsato.Licence.Client.Application.Services
                 throw new LicenceException("Le token n'est pas valide");
 
             var request = new UpdateLicenceRequest();
-            var response = await _session.UpdateLicenceUseCase.ExecuteAsync(request);
-            return new UpdateLicenceAnswer(response.Result);
+            var response = await new UpdateLicenceUseCase(_session).ExecuteAsync(request);
+            return response.Answer;
         }
 
         /// <param name="changeOrigin">Origine du changement (API key ou fichier)</param>
@@ -293,8 +296,8 @@ namespace Ixsato.Licence.Client.Application.Services
 
             var request = new UpdateLicenceRequest();
             
-            var response = await _session.UpdateLicenceUseCase.ExecuteAsync(request);
-            return new UpdateLicenceAnswer(response.Result);
+            var response = await new UpdateLicenceUseCase(_session).ExecuteAsync(request);
+            return response.Answer;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -302,9 +305,9 @@ namespace Ixsato.Licence.Client.Application.Services
         {
             // The path is forwarded as given. Missing or unreadable files are reported through the
             // result by the use case rather than checked here.
-            var request = new LoadLicenceFileRequest(filePath);
-            var response = await _session.LoadLicenceFileUseCase.ExecuteAsync(request);
-            return new LoadLicenceFileAnswer(response.Result);
+            var request = new LoadLicenceFileRequest { FilePath = filePath };
+            var response = await new LoadLicenceFileUseCase(_session).ExecuteAsync(request);
+            return response.Answer;
         }
 
         #endregion
@@ -314,16 +317,17 @@ namespace Ixsato.Licence.Client.Application.Services
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<RequestResult> LoadApiKeyFileAsync(string filePath)
         {
-            var request = new LoadApiKeyFileRequest(filePath);
+            var request = new LoadApiKeyFileRequest { FilePath = filePath };
             // The raw RequestResult is returned without being wrapped in an answer type, unlike
             // the other operations.
-            var response = await _session.LoadApiKeyFileUseCase.ExecuteAsync(request);
-            return response.Result;
+            var response = await new LoadApiKeyFileUseCase(_session).ExecuteAsync(request);
+            return response.ToRequestResult();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CheckConnection()
         {
+            _session.CheckSessionState();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -332,8 +336,8 @@ namespace Ixsato.Licence.Client.Application.Services
             var answer = await ConnectionAsync(apiKey);
             // The connection is made with both update flags false. The caller gets an exception
             // carrying the server's message when the resulting token state cannot operate.
-            if (!answer.TokenState.CanOperate())
-                throw new LicenceNotActiveException(answer.Message);
+            if (!TokenState.CanOperate())
+                throw new LicenceNotActiveException(answer.Exception?.Message!);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -395,13 +399,13 @@ namespace Ixsato.Licence.Client.Application.Services
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async Task<ConnectionAnswer> ConnectAndUpdateAsync(Ixsato.Licence.Client.Application.UseCases.Connect.ConnectRequest request, bool updateTypes, bool updateLicence)
         {
-            var response = await _session.ConnectUseCase.ExecuteAsync(request);
-            var connectionAnswer = new ConnectionAnswer(response.Result);
+            var response = await new ConnectUseCase(_session).ExecuteAsync(request);
+            var connectionAnswer = response.Answer;
 
-            // Only ConnectionResult.Success lets the follow-up updates run. Any other result
+            // Only a successful connection lets the follow-up updates run. Any other result
             // returns the answer with no further calls. When both flags are set, the accessible
             // types are refreshed before the licence is updated.
-            bool success = response.Result.OperationResult == Ixsato.Licence.Client.Domain.Enums.ConnectionResult.Success;
+            bool success = connectionAnswer.SuccessfullyConnected;
 
             if (updateTypes && success)
             {
@@ -430,18 +434,17 @@ namespace Ixsato.Licence.Client.Application.Services
             Diag("===== VerifyAndUpdateAsync START =====");
 
             var request = new VerifyConnectionRequest();
-            var response = await _session.VerifyConnectionUseCase.ExecuteAsync(request);
-            var connectionAnswer = new ConnectionAnswer(response.Result);
-            connectionAnswer.VerifyAndUpdateResponse(response);
+            var response = await new VerifyConnectionUseCase(_session).ExecuteAsync(request);
+            var connectionAnswer = response.Answer;
 
-            Diag($"Validation: State={response.Result.TokenState}, Type={response.Result.TokenType}, IsSuccess={response.Result.IsSuccess}");
+            Diag($"Validation: State={TokenState}, Type={TokenType}, IsSuccess={response.Success}");
 
             // Updates run only when the verification succeeded and the token is neither
             // NotConnected nor BadToken. A successful result that still reports one of those two
             // states counts as a failure here.
-            bool success = response.Result.IsSuccess &&
-                           response.Result.TokenState != TokenState.NotConnected &&
-                           response.Result.TokenState != TokenState.BadToken;
+            bool success = response.Success &&
+                           TokenState != TokenState.NotConnected &&
+                           TokenState != TokenState.BadToken;
 
             // The licence is updated only inside the accessible-types call. If updateTypes is
             // false, updateLicence has no effect on this path, even when it is true.
@@ -470,21 +473,21 @@ namespace Ixsato.Licence.Client.Application.Services
             if (TokenState == TokenState.NotConnected || TokenState == TokenState.BadToken)
             {
                 Diag("UpdateAccessibleLicenceTypesWithLicenceAsync: Token not valid, aborting");
-                return new RefreshAccessibleLicenceTypesAnswer(new RequestResult(OperationResult.Error, "Le token n'est pas valide"));
+                return new RefreshAccessibleLicenceTypesAnswer(RequestResult.BadRequestResult("Le token n'est pas valide", null!));
             }
 
             // Mettre à jour les types accessibles
             var request = new RefreshAccessibleLicenceTypesRequest();
-            var response = await _session.RefreshAccessibleLicenceTypesUseCase.ExecuteAsync(request);
+            var response = await new RefreshAccessibleLicenceTypesUseCase(_session).ExecuteAsync(request);
 
-            Diag($"RefreshAccessibleLicenceTypes: IsSuccess={response.Result.IsSuccess}");
+            Diag($"RefreshAccessibleLicenceTypes: IsSuccess={response.Answer.SuccessfullyUpdate}");
 
-            if (response.Result.IsSuccess)
+            if (response.Answer.SuccessfullyUpdate)
             {
-                await _session.UpdateLicenceUseCase.ExecuteAsync(new UpdateLicenceRequest());
+                await new UpdateLicenceUseCase(_session).ExecuteAsync(new UpdateLicenceRequest());
             }
             
-            return new RefreshAccessibleLicenceTypesAnswer(response.Result);
+            return response.Answer;
         }
 
         #endregion
