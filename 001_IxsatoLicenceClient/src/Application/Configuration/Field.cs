@@ -7,6 +7,7 @@ public static class Field
 {
     public const string Username = "Username";
     public const string Password = "Password";
+    public const string ApiKey = "ApiKey";
     public const string Token = "Token";
     public const string AppId = "AppId";
     public const string LicenceType = "LicenceType";

@@ -25,7 +25,8 @@ public class JwtAuthenticationService : RestClientBase, IAuthenticationService
     var parameters = new NameValueCollection
     {
       { Field.Username, authenticate.Login },
-      { Field.Password, authenticate.Password }
+      { Field.Password, authenticate.Password },
+      { Field.ApiKey, authenticate.ApiKey }
     };
 
     return await ExecuteAsync<Token>(HttpMethod.POST, url, parameters);
