@@ -41,6 +41,11 @@ public partial class ApiKeyFile
         _fileInfo = new FileInfo(filePath);
 
         StartFileWatcher();
+
+        if (_fileInfo.Exists)
+        {
+            UpdateFromFile();
+        }
     }
 
     #endregion
@@ -186,11 +191,17 @@ public partial class ApiKeyFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     private ApiKey? ReadFile()
     {
-        var stream = File.OpenRead(_fileInfo!.FullName);
-        var result = Deserialize(stream);
-        stream.Close();
-
-        return result;
+        // A missing, half-written or unreadable file gives null, as in TokenFile, so the watcher
+        // keeps running and the last key read stays.
+        try
+        {
+            using var stream = File.OpenRead(_fileInfo!.FullName);
+            return Deserialize(stream);
+        }
+        catch
+        {
+            return null;
+        }
     }
 
     #endregion

@@ -56,6 +56,11 @@ public partial class LicenceFile
 
         StartFileWatcher();
 
+        if (_fileInfo.Exists)
+        {
+            UpdateFromFile();
+        }
+
         if (!OperatingSystem.IsWindows())
         {
             return;
@@ -353,9 +358,18 @@ public partial class LicenceFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     private LicenceFile? ReadFile()
     {
-        // Waits while the writer still holds the file it has just changed.
-        using var stream = _fileInfo.Open(FileMode.Open, FileAccess.Read, TimeSpan.FromSeconds(2)).GetAwaiter().GetResult();
-        return Deserialize(stream);
+        // Waits while the writer still holds the file it has just changed. A missing, half-written or
+        // unreadable file gives null, as in TokenFile, so the watcher keeps running and the last
+        // licence read stays.
+        try
+        {
+            using var stream = _fileInfo.Open(FileMode.Open, FileAccess.Read, TimeSpan.FromSeconds(2)).GetAwaiter().GetResult();
+            return Deserialize(stream);
+        }
+        catch
+        {
+            return null;
+        }
     }
 
     #endregion
