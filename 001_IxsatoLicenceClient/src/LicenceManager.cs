@@ -248,8 +248,6 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
       new FeatureSortationParser(),
       migrationConfig: null,
       auth0Service: new Auth0Service(configuration.AppId, configuration.ClientId, configuration.Domain, configuration.Audience),
-      loginSessionsApiService: new LoginSessionsApiService(),
-      tenDukeService: new TenDukeService(),
       credentialStorage: new CredentialStorage()
     )
 #pragma warning restore S3966 // not a double dispose, but a nested dispose
@@ -300,11 +298,12 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
     );
 
     // Each optional dependency falls back to a default built from the same configuration. Tests
-    // can replace any subset of them.
+    // can replace any subset of them. The login sessions and the ten-duke routing read the
+    // migration configuration, so they are built after it.
     _migrationConfig = migrationConfig ?? new MigrationConfigProvider(configuration.AppId, configuration.FileRoot);
     _auth0Service = auth0Service ?? new Auth0Service(configuration.AppId, configuration.ClientId, configuration.Domain, configuration.Audience);
-    _loginSessionsApiService = loginSessionsApiService ?? new LoginSessionsApiService();
-    _tenDukeService = tenDukeService ?? new TenDukeService();
+    _loginSessionsApiService = loginSessionsApiService ?? new LoginSessionsApiService(_migrationConfig);
+    _tenDukeService = tenDukeService ?? new TenDukeService(_migrationConfig);
     _credentialStorage = credentialStorage ?? new CredentialStorage();
 
     // Token watcher only covers legacy (FileRoot = ProgramData); with FileRoot set the normal
