@@ -8,6 +8,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading;
 using Ixsato.Licence.Common.Licence.Helper;
+using Ixsato.Licence.Common.Utils;
 using Ixsato.Licence.Database.Models;
 using Ixsato.Licence.Services.Common.Services;
 
@@ -140,6 +141,8 @@ public partial class LicenceFile
                                     | NotifyFilters.CreationTime
                                     | NotifyFilters.DirectoryName
                                     | NotifyFilters.FileName
+                                    // On Linux every read is an access, so the watcher's own reads would raise Changed without end.
+                                    | (OperatingSystem.IsWindows() ? NotifyFilters.LastAccess : default)
                                     | NotifyFilters.LastWrite
                                     | NotifyFilters.Security
                                     | NotifyFilters.Size;
@@ -355,11 +358,12 @@ public partial class LicenceFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     private LicenceFile? ReadFile()
     {
-        // A missing, half-written or unreadable file gives null, as in TokenFile, so the watcher
-        // keeps running and the last licence read stays.
+        // Waits while the writer still holds the file it has just changed. A missing, half-written or
+        // unreadable file gives null, as in TokenFile, so the watcher keeps running and the last
+        // licence read stays.
         try
         {
-            using var stream = _fileInfo.OpenRead();
+            using var stream = _fileInfo.Open(FileMode.Open, FileAccess.Read, TimeSpan.FromSeconds(2)).GetAwaiter().GetResult();
             return Deserialize(stream);
         }
         catch
