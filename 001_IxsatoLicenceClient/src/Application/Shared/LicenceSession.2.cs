@@ -435,8 +435,9 @@ namespace Ixsato.Licence.Client.Application.Shared
 
         /// <summary>
         /// Hands the borrowed shared licence back to the licence server. With AcquismtRelease the
-        /// borrowed licence is also dropped here: its file, the stored licence when it is that one,
-        /// and the token's borrow.
+        /// borrowed licence is also dropped here: its file, the stored licence when it is that one
+        /// (the valid licence of the licence folder takes its place, if any), and the token's
+        /// borrow.
         /// </summary>
         public Task<RequestResult> SessionReleaseCheckCreateGenericTokenFulfillment(bool AcquismtRelease)
         {
@@ -449,7 +450,14 @@ namespace Ixsato.Licence.Client.Application.Shared
                     if (Domain.Models.Licence.Current == borrowed.Licence)
                     {
                         SetLicenceInCache(null);
-                        UnloadLicence(ChangeOrigin.Application);
+                        if (ServerProtocol.GetValidLicenceFromLocalDir(Token.SerialNumber, Token) is { } licence)
+                        {
+                            SaveLicence(licence);
+                        }
+                        else
+                        {
+                            UnloadLicence(ChangeOrigin.Application);
+                        }
                     }
 
                     Token.IsBorrowShareLicence = false;
