@@ -383,10 +383,19 @@ namespace Ixsato.Licence.Client.Application.Shared
 
             if (Token != null && DateTime.Now - _lastCheckLicence >= _timeBetweenCheckLicence)
             {
-                var validation = AsyncHelper.RunSync(() => new ValidateLicenceUseCase(this).ExecuteAsync(new ValidateLicenceRequest()), SessionCheckTimeout);
-                if (validation.RequiresImmediateUpdate || validation.RequiresPeriodicUpdate)
+                // A refused or unreachable licence server is logged; the stored licence is checked
+                // all the same.
+                try
                 {
-                    AsyncHelper.RunSync(() => new UpdateLicenceUseCase(this).ExecuteAsync(new UpdateLicenceRequest { ChangeOrigin = ChangeOrigin.Internal }), SessionCheckTimeout);
+                    var validation = AsyncHelper.RunSync(() => new ValidateLicenceUseCase(this).ExecuteAsync(new ValidateLicenceRequest()), SessionCheckTimeout);
+                    if (validation.RequiresImmediateUpdate || validation.RequiresPeriodicUpdate)
+                    {
+                        AsyncHelper.RunSync(() => new UpdateLicenceUseCase(this).ExecuteAsync(new UpdateLicenceRequest { ChangeOrigin = ChangeOrigin.Internal }), SessionCheckTimeout);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _logger.Warn("LicenceSession.CheckSessionState", ex);
                 }
 
                 UpdateLicence(ChangeOrigin.Internal);
