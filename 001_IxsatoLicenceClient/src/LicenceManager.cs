@@ -305,6 +305,12 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
     _loginSessionsApiService = loginSessionsApiService ?? new LoginSessionsApiService(_migrationConfig);
     _tenDukeService = tenDukeService ?? new TenDukeService(_migrationConfig);
     _credentialStorage = credentialStorage ?? new CredentialStorage();
+    // The session finds the data folder and signs in through the browser with these.
+    _session.Configuration = configuration;
+    _session.MigrationConfigProvider = _migrationConfig;
+    _session.Auth0Service = _auth0Service;
+    _session.LoginSessionsApiService = _loginSessionsApiService;
+    _session.CredentialStorage = _credentialStorage;
 
     // Token watcher only covers legacy (FileRoot = ProgramData); with FileRoot set the normal
     // workflow never watches -- the file is written directly in user space.
