@@ -1,0 +1,134 @@
+using Ixsato.Licence.Client;
+using Ixsato.Licence.Client.Application.Constants;
+using Ixsato.Licence.Client.Domain.Enums;
+using Ixsato.Licence.Client.Domain.Events;
+using Ixsato.Licence.Client.Domain.Exceptions;
+using Ixsato.Licence.Client.Domain.Models;
+using Ixsato.Licence.Client.Infrastructure.Storage;
+using Xunit;
+
+namespace Security.Tests.Client;
+
+/// <summary>
+/// Each job of the licence manager, as a host calls it, against the licence server that refuses.
+/// </summary>
+[Collection("LicenceManager")]
+public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost(fixture)
+{
+    [Fact]
+    public void OneInstancePerApplicationIdUntilDisposed()
+    {
+        var manager = Manager;
+        Assert.Same(manager, LicenceManager.GetInstance(AppId));
+        Assert.Null(LicenceManager.GetInstance(AppId + 1));
+        manager.Dispose();
+        Assert.Null(LicenceManager.GetInstance(AppId));
+        using var next = LicenceManager.Initialize(new Configuration(FileRoot), new NoLicenceValidator());
+        Assert.NotSame(manager, next);
+
+        var folder = LicenceManager.SourceDirectoryPath;
+        Assert.Equal(
+            [Path.Combine(folder, "RefreshToken.key"), Path.Combine(folder, "Licence.key"), Path.Combine(folder, "Licence.42.key"), Path.Combine(folder, "ApiKey.key")],
+            [LicenceManager.TokenFilePath, LicenceManager.GetLicenceFilePath(1000), LicenceManager.GetLicenceFilePath(42), LicenceManager.ApiKeyFilePath]);
+    }
+
+    [Fact]
+    public async Task SignInWithLoginOrApiKeyIsRefusedAndStaysDisconnected()
+    {
+        WriteApiKeyFile(Path.Combine(FileRoot, "ApiKey.key"), "api-key-1");
+        AssertRefused((await Manager.ConnectionAsync("user@example.test", "secret")).Exception);
+        AssertRefused((await Manager.ConnectionAsync("user@example.test", "secret", false, false)).Exception);
+        var answer = await Manager.ConnectionAsync("api-key-1", true, true);
+        Assert.False(answer.SuccessfullyConnected);
+        AssertRefused(answer.Exception);
+
+        await Manager.AuthenticateWithApiKeyAsync("api-key-1");
+        await Manager.AuthenticateWithApiKeyAsync();
+
+        Assert.Equal((TokenState.None, null, false), (Manager.TokenState, Manager.Login, Manager.IsValidToken));
+    }
+
+    [Fact]
+    public async Task SignInThroughTheBrowserRunsTheLoginSessionThenIsRefused()
+    {
+        var answer = await Manager.ConnectionAsync("user@example.test");
+
+        AssertRefused(answer.Exception);
+        Assert.Equal(TokenState.None, Manager.TokenState);
+    }
+
+    [Fact]
+    public async Task CreatingAnAccountIsRefused()
+    {
+        var answer = await Manager.CreateAccountAsync("new@example.test");
+
+        Assert.False(answer.SuccessfullyCreateAccount);
+        AssertRefused(answer.Exception);
+    }
+
+    [Fact]
+    public async Task CheckingTheConnectionTakesUpTheStoredTokenWhichTheServerRefuses()
+    {
+        var noToken = await Manager.VerifConnectionAsync();
+        Assert.IsType<TokenNotSetException>(noToken.Exception);
+
+        LeaveSignInToken();
+        var tokenChanged = new TaskCompletionSource<TokenChangedEventArgs>();
+        Manager.TokenChanged += (_, e) => tokenChanged.TrySetResult(e);
+        Manager.CheckConnection();
+        Assert.Equal("user@example.test", Manager.Login);
+        Assert.Equal(ChangeOrigin.Internal, (await tokenChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
+
+        var answer = await Manager.VerifConnectionAsync(ChangeOrigin.User, true, true);
+        Assert.False(answer.SuccessfullyConnected);
+        Assert.Equal(LicenseMessages.LicenceServerFailure, answer.Exception.Message);
+        Assert.Equal(LicenceState.NotLoaded, Manager.LicenceState);
+    }
+
+    [Fact]
+    public async Task DisconnectingEndsTheSessionEvenWhenTheServerRefusesTheLogout()
+    {
+        LeaveSignInToken();
+        Manager.CheckConnection();
+        var disconnected = new TaskCompletionSource();
+        Manager.DisconnectionEvent += (_, _) => disconnected.TrySetResult();
+
+        var answer = await Manager.DisconnectAsync();
+
+        Assert.False(answer.SuccessfullyDisconnected);
+        AssertRefused(answer.Exception);
+        await disconnected.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal((TokenState.None, null), (Manager.TokenState, Manager.Login));
+        Assert.Null(new TokenStorage(AppId).Token);
+    }
+
+    [Fact]
+    public async Task LicenceRequestsAreRefusedAndRaiseNoChangeEvent()
+    {
+        LeaveSignInToken();
+        Manager.CheckConnection();
+        var changes = 0;
+        Manager.AccessibleLicenceTypesChanged += (_, _) => Interlocked.Increment(ref changes);
+        Manager.LicenceChanged += (_, _) => Interlocked.Increment(ref changes);
+
+        var types = await Manager.UpdateAccessibleLicenceTypesAsync();
+        Assert.False(types.SuccessfullyUpdate);
+        AssertRefused(types.Exception);
+        AssertRefused((await Manager.UpdateAccessibleLicenceTypesAsync(ChangeOrigin.User, false)).Exception);
+        var licence = await Manager.UpdateLicenceAsync();
+        Assert.False(licence.SuccessfullyUpdated);
+        AssertRefused(licence.Exception);
+        AssertRefused((await Manager.UpdateLicenceAsync(ChangeOrigin.User)).Exception);
+        var borrow = await Manager.BorrowShareLicenceAsync(DateTime.Today.AddDays(3));
+        Assert.False(borrow.SuccessfullyBorrow);
+        AssertRefused(borrow.Exception);
+        var release = await Manager.ReleaseBorrowShareLicenceAsync();
+        Assert.False(release.SuccessfullyRelease);
+        AssertRefused(release.Exception);
+
+        Thread.Sleep(300);
+        Assert.Equal(0, changes);
+        Assert.Equal([LicenceType.None], Manager.AccessibleLicenceTypes);
+        Assert.False(Manager.IsBorrowShareLicence);
+    }
+}
