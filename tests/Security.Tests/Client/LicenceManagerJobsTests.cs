@@ -1,4 +1,7 @@
 using Ixsato.Licence.Client;
+using Ixsato.Licence.Client.Application.Helpers;
+using ApplicationLicence = Ixsato.Licence.Common.DB.ApplicationLicence;
+using Ixsato.Licence.Common.Helpers;
 using Ixsato.Licence.Client.Application.Constants;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Events;
@@ -130,5 +133,73 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
         Assert.Equal(0, changes);
         Assert.Equal([LicenceType.None], Manager.AccessibleLicenceTypes);
         Assert.False(Manager.IsBorrowShareLicence);
+    }
+
+    [Fact]
+    public async Task LoadingALicenceFileStoresItsEntryWhichTheValidatorRefuses()
+    {
+        var path = Path.Combine(FileRoot, "export.xml");
+        using (var stream = File.Create(path))
+            XMLSerializationHelper.Serialize(new[] { new ApplicationLicence(AppId + 1, "other", [9]), new ApplicationLicence(AppId, "user-1", [1, 2, 3]) }, stream);
+        var licenceChanged = new TaskCompletionSource<LicenceChangedEventArgs>();
+        Manager.LicenceChanged += (_, e) => licenceChanged.TrySetResult(e);
+
+        var answer = await Manager.LoadLicenceFileAsync(path);
+
+        Assert.True(answer.SuccessfullyLoaded);
+        Assert.Equal(ChangeOrigin.File, (await licenceChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
+        Assert.Equal(LicenceState.Invalid, Manager.LicenceState);
+        Assert.Equal(("https://shop.example.test", "Buy a licence"), (Manager.ShopURL, Manager.ShopText));
+        Assert.Equal([1, 2, 3], new Ixsato.Licence.Common.Licence.LicenceFile(Path.Combine(FileRoot, "Licence.key"), new object()).LicenceBuffer);
+        Assert.Equal("Invalid", Assert.Throws<InvalidLicenceException>(Manager.ThrowIfInvalidLicence).Code);
+    }
+
+    [Fact]
+    public async Task LoadingAnApiKeyFileTakesItAsTheApplicationsKeyAndSignsInWithIt()
+    {
+        var path = Path.Combine(FileRoot, "export.key");
+        WriteApiKeyFile(path, "api-key-2");
+        var tokenChanged = new TaskCompletionSource<TokenChangedEventArgs>();
+        Manager.TokenChanged += (_, e) => tokenChanged.TrySetResult(e);
+
+        var result = await Manager.LoadApiKeyFileAsync(path);
+
+        Assert.True(result.Success);
+        Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(FileRoot, "ApiKey.key")));
+        Assert.Equal(ChangeOrigin.File, (await tokenChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
+        Assert.Equal(TokenState.None, Manager.TokenState);
+    }
+
+    [Fact]
+    public void WithNoLicenceTheCheckThrowsAndTheStateReadsEmpty()
+    {
+        Assert.Throws<LicenceNotFoundException>(Manager.ThrowIfInvalidLicence);
+        Assert.False(Manager.TryGetCustomField("Type", out var type));
+        Assert.Null(type);
+        Assert.Equal(GlobalConstants.NeutralFlag, Manager.FeatureCode);
+        Assert.Equal((LicenceState.NotLoaded, TokenState.None, TokenType.None, LicenceType.None), (Manager.LicenceState, Manager.TokenState, Manager.TokenType, Manager.LicenceType));
+        Assert.Equal((false, false, false, false), (Manager.IsTrialLicence, Manager.IsStandAloneToken, Manager.IsWebToken, Manager.IsBorrowShareLicence));
+        Assert.Equal((DateTime.MinValue, DateTime.MinValue, null, null), (Manager.LicenceExpirationDate, Manager.TrueLicenceExpirationDate, Manager.LicenceHardwareId, Manager.ShopURL));
+    }
+
+    [Fact]
+    public async Task ARoutedUsersLicenceCheckGoesToTheRefreshWhichIsRefused()
+    {
+        Assert.True(Manager.IsTenDukeRoutedUser(RoutedUser.ToUpperInvariant()));
+        Assert.False(Manager.IsTenDukeRoutedUser("legacy@example.test"));
+        Assert.False(Manager.IsTenDukeRoutedUser("nobody@example.test"));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => Manager.CreateAccountAsync(RoutedUser));
+
+        WriteApiKeyFile(Path.Combine(FileRoot, "ApiKey.key"), RoutedUser);
+        Assert.True(Eventually(() => Assert.ThrowsAny<Exception>(Manager.ThrowIfInvalidLicence) is InvalidLicenceException));
+    }
+
+    [Fact]
+    public async Task TheDaysLogFileHoldsTheLinesTheJobsWrote()
+    {
+        await Manager.ConnectionAsync("user@example.test");
+
+        var log = Path.Combine(LicenceManager.LogsDirectoryPath, $"NewLicenceSystem_{DateTime.UtcNow:yyyy-MM-dd}.log");
+        Assert.True(Eventually(() => File.Exists(log) && File.ReadAllText(log).Contains($"Sign in at {Server.BaseUrl}/login-sessions/"), 15));
     }
 }
