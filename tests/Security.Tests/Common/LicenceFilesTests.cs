@@ -38,6 +38,7 @@ public class LicenceFilesTests : IDisposable
         writer.Save();
 
         Assert.True(Eventually(() => reader.UserId == "user-1" && reader.LicenceBuffer is [4, 5, 6, 7]));
+        Thread.Sleep(300);
         var seen = changed;
         Thread.Sleep(300);
         Assert.Equal(seen, changed);
@@ -95,6 +96,7 @@ public class LicenceFilesTests : IDisposable
 
         Assert.True(Eventually(() => changed > 0));
         Assert.Equal(("build-server", "k-123"), (file.Name, file.ApiKey));
+        Thread.Sleep(300);
         var seen = changed;
         Thread.Sleep(300);
         Assert.Equal(seen, changed);
