@@ -3,12 +3,18 @@ using Ixsato.Licence.Client.Application.Configuration;
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Models;
+using Ixsato.Licence.Client.Infrastructure.Api;
 using Ixsato.Licence.Client.Shared.Tools;
+using HttpMethod = Ixsato.Licence.Client.Infrastructure.Api.Http.HttpVerbs;
 
-namespace Ixsato.Licence.Client.Infrastructure.Api;
+namespace Ixsato.Licence.Client.Infrastructure.ApiGateway;
 
-public class LicenceApiServiceAdapter : RestClientBase, ILicenceApiService
+public class LicenceApiService : RestClientBase, ILicenceApiService
 {
+  public LicenceApiService() : base(ApiConfiguration.Options, string.Empty, string.Empty)
+  {
+  }
+
   /// <summary>
   /// The licence file comes back as raw bytes. The licence type is sent as its enum's integer
   /// value, so renumbering LicenceType changes what the service receives.
@@ -16,7 +22,7 @@ public class LicenceApiServiceAdapter : RestClientBase, ILicenceApiService
   public async Task<byte[]> GetLicenceTokenAsync(Token token, int appId, LicenceType licenceType)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/downloadToken"),
+      UrlPath.Of("api/" + token.UserId + "/licence/downloadToken"),
       QuerySegment.With(Field.Token, token.AccessToken),
       QuerySegment.With(Field.AppId, appId),
       QuerySegment.With(Field.LicenceType, (int)licenceType));
@@ -27,7 +33,7 @@ public class LicenceApiServiceAdapter : RestClientBase, ILicenceApiService
   public async Task<LicenceType[]> GetAccessibleLicenceTypeAsync(Token token, int appId)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/accessibleLicenceTypes"),
+      UrlPath.Of("api/" + token.UserId + "/licence/accessibleLicenceTypes"),
       QuerySegment.With(Field.Token, token.AccessToken),
       QuerySegment.With(Field.AppId, appId));
 
@@ -41,7 +47,7 @@ public class LicenceApiServiceAdapter : RestClientBase, ILicenceApiService
   public async Task UseSharedLicenceAsync(Token token, int appId, DateTime expirationDate)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/useSharedLicence"),
+      UrlPath.Of("api/" + token.UserId + "/licence/useSharedLicence"),
       QuerySegment.With(Field.Token, token.AccessToken));
 
     var parameters = new NameValueCollection
@@ -60,7 +66,7 @@ public class LicenceApiServiceAdapter : RestClientBase, ILicenceApiService
   public async Task ReleaseSharedLicenceAsync(Token token, int appId)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/releaseSharedLicence"),
+      UrlPath.Of("api/" + token.UserId + "/licence/releaseSharedLicence"),
       QuerySegment.With(Field.Token, token.AccessToken));
 
     var parameters = new NameValueCollection
@@ -78,7 +84,7 @@ public class LicenceApiServiceAdapter : RestClientBase, ILicenceApiService
   public async Task<LicenceInfo> CreateHardwareLicenceAsync(Token token, int orderId, string hardwareId, string hardwareName)
   {
     var url = GetLicenceApiEndpoint() + UrlQuery.Of(
-      UrlPath.Of("api/" + token.ClientId + "/licence/createHardwareLicence"),
+      UrlPath.Of("api/" + token.UserId + "/licence/createHardwareLicence"),
       QuerySegment.With(Field.Token, token.AccessToken));
 
     var parameters = new NameValueCollection

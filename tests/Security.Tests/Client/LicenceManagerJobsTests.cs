@@ -1,0 +1,205 @@
+using Ixsato.Licence.Client;
+using Ixsato.Licence.Client.Application.Helpers;
+using ApplicationLicence = Ixsato.Licence.Common.DB.ApplicationLicence;
+using Ixsato.Licence.Common.Helpers;
+using Ixsato.Licence.Client.Application.Constants;
+using Ixsato.Licence.Client.Domain.Enums;
+using Ixsato.Licence.Client.Domain.Events;
+using Ixsato.Licence.Client.Domain.Exceptions;
+using Ixsato.Licence.Client.Domain.Models;
+using Ixsato.Licence.Client.Infrastructure.Storage;
+using Xunit;
+
+namespace Security.Tests.Client;
+
+/// <summary>
+/// Each job of the licence manager, as a host calls it, against the licence server that refuses.
+/// </summary>
+[Collection("LicenceManager")]
+public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost(fixture)
+{
+    [Fact]
+    public void OneInstancePerApplicationIdUntilDisposed()
+    {
+        var manager = Manager;
+        Assert.Same(manager, LicenceManager.GetInstance(AppId));
+        Assert.Null(LicenceManager.GetInstance(AppId + 1));
+        manager.Dispose();
+        Assert.Null(LicenceManager.GetInstance(AppId));
+        using var next = LicenceManager.Initialize(new Configuration(FileRoot), new NoLicenceValidator());
+        Assert.NotSame(manager, next);
+
+        var folder = LicenceManager.SourceDirectoryPath;
+        Assert.Equal(
+            [Path.Combine(folder, "RefreshToken.key"), Path.Combine(folder, "Licence.key"), Path.Combine(folder, "Licence.42.key"), Path.Combine(folder, "ApiKey.key")],
+            [LicenceManager.TokenFilePath, LicenceManager.GetLicenceFilePath(1000), LicenceManager.GetLicenceFilePath(42), LicenceManager.ApiKeyFilePath]);
+    }
+
+    [Fact]
+    public async Task SignInWithLoginOrApiKeyIsRefusedAndStaysDisconnected()
+    {
+        WriteApiKeyFile(Path.Combine(FileRoot, "ApiKey.key"), "api-key-1");
+        AssertRefused((await Manager.ConnectionAsync("user@example.test", "secret")).Exception);
+        AssertRefused((await Manager.ConnectionAsync("user@example.test", "secret", false, false)).Exception);
+        var answer = await Manager.ConnectionAsync("api-key-1", true, true);
+        Assert.False(answer.SuccessfullyConnected);
+        AssertRefused(answer.Exception);
+
+        await Manager.AuthenticateWithApiKeyAsync("api-key-1");
+        await Manager.AuthenticateWithApiKeyAsync();
+
+        Assert.Equal((TokenState.None, null, false), (Manager.TokenState, Manager.Login, Manager.IsValidToken));
+    }
+
+    [Fact]
+    public async Task SignInThroughTheBrowserRunsTheLoginSessionThenIsRefused()
+    {
+        var answer = await Manager.ConnectionAsync("user@example.test");
+
+        AssertRefused(answer.Exception);
+        Assert.Equal(TokenState.None, Manager.TokenState);
+    }
+
+    [Fact]
+    public async Task CreatingAnAccountIsRefused()
+    {
+        var answer = await Manager.CreateAccountAsync("new@example.test");
+
+        Assert.False(answer.SuccessfullyCreateAccount);
+        AssertRefused(answer.Exception);
+    }
+
+    [Fact]
+    public async Task CheckingTheConnectionTakesUpTheStoredTokenWhichTheServerRefuses()
+    {
+        var noToken = await Manager.VerifConnectionAsync();
+        Assert.IsType<TokenNotSetException>(noToken.Exception);
+
+        LeaveSignInToken();
+        var tokenChanged = new TaskCompletionSource<TokenChangedEventArgs>();
+        Manager.TokenChanged += (_, e) => tokenChanged.TrySetResult(e);
+        Manager.CheckConnection();
+        Assert.Equal("user@example.test", Manager.Login);
+        Assert.Equal(ChangeOrigin.Internal, (await tokenChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
+
+        var answer = await Manager.VerifConnectionAsync(ChangeOrigin.User, true, true);
+        Assert.False(answer.SuccessfullyConnected);
+        Assert.Equal(LicenseMessages.LicenceServerFailure, answer.Exception.Message);
+        Assert.Equal(LicenceState.NotLoaded, Manager.LicenceState);
+    }
+
+    [Fact]
+    public async Task DisconnectingEndsTheSessionEvenWhenTheServerRefusesTheLogout()
+    {
+        LeaveSignInToken();
+        Manager.CheckConnection();
+        var disconnected = new TaskCompletionSource();
+        Manager.DisconnectionEvent += (_, _) => disconnected.TrySetResult();
+
+        var answer = await Manager.DisconnectAsync();
+
+        Assert.False(answer.SuccessfullyDisconnected);
+        AssertRefused(answer.Exception);
+        await disconnected.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal((TokenState.None, null), (Manager.TokenState, Manager.Login));
+        Assert.Null(new TokenStorage(AppId).Token);
+    }
+
+    [Fact]
+    public async Task LicenceRequestsAreRefusedAndRaiseNoChangeEvent()
+    {
+        LeaveSignInToken();
+        Manager.CheckConnection();
+        var changes = 0;
+        Manager.AccessibleLicenceTypesChanged += (_, _) => Interlocked.Increment(ref changes);
+        Manager.LicenceChanged += (_, _) => Interlocked.Increment(ref changes);
+
+        var types = await Manager.UpdateAccessibleLicenceTypesAsync();
+        Assert.False(types.SuccessfullyUpdate);
+        AssertRefused(types.Exception);
+        AssertRefused((await Manager.UpdateAccessibleLicenceTypesAsync(ChangeOrigin.User, false)).Exception);
+        var licence = await Manager.UpdateLicenceAsync();
+        Assert.False(licence.SuccessfullyUpdated);
+        AssertRefused(licence.Exception);
+        AssertRefused((await Manager.UpdateLicenceAsync(ChangeOrigin.User)).Exception);
+        var borrow = await Manager.BorrowShareLicenceAsync(DateTime.Today.AddDays(3));
+        Assert.False(borrow.SuccessfullyBorrow);
+        AssertRefused(borrow.Exception);
+        var release = await Manager.ReleaseBorrowShareLicenceAsync();
+        Assert.False(release.SuccessfullyRelease);
+        AssertRefused(release.Exception);
+
+        Thread.Sleep(300);
+        Assert.Equal(0, changes);
+        Assert.Equal([LicenceType.None], Manager.AccessibleLicenceTypes);
+        Assert.False(Manager.IsBorrowShareLicence);
+    }
+
+    [Fact]
+    public async Task LoadingALicenceFileStoresItsEntryWhichTheValidatorRefuses()
+    {
+        var path = Path.Combine(FileRoot, "export.xml");
+        using (var stream = File.Create(path))
+            XMLSerializationHelper.Serialize(new[] { new ApplicationLicence(AppId + 1, "other", [9]), new ApplicationLicence(AppId, "user-1", [1, 2, 3]) }, stream);
+        var licenceChanged = new TaskCompletionSource<LicenceChangedEventArgs>();
+        Manager.LicenceChanged += (_, e) => licenceChanged.TrySetResult(e);
+
+        var answer = await Manager.LoadLicenceFileAsync(path);
+
+        Assert.True(answer.SuccessfullyLoaded);
+        Assert.Equal(ChangeOrigin.File, (await licenceChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
+        Assert.Equal(LicenceState.Invalid, Manager.LicenceState);
+        Assert.Equal(("https://shop.example.test", "Buy a licence"), (Manager.ShopURL, Manager.ShopText));
+        Assert.Equal([1, 2, 3], new Ixsato.Licence.Common.Licence.LicenceFile(Path.Combine(FileRoot, "Licence.key"), new object()).LicenceBuffer);
+        Assert.Equal("Invalid", Assert.Throws<InvalidLicenceException>(Manager.ThrowIfInvalidLicence).Code);
+    }
+
+    [Fact]
+    public async Task LoadingAnApiKeyFileTakesItAsTheApplicationsKeyAndSignsInWithIt()
+    {
+        var path = Path.Combine(FileRoot, "export.key");
+        WriteApiKeyFile(path, "api-key-2");
+        var tokenChanged = new TaskCompletionSource<TokenChangedEventArgs>();
+        Manager.TokenChanged += (_, e) => tokenChanged.TrySetResult(e);
+
+        var result = await Manager.LoadApiKeyFileAsync(path);
+
+        Assert.True(result.Success);
+        Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(FileRoot, "ApiKey.key")));
+        Assert.Equal(ChangeOrigin.File, (await tokenChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
+        Assert.Equal(TokenState.None, Manager.TokenState);
+    }
+
+    [Fact]
+    public void WithNoLicenceTheCheckThrowsAndTheStateReadsEmpty()
+    {
+        Assert.Throws<LicenceNotFoundException>(Manager.ThrowIfInvalidLicence);
+        Assert.False(Manager.TryGetCustomField("Type", out var type));
+        Assert.Null(type);
+        Assert.Equal(GlobalConstants.NeutralFlag, Manager.FeatureCode);
+        Assert.Equal((LicenceState.NotLoaded, TokenState.None, TokenType.None, LicenceType.None), (Manager.LicenceState, Manager.TokenState, Manager.TokenType, Manager.LicenceType));
+        Assert.Equal((false, false, false, false), (Manager.IsTrialLicence, Manager.IsStandAloneToken, Manager.IsWebToken, Manager.IsBorrowShareLicence));
+        Assert.Equal((DateTime.MinValue, DateTime.MinValue, null, null), (Manager.LicenceExpirationDate, Manager.TrueLicenceExpirationDate, Manager.LicenceHardwareId, Manager.ShopURL));
+    }
+
+    [Fact]
+    public async Task ARoutedUsersLicenceCheckGoesToTheRefreshWhichIsRefused()
+    {
+        Assert.True(Manager.IsTenDukeRoutedUser(RoutedUser.ToUpperInvariant()));
+        Assert.False(Manager.IsTenDukeRoutedUser("legacy@example.test"));
+        Assert.False(Manager.IsTenDukeRoutedUser("nobody@example.test"));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => Manager.CreateAccountAsync(RoutedUser));
+
+        WriteApiKeyFile(Path.Combine(FileRoot, "ApiKey.key"), RoutedUser);
+        Assert.True(Eventually(() => Assert.ThrowsAny<Exception>(Manager.ThrowIfInvalidLicence) is InvalidLicenceException));
+    }
+
+    [Fact]
+    public async Task TheDaysLogFileHoldsTheLinesTheJobsWrote()
+    {
+        await Manager.ConnectionAsync("user@example.test");
+
+        var log = Path.Combine(LicenceManager.LogsDirectoryPath, $"NewLicenceSystem_{DateTime.UtcNow:yyyy-MM-dd}.log");
+        Assert.True(Eventually(() => File.Exists(log) && File.ReadAllText(log).Contains($"Sign in at {Server.BaseUrl}/login-sessions/"), 15));
+    }
+}
