@@ -15,6 +15,7 @@ using Ixsato.UI.WPF;
 using Ixsato.UI.WPF.Commands;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Threading;
 using Ixsato.Licence.Client.Domain.Enums;
 
@@ -412,6 +413,18 @@ namespace Ixsato.Licence.UI.WPF.Controls
         public event EventHandler QuitEvent;
 
         /// <summary>
+        /// A refused login or password: the sign-in exception, or HTTP 401 from the licence server.
+        /// </summary>
+        private static bool _isRefusedCredentials(Exception exception)
+            => exception is AuthenticateException || exception is ApiUnauthorizedException || exception is ApiException { StatusCode: HttpStatusCode.Unauthorized };
+
+        /// <summary>
+        /// A failure of the licence server: the service exception, or HTTP 500 from it.
+        /// </summary>
+        private static bool _isServerError(Exception exception)
+            => exception is ServiceErrorException || exception is ApiInternalServerErrorException || exception is ApiException { StatusCode: HttpStatusCode.InternalServerError };
+
+        /// <summary>
         /// Starts the timer that clears a message shown on a panel.
         /// </summary>
         private static void _startClearTimer(Timer timer, string message)
@@ -448,7 +461,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
                     // A refused login or password is error code 1; any other failure keeps its own
                     // exception. The guard is released before either is thrown.
                     UnlockLoading();
-                    if (answer.Exception is AuthenticateException || answer.Exception is ApiUnauthorizedException)
+                    if (_isRefusedCredentials(answer.Exception))
                         throw new LicenceExceptionConnection(1, answer.Exception);
                     throw answer.Exception;
                 }
@@ -474,7 +487,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 {
                     // A failure of the server is error code 2.
                     UnlockLoading();
-                    throw new LicenceExceptionDeconnection(answer.Exception is ServiceErrorException || answer.Exception is ApiInternalServerErrorException ? 2 : 0, answer.Exception);
+                    throw new LicenceExceptionDeconnection(_isServerError(answer.Exception) ? 2 : 0, answer.Exception);
                 }
 
                 _ = _clearMessage( forceClear: true);
@@ -496,7 +509,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
                     // A borrowed licence file is not replaced (error code 4); a failure of the
                     // server is error code 2.
                     UnlockLoading();
-                    throw new LicenceExceptionGetLicence(LicenceManager.IsBorrowShareLicence ? 4 : answer.Exception is ServiceErrorException || answer.Exception is ApiInternalServerErrorException ? 2 : 0, answer.Exception);
+                    throw new LicenceExceptionGetLicence(LicenceManager.IsBorrowShareLicence ? 4 : _isServerError(answer.Exception) ? 2 : 0, answer.Exception);
                 }
 
                 _ = _clearMessage( forceClear: true);
