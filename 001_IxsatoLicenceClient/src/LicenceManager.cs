@@ -306,6 +306,14 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
     _tenDukeService = tenDukeService ?? new TenDukeService(_migrationConfig);
     _credentialStorage = credentialStorage ?? new CredentialStorage();
 
+    // The session reads the data folder from the configuration, and signs in through the browser
+    // and routes users with these services.
+    _session.Configuration = configuration;
+    _session.MigrationConfigProvider = _migrationConfig;
+    _session.Auth0Service = _auth0Service;
+    _session.LoginSessionsApiService = _loginSessionsApiService;
+    _session.CredentialStorage = _credentialStorage;
+
     // Token watcher only covers legacy (FileRoot = ProgramData); with FileRoot set the normal
     // workflow never watches -- the file is written directly in user space.
     if (string.IsNullOrEmpty(configuration.FileRoot))
@@ -829,7 +837,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   public async Task<ReleaseBorrowedLicenceAnswer> ReleaseBorrowShareLicenceAsync()
   {
     var (releaseSharedLicenceResponse, exception) = await RunAsync(() => new ReleaseSharedLicenceUseCase(_session)
-      .ExecuteAsync(new ReleaseSharedLicenceRequest()))
+      .ExecuteAsync(new ReleaseSharedLicenceRequest { ChangeOrigin = ChangeOrigin.Application }))
       .ConfigureAwait(false);
     var answer = releaseSharedLicenceResponse?.Answer ?? ReleaseBorrowedLicenceAnswer.CreateInvalid(exception!);
     if (answer.SuccessfullyRelease)
