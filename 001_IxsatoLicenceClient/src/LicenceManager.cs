@@ -835,7 +835,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   public async Task<ReleaseBorrowedLicenceAnswer> ReleaseBorrowShareLicenceAsync()
   {
     var (releaseSharedLicenceResponse, exception) = await RunAsync(() => new ReleaseSharedLicenceUseCase(_session)
-      .ExecuteAsync(new ReleaseSharedLicenceRequest()))
+      .ExecuteAsync(new ReleaseSharedLicenceRequest { ChangeOrigin = ChangeOrigin.Application }))
       .ConfigureAwait(false);
     var answer = releaseSharedLicenceResponse?.Answer ?? ReleaseBorrowedLicenceAnswer.CreateInvalid(exception!);
     if (answer.SuccessfullyRelease)
