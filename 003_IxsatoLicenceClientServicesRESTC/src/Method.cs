@@ -6,8 +6,6 @@ namespace Ixsato.Licence.ClientServices.REST.Common;
 public enum Method
 {
     GET = (int)HttpVerbs.Get,
-    POST = (int)HttpVerbs.Post,
     PUT = (int)HttpVerbs.Put,
-    DELETE = (int)HttpVerbs.Delete,
-    Post = POST
+    Post = (int)HttpVerbs.Post
 }
