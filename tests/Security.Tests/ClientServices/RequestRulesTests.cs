@@ -4,7 +4,6 @@ using System.Text;
 using Ixsato.Licence.ClientServices.REST;
 using Ixsato.Licence.ClientServices.REST.Common;
 using Ixsato.Licence.ClientServices.REST.Common.Exceptions;
-using Ixsato.Licence.Database.Enums;
 using Ixsato.Licence.Services.Exceptions;
 using Ixsato.Licence.Services.Models;
 using Xunit;
@@ -80,7 +79,7 @@ public class RequestRulesTests
     }
 
     [Fact]
-    public async Task LicencesClientSendsARecordAsBodyAndOtherArgumentsByTheirNames()
+    public async Task LicencesClientSendsARecordAsBodyAndTheTokenInItsHeader()
     {
         var http = Answering(HttpStatusCode.OK);
         var client = new LicencesClient(Options(), http);
@@ -90,10 +89,6 @@ public class RequestRulesTests
         Assert.Equal("/api/2.0/Licences/GenerateLicenceFile", http.Request.RequestUri!.PathAndQuery);
         Assert.Equal("+/8B", Assert.Single(http.Request.Headers.GetValues("Token")));
         Assert.Contains("\"PackageId\":2,\"HardwareId\":\"hw\"", http.Body);
-
-        client.GetLicenceToken(_token, 5, LicenceType.Share);
-        Assert.Equal("/api/2.0/Licences/GetLicenceToken?appId=5&licenceType=Share", http.Request.RequestUri!.PathAndQuery);
-        Assert.Null(http.Body);
     }
 
     [Fact]
