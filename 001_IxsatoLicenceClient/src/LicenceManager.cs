@@ -1296,7 +1296,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
     var readResult = TryReadApiKey(out var apiKey);
     // If the API key file cannot be read, the user is treated as not routed. The null-forgiving
     // key is passed on only after a successful read.
-    return readResult && _tenDukeService.IsTenDukeRoutedUser(apiKey!, _session.AppId);
+    return readResult && _tenDukeService.IsTenDukeRoutedUser(apiKey!, _session.Configuration.AppId);
   }
   #endregion
 
@@ -1309,7 +1309,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public bool IsTenDukeRoutedUser(string email)
   {
-    return _tenDukeService.IsTenDukeRoutedUser(email, _session.AppId);
+    return _tenDukeService.IsTenDukeRoutedUser(email, _session.Configuration.AppId);
   }
   #endregion
 
@@ -1322,10 +1322,11 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private void ThrowIfTenDukeRouted(string email)
   {
-    if (_tenDukeService.IsTenDukeRoutedUser(email, _session.AppId))
+    if (!_tenDukeService.IsTenDukeRoutedUser(email, _session.Configuration.AppId))
     {
-      throw new InvalidOperationException($"{email} is routed to ten-duke: sign in there.");
+      return;
     }
+    throw new InvalidOperationException($"{email} is routed to ten-duke: sign in there.");
   }
   #endregion
 
