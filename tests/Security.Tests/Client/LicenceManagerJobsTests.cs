@@ -56,6 +56,7 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
     {
         var answer = await Manager.ConnectionAsync("user@example.test");
 
+        Assert.False(answer.SuccessfullyConnected);
         AssertRefused(answer.Exception);
         Assert.Equal(TokenState.None, Manager.TokenState);
     }

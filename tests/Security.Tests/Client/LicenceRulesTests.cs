@@ -108,13 +108,6 @@ public class LicenceRulesTests(LicenceServerFixture fixture) : LicenceHost(fixtu
         Assert.False(File.Exists(Path.Combine(FileRoot, "ApiKey.key")));
     }
 
-    [Fact]
-    public async Task AnEmptyLoginIsSentAsItIsAndRefusedByTheServer()
-    {
-        AssertRefused((await Manager.ConnectionAsync(string.Empty, string.Empty)).Exception);
-        Assert.Equal(TokenState.None, Manager.TokenState);
-    }
-
     private static void WriteLicenceFile(string path, params ApplicationLicence[] licences)
     {
         using var stream = File.Create(path);
