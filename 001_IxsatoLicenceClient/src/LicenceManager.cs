@@ -1180,8 +1180,8 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
 
   #region private static async Task<(TResponse? Response, Exception? Exception)> RunAsync<TResponse>(Func<Task<TResponse>> useCase)
   /// <summary>
-  /// Runs a use case. Its responses always report success and its failures come as exceptions, so
-  /// a failure is handed back as the exception the answer carries.
+  /// Runs a use case. Most use cases report a failure by throwing, so a failure is handed back as
+  /// the exception the answer carries.
   /// </summary>
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private static async Task<(TResponse? Response, Exception? Exception)> RunAsync<TResponse>(Func<Task<TResponse>> useCase)
