@@ -1180,8 +1180,8 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
 
   #region private static async Task<(TResponse? Response, Exception? Exception)> RunAsync<TResponse>(Func<Task<TResponse>> useCase)
   /// <summary>
-  /// Runs a use case. Its responses always report success and its failures come as exceptions, so
-  /// a failure is handed back as the exception the answer carries.
+  /// Runs a use case. Most use cases report a failure by throwing, so a failure is handed back as
+  /// the exception the answer carries.
   /// </summary>
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private static async Task<(TResponse? Response, Exception? Exception)> RunAsync<TResponse>(Func<Task<TResponse>> useCase)
@@ -1296,7 +1296,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
     var readResult = TryReadApiKey(out var apiKey);
     // If the API key file cannot be read, the user is treated as not routed. The null-forgiving
     // key is passed on only after a successful read.
-    return readResult && _tenDukeService.IsTenDukeRoutedUser(apiKey!, _session.AppId);
+    return readResult && _tenDukeService.IsTenDukeRoutedUser(apiKey!, _session.Configuration.AppId);
   }
   #endregion
 
@@ -1309,7 +1309,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public bool IsTenDukeRoutedUser(string email)
   {
-    return _tenDukeService.IsTenDukeRoutedUser(email, _session.AppId);
+    return _tenDukeService.IsTenDukeRoutedUser(email, _session.Configuration.AppId);
   }
   #endregion
 
@@ -1322,10 +1322,11 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private void ThrowIfTenDukeRouted(string email)
   {
-    if (_tenDukeService.IsTenDukeRoutedUser(email, _session.AppId))
+    if (!_tenDukeService.IsTenDukeRoutedUser(email, _session.Configuration.AppId))
     {
-      throw new InvalidOperationException($"{email} is routed to ten-duke: sign in there.");
+      return;
     }
+    throw new InvalidOperationException($"{email} is routed to ten-duke: sign in there.");
   }
   #endregion
 
