@@ -1,6 +1,7 @@
 using System.Collections.Specialized;
 using Ixsato.Licence.Client.Application.Configuration;
 using Ixsato.Licence.Client.Application.Ports;
+using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Models;
 using Ixsato.Licence.Client.Infrastructure.Api;
 using Ixsato.Licence.Client.Shared.Tools;
@@ -29,7 +30,12 @@ public class JwtAuthenticationService : RestClientBase, IAuthenticationService
       { Field.ApiKey, authenticate.ApiKey }
     };
 
-    return await ExecuteAsync<Token>(HttpMethod.POST, url, parameters);
+    // The server's token names neither: one signed in with a login and password or an API key is
+    // a web token (a stand-alone one comes only from a token file), got from this server.
+    var token = await ExecuteAsync<Token>(HttpMethod.POST, url, parameters);
+    token.Type = TokenType.Web;
+    token.Host = GetLibraryApiEndpoint();
+    return token;
   }
 
   public async Task LogoutAsync(Token token)
