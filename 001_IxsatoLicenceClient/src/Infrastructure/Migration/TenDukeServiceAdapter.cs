@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Enums;
-using Ixsato.Licence.Client.Infrastructure.Networking.Providers;
 using Newtonsoft.Json;
 
 namespace Ixsato.Licence.Client.Infrastructure.Networking.Http;
@@ -15,14 +14,6 @@ namespace Ixsato.Licence.Client.Infrastructure.Networking.Http;
 public class TenDukeService : ITenDukeService
 {
     private readonly IMigrationConfigProvider _migrationConfig;
-
-    /// <summary>
-    /// Routes users by LicenceManagerConfig.lmc in the default data directory.
-    /// </summary>
-    public TenDukeService()
-        : this(new MigrationConfigProvider(0, null))
-    {
-    }
 
     public TenDukeService(IMigrationConfigProvider migrationConfig)
     {

@@ -2,7 +2,6 @@ using Ixsato.Licence.Client.Application.Ports;
 using Ixsato.Licence.Client.Domain.Models;
 using Ixsato.Licence.Client.Infrastructure.Api.Http;
 using Ixsato.Licence.Client.Infrastructure.BffApi;
-using Ixsato.Licence.Client.Infrastructure.Networking.Providers;
 using System;
 using System.Net.Http;
 using System.Text;
@@ -17,14 +16,6 @@ namespace Ixsato.Licence.Client.Infrastructure.Networking.Http
         /// A non-null URL from the config provider wins over the options URL.
         /// </summary>
         protected override string BaseUrl => _migrationConfigProvider?.LoginApiUrl ?? Options.BaseUrl;
-
-        /// <summary>
-        /// Reads the backend URL from LicenceManagerConfig.lmc in the default data directory.
-        /// </summary>
-        public LoginSessionsApiService()
-            : this(new MigrationConfigProvider(0, null))
-        {
-        }
 
         /// <summary>
         /// With no options, the UAT endpoint is the fallback for a missing BffBaseUrl.
