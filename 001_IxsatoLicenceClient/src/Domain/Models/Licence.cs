@@ -25,20 +25,5 @@ namespace Ixsato.Licence.Client.Domain.Models
         /// The licence's custom fields (KEY:Name:Value in the licence file), in file order.
         /// </summary>
         public CustomField[] CustomFields { get; set; } = [];
-
-        /// <summary>
-        /// The custom fields by name, ignoring case. Where a name repeats, the first field wins, as
-        /// in LicenceManager.TryGetCustomField.
-        /// </summary>
-        public Dictionary<string, string> GetCustomFields()
-        {
-            var customFields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (var customField in CustomFields)
-            {
-                customFields.TryAdd(customField.Name, customField.Value);
-            }
-
-            return customFields;
-        }
     }
 }
