@@ -10,9 +10,6 @@ public enum LicenceState
     /// <summary>
     /// No zero member exists, so a default LicenceState matches no named state.
     /// </summary>
-    /// <summary>
-    /// No licence is loaded.
-    /// </summary>
     NotLoaded = 1,
     Valid = 2,
     Invalid = 4,
