@@ -41,11 +41,11 @@ public sealed class LicenceLogger : ILicenceLogger, IDisposable
         {
             // The pattern is expanded again on every write, so a {timestamp} placeholder gives a
             // new file name each second, and {0} the day's date.
-            var pattern = string.Format(_settings.LogFilePattern, DateTime.UtcNow)
+            var pattern = string.Format(_settings.LogFilePattern
                 .Replace("{appId}", _appId.ToString())
                 .Replace("{version}", _settings.Version)
                 .Replace("{timestamp}", DateTime.UtcNow.ToString("yyyyMMdd_HHmmss"))
-                .Replace("{user}", Environment.UserName ?? "unknown");
+                .Replace("{user}", Environment.UserName ?? "unknown"), DateTime.UtcNow);
             return Path.Combine(_logDirectory, pattern);
         }
     }
