@@ -510,23 +510,23 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
 
   #region public string? ShopURL
   /// <summary>
-  /// Gets the shop URL of the current licence.
+  /// Gets the shop URL of the licence configuration.
   /// </summary>
   public string? ShopURL
   {
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    get => _session.Licence?.ShopURL;
+    get => _session.ShopUrl;
   }
   #endregion
 
   #region public string? ShopText
   /// <summary>
-  /// Gets the shop text of the current licence.
+  /// Gets the shop text of the licence configuration.
   /// </summary>
   public string? ShopText
   {
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    get => _session.Licence?.ShopText;
+    get => _session.ShopText;
   }
   #endregion
 
@@ -1025,19 +1025,8 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public bool TryGetCustomField(string customFieldName, out string? value)
   {
-    // With no licence loaded, the loop is empty and the method returns false.
-    foreach (var customField in _session.Licence?.CustomFields ?? Array.Empty<CustomField>())
-    {
-      // The custom field name is case insensitive.
-      if (customField.Name.Equals(customFieldName, StringComparison.OrdinalIgnoreCase))
-      {
-        value = customField.Value;
-        return true;
-      }
-    }
-
-    value = null;
-    return false;
+    // With no licence loaded the method returns false; the licence's validator looks the field up.
+    return _session.TryGetCustomField(customFieldName, out value);
   }
   #endregion
 

@@ -71,7 +71,8 @@ public abstract class LicenceHost : IDisposable
     }
 
     /// <summary>The manager as the host builds it (built on first use).</summary>
-    protected LicenceManager Manager => _manager ??= LicenceManager.Initialize(new Configuration(FileRoot), new NoLicenceValidator());
+    protected NoLicenceValidator Validator { get; } = new();
+    protected LicenceManager Manager => _manager ??= LicenceManager.Initialize(new Configuration(FileRoot), Validator);
 
     /// <summary>A token left in the token file by an earlier sign-in, so requests reach the server.</summary>
     protected static void LeaveSignInToken()
@@ -133,7 +134,8 @@ public abstract class LicenceHost : IDisposable
         public void LoadLicense(byte[] buffer) { }
         public string GetHardwareId() => "test-machine";
         public string GetKeyValue(string key) => null!;
-        public bool TryGetKeyValue(string key, out string value) => (value = null!) != null;
+        public Dictionary<string, string> Fields { get; } = new();
+        public bool TryGetKeyValue(string key, out string value) => Fields.TryGetValue(key, out value!);
         public string GetDiagnosticInfo() => null!;
     }
 }

@@ -150,7 +150,8 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
         Assert.True(answer.SuccessfullyLoaded);
         Assert.Equal(ChangeOrigin.File, (await licenceChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
         Assert.Equal(LicenceState.Invalid, Manager.LicenceState);
-        Assert.Equal(("https://shop.example.test", "Buy a licence"), (Manager.ShopURL, Manager.ShopText));
+        Validator.Fields["Type"] = "Trial";
+        Assert.True(Manager.TryGetCustomField("Type", out var type) && type == "Trial");
         Assert.Equal([1, 2, 3], new Ixsato.Licence.Common.Licence.LicenceFile(Path.Combine(FileRoot, "Licence.key"), new object()).LicenceBuffer);
         Assert.Equal("Invalid", Assert.Throws<InvalidLicenceException>(Manager.ThrowIfInvalidLicence).Code);
     }
@@ -175,12 +176,13 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
     public void WithNoLicenceTheCheckThrowsAndTheStateReadsEmpty()
     {
         Assert.Throws<LicenceNotFoundException>(Manager.ThrowIfInvalidLicence);
-        Assert.False(Manager.TryGetCustomField("Type", out var type));
-        Assert.Null(type);
+        Validator.Fields["Type"] = "Trial";
+        Assert.False(Manager.TryGetCustomField("Type", out _));
         Assert.Equal(GlobalConstants.NeutralFlag, Manager.FeatureCode);
         Assert.Equal((LicenceState.NotLoaded, TokenState.None, TokenType.None, LicenceType.None), (Manager.LicenceState, Manager.TokenState, Manager.TokenType, Manager.LicenceType));
         Assert.Equal((false, false, false, false), (Manager.IsTrialLicence, Manager.IsStandAloneToken, Manager.IsWebToken, Manager.IsBorrowShareLicence));
-        Assert.Equal((DateTime.MinValue, DateTime.MinValue, null, null), (Manager.LicenceExpirationDate, Manager.TrueLicenceExpirationDate, Manager.LicenceHardwareId, Manager.ShopURL));
+        Assert.Equal((DateTime.MinValue, DateTime.MinValue, null), (Manager.LicenceExpirationDate, Manager.TrueLicenceExpirationDate, Manager.LicenceHardwareId));
+        Assert.Equal(("https://shop.example.test", "Buy a licence"), (Manager.ShopURL, Manager.ShopText));
     }
 
     [Fact]

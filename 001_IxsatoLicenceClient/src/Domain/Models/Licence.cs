@@ -20,10 +20,5 @@ namespace Ixsato.Licence.Client.Domain.Models
         /// DateTime.MinValue while no licence is loaded.
         /// </summary>
         public DateTime ExpirationDate { get; set; } = DateTime.MinValue;
-
-        /// <summary>
-        /// The licence's custom fields (KEY:Name:Value in the licence file), in file order.
-        /// </summary>
-        public CustomField[] CustomFields { get; set; } = [];
     }
 }
