@@ -187,7 +187,8 @@ namespace Ixsato.Licence.Client.Application.Shared
         }
 
         /// <summary>
-        /// Hardware attributes of this machine, as a token carries them.
+        /// Hardware attributes with no hardware id, which ask the hardware check for the registered
+        /// ones.
         /// </summary>
         public HardwareAttributes BuildEmptyAttributes()
         {
@@ -369,6 +370,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         /// validated and, where that asks for it, updated. Listeners hear of a changed token or
         /// licence state.
         /// </summary>
+        /// <exception cref="TokenNotSetException">No token is held or stored: there is no connection.</exception>
         public void CheckSessionState()
         {
             var licenceState = _licenceState;
@@ -409,6 +411,9 @@ namespace Ixsato.Licence.Client.Application.Shared
             {
                 RaiseLicenceChanged(new LicenceChangedEventArgs(ChangeOrigin.Internal, _licenceState));
             }
+
+            // With no token there is no connection, which the connection check reports.
+            RequireToken();
         }
 
         #endregion
