@@ -75,6 +75,7 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
     {
         var noToken = await Manager.VerifConnectionAsync();
         Assert.IsType<TokenNotSetException>(noToken.Exception);
+        Assert.Throws<TokenNotSetException>(Manager.CheckConnection);
 
         LeaveSignInToken();
         var tokenChanged = new TaskCompletionSource<TokenChangedEventArgs>();
