@@ -1,7 +1,7 @@
 namespace Ixsato.Licence.Database.Models
 {
     /// <summary>
-    /// A Organization record of the licence database, as the REST clients send and receive it.
+    /// An Organization record of the licence database, as the REST clients send and receive it.
     /// </summary>
     public class Organization
     {
