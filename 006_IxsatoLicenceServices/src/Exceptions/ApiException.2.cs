@@ -10,15 +10,16 @@ namespace Ixsato.Licence.Services.Exceptions
         protected const HttpStatusCode http500 = HttpStatusCode.InternalServerError;
 
         /// <summary>
-        /// Initializes a new instance with its error type. The datas are the given ones, else the response's.
+        /// Initializes a new instance with its error type. The datas are the given ones, else the response's;
+        /// without a response, the one this exception creates stands for it.
         /// </summary>
         protected ApiException(HttpStatusCode httpStatusCode, ExceptionType exceptionType, string? message, ApiResponseException? response = null, Dictionary<string, object>? datas = null)
             : base(message)
         {
             this.httpStatusCode = httpStatusCode;
             this.exceptionType = exceptionType;
-            this.response = response!;
             this.datas = datas ?? response?.Datas;
+            this.response = response ?? CreateResponse();
         }
 
         /// <summary>
@@ -31,6 +32,7 @@ namespace Ixsato.Licence.Services.Exceptions
         {
             if (Enum.TryParse($"{GetType().Name.Substring("Api".Length)}_{code.Split('.')[0]}", out ExceptionType type))
                 exceptionType = type;
+            this.response = response ?? CreateResponse();
         }
     }
 }

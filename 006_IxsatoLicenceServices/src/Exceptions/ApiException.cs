@@ -11,8 +11,8 @@ namespace Ixsato.Licence.Services.Exceptions
     public abstract partial class ApiException : Exception
     {
         /// <summary>
-        /// StatusCode reads its value from this response, so reading StatusCode on an instance
-        /// built without a response throws.
+        /// StatusCode reads its value from this response: the one received, else the one the
+        /// exception creates.
         /// </summary>
         private readonly ApiResponseException response;
 

@@ -64,6 +64,7 @@ public class ApiExceptionTests
         var client = ApiException.FromResponse(Response(ExceptionType.InternalServerError, HttpStatusCode.Conflict));
         Assert.IsType<ApiClientException>(client);
         Assert.Equal("Client Error [Code:409]", client.Message);
+        Assert.Equal(HttpStatusCode.Conflict, client.StatusCode);
 
         var server = ApiException.FromResponse(Response(ExceptionType.InternalServerError, HttpStatusCode.BadGateway, "gateway down"));
         Assert.IsType<ApiServerException>(server);
