@@ -8,7 +8,6 @@ using System.Security.Permissions;
 using System.Windows;
 using System.Windows.Markup;
 using Ixsato.Core.Assemblies;
-using Ixsato.Licence.Database;
 using Ixsato.UI.WPF;
 
 [assembly: Obfuscation(Feature = "renaming", Exclude = true, ApplyToMembers = false)]

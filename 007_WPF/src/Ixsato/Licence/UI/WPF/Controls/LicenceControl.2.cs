@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Web;
-using Ixsato.Licence.Common;
 
 namespace Ixsato.Licence.UI.WPF.Controls
 {

@@ -3,9 +3,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Security.Principal;
-using Ixsato.Licence.Common;
 using Ixsato.Licence.Client.Application.Contracts;
-using Ixsato.Licence.Database;
 using Ixsato.Licence.Client.Domain.Enums;
 using System.Windows.Input;
 
