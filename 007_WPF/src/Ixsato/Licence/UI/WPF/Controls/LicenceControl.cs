@@ -254,7 +254,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// <summary>
         /// Counts how many times the borrow expiration date has changed. It is an instance field,
         /// so each control keeps its own count even though the property metadata and its
-        /// OnPropertyChanged callback are shared by every instance. It starts at zero for a new
+        /// callback are shared by every instance. It starts at zero for a new
         /// control.
         /// </summary>
         private int _borrowExpirationDateShareLicencePropertyChangedCount = 0;
@@ -410,14 +410,13 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         // Commande d'annulation de la reconnexion pour le mode web
         private static readonly DependencyPropertyKey _cancelReconnection_CommandPropertyKey =
-            DependencyProperty.RegisterReadOnly(nameof(CancelReconnection_CommandProperty),
+            DependencyProperty.RegisterReadOnly(nameof(CancelReconnection_Command),
             typeof(ICommand), typeof(LicenceControl),
             new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
-        /// The key is registered under the name of this field, CancelReconnection_CommandProperty,
-        /// while every other command key is registered under the name of its CLR property. XAML
-        /// bindings and property-change notifications see that registered name, so renaming either
-        /// member changes what bindings have to target.
+        /// The key is registered under the name of its CLR property, like every other command key.
+        /// XAML bindings and property-change notifications see that registered name, so renaming
+        /// either member changes what bindings have to target.
         /// </summary>
         public static readonly DependencyProperty CancelReconnection_CommandProperty = _cancelReconnection_CommandPropertyKey.DependencyProperty;
 
