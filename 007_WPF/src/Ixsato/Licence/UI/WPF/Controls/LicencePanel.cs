@@ -182,7 +182,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 this.ShownConnectionDialog = true;
             else
             {
-                bool result = (await LicenceManager.VerifConnectionAsync()).SuccessfullyConnected;
+                // Only the check, without the updates that raise the manager's events again.
+                bool result = (await LicenceManager.VerifConnectionAsync(ChangeOrigin.User, false, false)).SuccessfullyConnected;
                 this.ShownConnectionDialog = !result;
             }
         }
@@ -193,7 +194,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             {
                 // Any exception from the login test counts as not logged in, so the flag is always
                 // set and never left at a stale value by a failure.
-                this.IsLogged = (await LicenceManager.VerifConnectionAsync()).SuccessfullyConnected;
+                this.IsLogged = LicenceManager.IsValidToken;
             }
             catch
             {
@@ -327,12 +328,15 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         private async void licenceManager_ConnectionEvent(object sender, ConnectionEventArgs e)
         {
+            // The manager raises its events on any thread; the panel's flags are set on its own.
+            if (!Dispatcher.CheckAccess()) { Dispatcher.InvokeAsync(() => licenceManager_ConnectionEvent(sender, e)); return; }
             await UpdateIsLogged();
             await UpdateShownConnectionDialog();
         }
 
         private async void licenceManager_TokenChanged(object sender, TokenChangedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess()) { Dispatcher.InvokeAsync(() => licenceManager_TokenChanged(sender, e)); return; }
             //Library refesh automatically ShownConnectionDialog
             if (e.ChangeOrigin == ChangeOrigin.Internal)
                 return;
@@ -349,6 +353,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         private async void licenceManager_LicenceChanged(object sender, LicenceChangedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess()) { Dispatcher.InvokeAsync(() => licenceManager_LicenceChanged(sender, e)); return; }
             await UpdateIsLogged();
             await UpdateIsValidLicence();
             await UpdateIsStandAlone();
@@ -368,10 +373,11 @@ namespace Ixsato.Licence.UI.WPF.Controls
             await UpdateIsValidLicence();
             await UpdateIsLogged();
             // A licence download is started only for a logged-in user without a valid licence;
-            // Wait blocks the calling thread until the download ends.
+            // Wait blocks the calling thread until the download ends; the download runs on the
+            // thread pool, so it does not wait in turn for this blocked thread.
             if (this.IsLogged && !this.IsValidLicence)
             {
-                LicenceManager.UpdateLicenceAsync().Wait();
+                Task.Run(() => LicenceManager.UpdateLicenceAsync()).Wait();
             }
         }
 
