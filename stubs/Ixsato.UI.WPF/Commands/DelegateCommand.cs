@@ -14,7 +14,7 @@ namespace Ixsato.UI.WPF.Commands
 
         public DelegateCommand(Action<object> execute)
         {
-            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
+            _execute = execute;
         }
 
         public event EventHandler CanExecuteChanged
@@ -50,6 +50,6 @@ namespace Ixsato.UI.WPF.Commands
             _canExecute = canExecute;
         }
 
-        public override bool CanExecute(object parameter) => _canExecute == null || _canExecute();
+        public override bool CanExecute(object parameter) => _canExecute();
     }
 }

@@ -19,10 +19,6 @@ namespace Ixsato.UI.WPF.Controls
         /// <summary>
         /// The password typed in the box.
         /// </summary>
-        public string Password
-        {
-            get => _passwordBox.Password;
-            set => _passwordBox.Password = value;
-        }
+        public string Password => _passwordBox.Password;
     }
 }
