@@ -1010,6 +1010,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
             }
             catch (Exception ex)
             {
+                // A sign-in the manager throws out (a login routed to ten-duke) leaves Loading set.
+                UnlockLoading();
                 if (ex is LicenceExceptionConnection)
                 {
                     ExceptionConnectionMessage = ((LicenceExceptionConnection)ex).Content;
@@ -1210,6 +1212,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             }
             catch (Exception ex)
             {
+                UnlockLoading();
                 ExceptionCreateAccountMessage = ex.Message;
             }
         }

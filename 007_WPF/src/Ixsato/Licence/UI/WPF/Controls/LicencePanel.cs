@@ -366,8 +366,9 @@ namespace Ixsato.Licence.UI.WPF.Controls
             await UpdateIsLogged();
             // Sign-in is requested only when the login test fails, and IsLogged is read again
             // afterwards because the sign-in may have changed it.
+            // With no API key file the sign-in throws and the user stays signed out.
             if (!this.IsLogged)
-                await LicenceManager.AuthenticateWithApiKeyAsync();
+                try { await LicenceManager.AuthenticateWithApiKeyAsync(); } catch { }
 
             //obligador de fer descàrrega de llicencia la primera vegada
             await UpdateIsValidLicence();
