@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using Ixsato.Licence.Common;
 using Ixsato.Licence.Client.Application.Contracts;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Events;
@@ -183,7 +182,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
                 this.ShownConnectionDialog = true;
             else
             {
-                bool result = (await LicenceManager.VerifConnectionAsync()).SuccessfullyConnected;
+                // Only the check, without the updates that raise the manager's events again.
+                bool result = (await LicenceManager.VerifConnectionAsync(ChangeOrigin.User, false, false)).SuccessfullyConnected;
                 this.ShownConnectionDialog = !result;
             }
         }
@@ -194,7 +194,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             {
                 // Any exception from the login test counts as not logged in, so the flag is always
                 // set and never left at a stale value by a failure.
-                this.IsLogged = (await LicenceManager.VerifConnectionAsync()).SuccessfullyConnected;
+                this.IsLogged = LicenceManager.IsValidToken;
             }
             catch
             {
@@ -328,12 +328,15 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         private async void licenceManager_ConnectionEvent(object sender, ConnectionEventArgs e)
         {
+            // The manager raises its events on any thread; the panel's flags are set on its own.
+            if (!Dispatcher.CheckAccess()) { Dispatcher.InvokeAsync(() => licenceManager_ConnectionEvent(sender, e)); return; }
             await UpdateIsLogged();
             await UpdateShownConnectionDialog();
         }
 
         private async void licenceManager_TokenChanged(object sender, TokenChangedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess()) { Dispatcher.InvokeAsync(() => licenceManager_TokenChanged(sender, e)); return; }
             //Library refesh automatically ShownConnectionDialog
             if (e.ChangeOrigin == ChangeOrigin.Internal)
                 return;
@@ -350,6 +353,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
 
         private async void licenceManager_LicenceChanged(object sender, LicenceChangedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess()) { Dispatcher.InvokeAsync(() => licenceManager_LicenceChanged(sender, e)); return; }
             await UpdateIsLogged();
             await UpdateIsValidLicence();
             await UpdateIsStandAlone();
@@ -362,17 +366,19 @@ namespace Ixsato.Licence.UI.WPF.Controls
             await UpdateIsLogged();
             // Sign-in is requested only when the login test fails, and IsLogged is read again
             // afterwards because the sign-in may have changed it.
+            // With no API key file the sign-in throws and the user stays signed out.
             if (!this.IsLogged)
-                await LicenceManager.AuthenticateWithApiKeyAsync();
+                try { await LicenceManager.AuthenticateWithApiKeyAsync(); } catch { }
 
             //obligador de fer descàrrega de llicencia la primera vegada
             await UpdateIsValidLicence();
             await UpdateIsLogged();
             // A licence download is started only for a logged-in user without a valid licence;
-            // Wait blocks the calling thread until the download ends.
+            // Wait blocks the calling thread until the download ends; the download runs on the
+            // thread pool, so it does not wait in turn for this blocked thread.
             if (this.IsLogged && !this.IsValidLicence)
             {
-                LicenceManager.UpdateLicenceAsync().Wait();
+                Task.Run(() => LicenceManager.UpdateLicenceAsync()).Wait();
             }
         }
 
