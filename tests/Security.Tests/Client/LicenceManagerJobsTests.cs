@@ -167,7 +167,7 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
 
         var result = await Manager.LoadApiKeyFileAsync(path);
 
-        Assert.True(result.Success);
+        Assert.True(result.Success, result.Exception?.ToString());
         Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(FileRoot, "ApiKey.key")));
         Assert.Equal(ChangeOrigin.File, (await tokenChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
         Assert.Equal(TokenState.None, Manager.TokenState);

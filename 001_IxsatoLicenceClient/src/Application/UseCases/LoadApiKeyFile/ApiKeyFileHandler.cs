@@ -21,7 +21,10 @@ namespace Ixsato.Licence.Client.Application.UseCases.LoadApiKeyFile
             var apiKeyFilePath = session.PathProvider.ApiKeyFilePath;
             if (Path.GetFullPath(filePath) != Path.GetFullPath(apiKeyFilePath))
             {
-                File.Copy(filePath, apiKeyFilePath, overwrite: true);
+                // Copied beside it, then moved in place in one step: a copy straight over the
+                // watched file fails while its watcher reads it.
+                File.Copy(filePath, apiKeyFilePath + ".tmp", overwrite: true);
+                File.Move(apiKeyFilePath + ".tmp", apiKeyFilePath, overwrite: true);
             }
         }
     }
