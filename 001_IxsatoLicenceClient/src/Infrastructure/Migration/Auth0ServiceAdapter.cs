@@ -55,11 +55,14 @@ public class Auth0Service : IAuth0Service
         try
         {
             var loginUrl = BuildAuthorizeUrl(auth0BaseUrl, redirectUrl, codeChallenge, state, loginHint!, licensedItem);
-            global::System.Diagnostics.Process.Start(new global::System.Diagnostics.ProcessStartInfo
+            if (OperatingSystem.IsWindows())
             {
-                FileName = loginUrl,
-                UseShellExecute = true
-            });
+                global::System.Diagnostics.Process.Start(new global::System.Diagnostics.ProcessStartInfo
+                {
+                    FileName = loginUrl,
+                    UseShellExecute = true
+                });
+            }
 
             var contextTask = listener.GetContextAsync();
             // Cancelling the token ends the delay early, and that is reported as the same timeout
