@@ -217,7 +217,7 @@ namespace Ixsato.Licence.Client.Application.Shared
             }
 
             var machine = _validator.GetHardwareId();
-            var registered = string.IsNullOrEmpty(Token?.HardwareId) ? null : Token.HardwareId;
+            var registered = string.IsNullOrEmpty(LicenceHardwareId) ? null : LicenceHardwareId;
             var transmitted = string.IsNullOrEmpty(attributes?.HardwareId)
                 ? new HardwareAttributes { HardwareId = registered ?? machine }
                 : attributes;

@@ -132,7 +132,7 @@ namespace Ixsato.Licence.Client.Application.Shared
 
         public DateTime LicenceExpirationDate => Token != null ? Token.LicenceExpirationDate : DateTime.MinValue;
         public DateTime TrueLicenceExpirationDate => Token != null ? Token.TrueLicenceExpirationDate : DateTime.MinValue;
-        public string LicenceHardwareId => Token != null ? Token.HardwareId : string.Empty;
+        public string LicenceHardwareId => Token != null ? SafeGetHardwareId() : string.Empty;
         /// <summary>
         /// The state changes only through the validate, invalidate and unload paths of this class.
         /// </summary>

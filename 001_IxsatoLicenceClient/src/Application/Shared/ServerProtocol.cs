@@ -55,13 +55,13 @@ public class ServerProtocol(LicenceSession session)
 
     /// <summary>
     /// Shows the licence server this computer's key: true when it still takes the token and the
-    /// token's hardware is this machine's.
+    /// licence's hardware is this machine's.
     /// </summary>
     public async Task<bool> ValidateComputerKeyAsync()
     {
-        var token = Token;
-        return await _session.AuthService.ValidateTokenAsync(token) &&
-               (string.IsNullOrEmpty(token.HardwareId) || token.HardwareId == _session.Validator.GetHardwareId());
+        var hardwareId = _session.LicenceHardwareId;
+        return await _session.AuthService.ValidateTokenAsync(Token) &&
+               (string.IsNullOrEmpty(hardwareId) || hardwareId == _session.Validator.GetHardwareId());
     }
 
     /// <summary>

@@ -63,7 +63,5 @@ namespace Ixsato.Licence.Client.Domain.Models
         public DateTime LicenceExpirationDate { get; set; } = DateTime.MinValue;
 
         public DateTime TrueLicenceExpirationDate { get; set; } = DateTime.MinValue;
-
-        public string HardwareId { get; set; } = string.Empty;
     }
 }
