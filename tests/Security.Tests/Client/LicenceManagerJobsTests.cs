@@ -144,6 +144,9 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
         using (var stream = File.Create(path))
             XMLSerializationHelper.Serialize(new[] { new ApplicationLicence(AppId + 1, "other", [9]), new ApplicationLicence(AppId, "user-1", [1, 2, 3]) }, stream);
         var licenceChanged = new TaskCompletionSource<LicenceChangedEventArgs>();
+        LeaveSignInToken();
+        Manager.CheckConnection();
+        Validator.Fields["Type"] = "Share";
         Manager.LicenceChanged += (_, e) => licenceChanged.TrySetResult(e);
 
         var answer = await Manager.LoadLicenceFileAsync(path);
@@ -151,8 +154,8 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
         Assert.True(answer.SuccessfullyLoaded);
         Assert.Equal(ChangeOrigin.File, (await licenceChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
         Assert.Equal(LicenceState.Invalid, Manager.LicenceState);
-        Validator.Fields["Type"] = "Trial";
-        Assert.True(Manager.TryGetCustomField("Type", out var type) && type == "Trial");
+        Assert.Equal(LicenceType.Share, Manager.LicenceType);
+        Assert.True(Manager.TryGetCustomField("Type", out var type) && type == "Share");
         Assert.Equal([1, 2, 3], new Ixsato.Licence.Common.Licence.LicenceFile(Path.Combine(FileRoot, "Licence.key"), new object()).LicenceBuffer);
         Assert.Equal("Invalid", Assert.Throws<InvalidLicenceException>(Manager.ThrowIfInvalidLicence).Code);
     }

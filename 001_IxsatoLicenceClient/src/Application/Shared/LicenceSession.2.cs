@@ -319,6 +319,12 @@ namespace Ixsato.Licence.Client.Application.Shared
         public void SaveLicence(Domain.Models.Licence licence)
         {
             File.WriteAllText(licence.GetLicencePath(PathProvider.LicenceDirectoryPath), JsonConvert.SerializeObject(licence));
+            // The token tells the type and the end of the licence it now holds.
+            if (Token != null)
+            {
+                Token.LicenceType = licence.Type;
+                Token.LicenceExpirationDate = Token.TrueLicenceExpirationDate = licence.ExpirationDate;
+            }
             StoreLicence(licence);
             SetLicenceInCache(licence);
             UpdateLicence(ChangeOrigin.Internal);
