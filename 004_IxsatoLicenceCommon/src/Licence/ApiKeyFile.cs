@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using Ixsato.Licence.Common.Utils;
 using Ixsato.Licence.Database.Models;
 
 namespace Ixsato.Licence.Common.Licence;
@@ -191,11 +192,18 @@ public partial class ApiKeyFile
     [MethodImpl(MethodImplOptions.NoInlining)]
     private ApiKey? ReadFile()
     {
-        // A missing, half-written or unreadable file gives null, as in TokenFile, so the watcher
-        // keeps running and the last key read stays.
+        // An empty file, just created by its writer, is left alone as in TokenFile; otherwise waits
+        // while the writer still holds the file it has just changed, as LicenceFile does. A missing,
+        // half-written or unreadable file gives null, as in TokenFile, so the watcher keeps running
+        // and the last key read stays.
         try
         {
-            using var stream = File.OpenRead(_fileInfo!.FullName);
+            _fileInfo!.Refresh();
+
+            if (_fileInfo.Length <= 0L)
+                return null;
+
+            using var stream = _fileInfo.Open(FileMode.Open, FileAccess.Read, TimeSpan.FromSeconds(2)).GetAwaiter().GetResult();
             return Deserialize(stream);
         }
         catch

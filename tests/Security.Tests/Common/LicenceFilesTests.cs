@@ -20,6 +20,14 @@ public class LicenceFilesTests : IDisposable
         return true;
     }
 
+    // Late watcher events of a write may still come in; endless events (a watcher that fires on its own reads) never settle.
+    private static bool Settles(Func<int> count) => Eventually(() =>
+    {
+        var seen = count();
+        Thread.Sleep(300);
+        return count() == seen;
+    });
+
     [Fact]
     public void LicenceFileSavedByOneInstanceIsReadBackByTheOneWatchingIt()
     {
@@ -37,11 +45,8 @@ public class LicenceFilesTests : IDisposable
         writer.LicenceBuffer = [4, 5, 6, 7];
         writer.Save();
 
-        Assert.True(Eventually(() => reader.UserId == "user-1" && reader.LicenceBuffer is [4, 5, 6, 7]));
-        Thread.Sleep(300);
-        var seen = changed;
-        Thread.Sleep(300);
-        Assert.Equal(seen, changed);
+        Assert.True(Eventually(() => changed > 0 && reader.UserId == "user-1" && reader.LicenceBuffer is [4, 5, 6, 7]));
+        Assert.True(Settles(() => changed));
         writer.StopFileWatcher();
         reader.StopFileWatcher();
     }
@@ -90,16 +95,14 @@ public class LicenceFilesTests : IDisposable
         var changed = 0;
         file.Changed += (_, _) => Interlocked.Increment(ref changed);
 
-        using (var stream = File.Create(path + ".tmp"))
+        // Copied into place as a loaded API-key file is; the watcher's read waits for the copy to end.
+        using (var stream = File.Create(path + ".export"))
             new BinaryFormatter().Serialize(stream, new ApiKey { Name = "build-server", ApiKeyData = "k-123" });
-        File.Move(path + ".tmp", path);
+        File.Copy(path + ".export", path);
 
         Assert.True(Eventually(() => changed > 0));
         Assert.Equal(("build-server", "k-123"), (file.Name, file.ApiKey));
-        Thread.Sleep(300);
-        var seen = changed;
-        Thread.Sleep(300);
-        Assert.Equal(seen, changed);
+        Assert.True(Settles(() => changed));
         file.StopFileWatcher();
     }
 
