@@ -26,7 +26,6 @@ public class LoggingTests : IDisposable
         logger.Warn("warn line", new IOException("disk full"));
         logger.Error("error line");
         LicenceLoggerFactory.Flush();
-        LicenceLoggerFactory.Shutdown();
 
         var text = DayFile("VerboseTest");
         Assert.Contains("DEBUG 'VerboseTest' debug line", text);
@@ -34,6 +33,7 @@ public class LoggingTests : IDisposable
         Assert.Contains("WARN 'VerboseTest' warn line", text);
         Assert.Contains("System.IO.IOException: disk full", text);
         Assert.Contains("ERROR 'VerboseTest' error line", text);
+        LicenceLoggerFactory.Shutdown();
         Assert.Throws<InvalidOperationException>(() => LicenceLoggerFactory.Logger);
     }
 

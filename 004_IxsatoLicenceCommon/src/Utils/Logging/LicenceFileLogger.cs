@@ -188,8 +188,10 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
                              IsFlushSignal = true
                          };
         // The writer skips flush signals; the actual flush is the direct FlushWriter call below,
-        // which runs on the caller's thread under the file lock, between two entries of the writer.
+        // which runs on the caller's thread under the file lock once the writer has taken the
+        // signal, so every entry queued before it has been written.
         _logQueue.TryAdd(flushEntry);
+        SpinWait.SpinUntil(() => !_logQueue.Contains(flushEntry), TimeSpan.FromSeconds(5));
         lock (_fileLock)
             FlushWriter();
     }
