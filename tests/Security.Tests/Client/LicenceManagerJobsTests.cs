@@ -80,13 +80,12 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
         LeaveSignInToken();
         var tokenChanged = new TaskCompletionSource<TokenChangedEventArgs>();
         Manager.TokenChanged += (_, e) => tokenChanged.TrySetResult(e);
-        Manager.CheckConnection();
+        var answer = await Manager.VerifConnectionAsync(ChangeOrigin.User, true, true);
         Assert.Equal("user@example.test", Manager.Login);
         Assert.Equal(ChangeOrigin.Internal, (await tokenChanged.Task.WaitAsync(TimeSpan.FromSeconds(5))).ChangeOrigin);
 
-        var answer = await Manager.VerifConnectionAsync(ChangeOrigin.User, true, true);
         Assert.False(answer.SuccessfullyConnected);
-        Assert.Equal(LicenseMessages.LicenceServerFailure, answer.Exception.Message);
+        AssertRefused(answer.Exception);
         Assert.Equal(LicenceState.NotLoaded, Manager.LicenceState);
     }
 
@@ -205,8 +204,9 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
     public async Task TheDaysLogFileHoldsTheLinesTheJobsWrote()
     {
         await Manager.ConnectionAsync("user@example.test");
+        Manager.Dispose();
 
         var log = Path.Combine(LicenceManager.LogsDirectoryPath, $"NewLicenceSystem_{DateTime.UtcNow:yyyy-MM-dd}.log");
-        Assert.True(Eventually(() => File.Exists(log) && File.ReadAllText(log).Contains($"Sign in at {Server.BaseUrl}/login-sessions/"), 15));
+        Assert.Contains($"Sign in at {Server.BaseUrl}/login-sessions/", File.ReadAllText(log));
     }
 }

@@ -44,6 +44,9 @@ public class LoggingTests : IDisposable
         {
             logger.Info("info line");
             logger.Error("error line");
+            // Written without a Flush: the writer flushes every FlushIntervalMs.
+            var path = Path.Combine(_dir, $"QuietTest_{DateTime.Now:yyyyMMdd}.log");
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(path) && DayFile("QuietTest").Contains("error line"), 5000));
         }
 
         var text = DayFile("QuietTest");

@@ -230,12 +230,14 @@ namespace Ixsato.Licence.Client.Application.Shared
         }
 
         /// <summary>
-        /// Asks the licence server whether the session's token is still valid; false when it says
-        /// no or cannot be reached. A token it accepts is online.
+        /// Asks the licence server whether the session's token, or else the stored one, is still
+        /// valid; false when it says no or cannot be reached. A token it accepts is valid; a
+        /// refusal is thrown.
         /// </summary>
         /// <exception cref="TokenNotSetException">The session holds no token.</exception>
         public async Task<bool> Ping9991ServerAsync()
         {
+            TakeUpStoredToken();
             var token = RequireToken();
             try
             {
@@ -244,10 +246,10 @@ namespace Ixsato.Licence.Client.Application.Shared
                     return false;
                 }
 
-                token.State = TokenState.Online;
+                token.State = TokenState.Valid;
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or TimeoutException)
             {
                 _logger.Warn("LicenceSession.Ping9991ServerAsync", ex);
                 return false;
@@ -380,14 +382,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         public void CheckSessionState()
         {
             var licenceState = _licenceState;
-            if (Token == null)
-            {
-                UpdateToken(ChangeOrigin.Internal);
-                if (Token != null)
-                {
-                    RaiseTokenChanged(new TokenChangedEventArgs(ChangeOrigin.Internal, TokenState));
-                }
-            }
+            TakeUpStoredToken();
 
             if (Token != null && DateTime.Now - _lastCheckLicence >= _timeBetweenCheckLicence)
             {
@@ -495,9 +490,25 @@ namespace Ixsato.Licence.Client.Application.Shared
             _licenceStorage.StopFileWatcher();
             _apiKeyStorage.StopFileWatcher();
             _registerHardwareLock.Dispose();
+            (_logger as IDisposable)?.Dispose();
         }
 
         #region Private methods
+
+        /// <summary>
+        /// With no token in the session, takes up the one stored by an earlier sign-in, if any.
+        /// </summary>
+        private void TakeUpStoredToken()
+        {
+            if (Token == null)
+            {
+                UpdateToken(ChangeOrigin.Internal);
+                if (Token != null)
+                {
+                    RaiseTokenChanged(new TokenChangedEventArgs(ChangeOrigin.Internal, TokenState));
+                }
+            }
+        }
 
         /// <exception cref="TokenNotSetException">The session holds no token.</exception>
         private Token RequireToken()

@@ -337,19 +337,25 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
     /// </summary>
     private void WriterLoop()
     {
-        // Take blocks until an entry arrives; after CompleteAdding it throws
-        // InvalidOperationException once the queue is empty, which ends the loop.
+        // The take waits at most FlushIntervalMs, so the writer is flushed that often; after
+        // CompleteAdding it fails once the queue is empty, which ends the loop.
+        var lastFlush = DateTime.Now;
         while (!_disposed || !_logQueue.IsCompleted)
         {
             try
             {
-                var entry = _logQueue.Take();
+                if (_logQueue.TryTake(out var entry, _settings.FlushIntervalMs > 0 ? _settings.FlushIntervalMs : Timeout.Infinite) && !entry.IsFlushSignal)
+                {
+                    lock (_fileLock)
+                        WriteLogEntry(entry);
+                }
 
-                if (entry.IsFlushSignal)
-                    continue;
-
-                lock (_fileLock)
-                    WriteLogEntry(entry);
+                if (_settings.FlushIntervalMs > 0 && (DateTime.Now - lastFlush).TotalMilliseconds >= _settings.FlushIntervalMs)
+                {
+                    lock (_fileLock)
+                        FlushWriter();
+                    lastFlush = DateTime.Now;
+                }
             }
             catch (OperationCanceledException)
             {
