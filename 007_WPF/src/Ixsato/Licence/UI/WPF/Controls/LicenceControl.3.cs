@@ -153,6 +153,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         }
         private static async void _isLoggedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            // Signing out, by the user or the manager, leaves the borrow panel.
+            if (!(bool)e.NewValue) ((LicenceControl)d).ShowBorrowShareLicencePanel = false;
             await ((LicenceControl)d)._updateShownPanel();
         }
         #endregion
