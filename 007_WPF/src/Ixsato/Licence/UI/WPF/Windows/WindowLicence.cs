@@ -150,12 +150,16 @@ namespace Ixsato.Licence.UI.WPF.Windows
 				_btn_ShowConnection.Click -= _btn_ShowConnection_Click;
 			if (_licencePanel != null)
 				_licencePanel.QuitEvent -= _closeWindow;
+			if (_licencePanel != null)
+				_licencePanel.ReturnEvent -= _hideConnection;
 			_btn_ShowConnection = GetTemplateChild("PART_btn_ShowConnection") as Button;
 			_licencePanel = GetTemplateChild("PART_LicencePanel") as LicencePanel;
 			if (_btn_ShowConnection != null)
 				_btn_ShowConnection.Click += _btn_ShowConnection_Click;
 			if (_licencePanel != null)
 				_licencePanel.QuitEvent += _closeWindow;
+			if (_licencePanel != null)
+				_licencePanel.ReturnEvent += _hideConnection;
 		}
 
 		/// <summary>
@@ -164,6 +168,16 @@ namespace Ixsato.Licence.UI.WPF.Windows
 		private void _btn_ShowConnection_Click(object sender, RoutedEventArgs e)
 		{
 			_licencePanel?.ShowConnectionDialog();
+		}
+
+		/// <summary>
+		/// Returning from the licence panel hides the connection dialog that the button opened;
+		/// the panel's licence check still decides whether it stays.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void _hideConnection(object sender, EventArgs e)
+		{
+			_licencePanel?.HideConnectionDialog();
 		}
 
 		/// <summary>
