@@ -129,7 +129,7 @@ public abstract class LicenceHost : IDisposable
     protected sealed class NoLicenceValidator : ILicenceValidator
     {
         public bool IsLicensed => false;
-        public DateTime ExpirationDate => DateTime.MinValue;
+        public DateTime ExpirationDate { get; set; } = DateTime.MinValue;
         public string LicenceHardwareId => string.Empty;
         public void LoadLicense(byte[] buffer) { }
         public string GetHardwareId() => "test-machine";

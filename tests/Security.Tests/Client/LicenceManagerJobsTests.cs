@@ -134,6 +134,7 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
         Assert.Equal(0, changes);
         Assert.Equal([LicenceType.None], Manager.AccessibleLicenceTypes);
         Assert.False(Manager.IsBorrowShareLicence);
+        Assert.Throws<LicenceNotFoundException>(Manager.ThrowIfInvalidLicence);
     }
 
     [Fact]

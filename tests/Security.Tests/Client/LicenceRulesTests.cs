@@ -79,33 +79,43 @@ public class LicenceRulesTests(LicenceServerFixture fixture) : LicenceHost(fixtu
     }
 
     [Fact]
-    public async Task ABadOrMissingLicenceFileFailsAndOneWithoutThisAppsEntryUnloadsTheLicence()
+    public async Task ABadOrMissingLicenceFileFailsAndOneWithoutThisAppsEntryUnloadsTheLicenceItsTypeAndEnd()
     {
         var bad = Path.Combine(FileRoot, "bad.xml");
         File.WriteAllText(bad, "<not-a-licence-file/>");
         Assert.IsType<InvalidOperationException>((await Manager.LoadLicenceFileAsync(bad)).Exception);
         Assert.IsType<FileNotFoundException>((await Manager.LoadLicenceFileAsync(Path.Combine(FileRoot, "missing.xml"))).Exception);
 
+        LeaveSignInToken();
+        Manager.CheckConnection();
+        (Validator.Fields["Type"], Validator.ExpirationDate) = ("Trial", new DateTime(2030, 1, 2));
         var path = Path.Combine(FileRoot, "licences.xml");
         WriteLicenceFile(path, new ApplicationLicence(AppId, "user-1", [1, 2, 3]));
         Assert.True((await Manager.LoadLicenceFileAsync(path)).SuccessfullyLoaded);
-        Assert.Equal(LicenceState.Invalid, Manager.LicenceState);
+        Assert.Equal((LicenceState.Invalid, true, LicenceType.Trial, new DateTime(2030, 1, 2)), (Manager.LicenceState, Manager.IsTrialLicence, Manager.LicenceType, Manager.LicenceExpirationDate));
+        Assert.Throws<InvalidLicenceException>(Manager.ThrowIfInvalidLicence);
         WriteLicenceFile(path, new ApplicationLicence(AppId + 1, "user-1", [1, 2, 3]));
         Assert.True((await Manager.LoadLicenceFileAsync(path)).SuccessfullyLoaded);
-        Assert.Equal(LicenceState.NotLoaded, Manager.LicenceState);
+        Assert.Equal((LicenceState.NotLoaded, false, LicenceType.None, DateTime.MinValue), (Manager.LicenceState, Manager.IsTrialLicence, Manager.LicenceType, Manager.LicenceExpirationDate));
         Assert.Throws<LicenceNotFoundException>(Manager.ThrowIfInvalidLicence);
     }
 
     [Fact]
-    public async Task AMissingOrEmptyApiKeyFileIsRefusedBeforeAnyRequest()
+    public async Task AMissingEmptyOrPlainTextApiKeyFileIsRefusedBeforeAnyRequest()
     {
         await Assert.ThrowsAsync<ApiKeyNotFoundException>(() => Manager.AuthenticateWithApiKeyAsync());
         var empty = Path.Combine(FileRoot, "empty.key");
         File.WriteAllBytes(empty, []);
-        var result = await Manager.LoadApiKeyFileAsync(empty);
-        Assert.False(result.Success);
-        Assert.IsType<ApiKeyNotFoundException>(result.Exception.InnerException);
+        var text = Path.Combine(FileRoot, "text.key");
+        File.WriteAllText(text, "not an API key");
+        foreach (var file in new[] { empty, text })
+        {
+            var result = await Manager.LoadApiKeyFileAsync(file);
+            Assert.False(result.Success);
+            Assert.IsType<ApiKeyNotFoundException>(result.Exception.InnerException);
+        }
         Assert.False(File.Exists(Path.Combine(FileRoot, "ApiKey.key")));
+        Assert.Throws<LicenceNotFoundException>(Manager.ThrowIfInvalidLicence);
     }
 
     private static void WriteLicenceFile(string path, params ApplicationLicence[] licences)

@@ -553,7 +553,9 @@ namespace Ixsato.Licence.Client.Application.Shared
         /// </summary>
         private void ExecuteValidate(Domain.Models.Licence? licence, bool forceUpdate = false)
         {
-            if (!forceUpdate && _licenceState != LicenceState.NotLoaded && DateTime.Now - _lastCheckLicence < _timeBetweenCheckLicence)
+            // A clock set back gives a negative time since the last check, which checks again.
+            var sinceLastCheck = DateTime.Now - _lastCheckLicence;
+            if (!forceUpdate && _licenceState != LicenceState.NotLoaded && sinceLastCheck >= TimeSpan.Zero && sinceLastCheck < _timeBetweenCheckLicence)
             {
                 return;
             }

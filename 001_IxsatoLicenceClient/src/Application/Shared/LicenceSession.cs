@@ -123,7 +123,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         public LicenceType LicenceType => Token != null ? Token.LicenceType : LicenceType.None;
 
         public bool IsBorrowShareLicence => Token != null ? Token.IsBorrowShareLicence : false;
-        public bool IsTrialLicence => (LicenceType is LicenceType.Share or LicenceType.StandAlone) && TryGetCustomField("Type", out var type) && type == "Trial";
+        public bool IsTrialLicence => Token != null ? Token.LicenceType == LicenceType.Trial : false;
         public string UserId => Login;
 
         public bool IsStandAloneToken => Token != null ? Token.Type == TokenType.StandAlone : false;
@@ -256,6 +256,12 @@ namespace Ixsato.Licence.Client.Application.Shared
             // An empty licence is written first, so storage and the in-memory state agree. A later
             // Load then returns the empty licence, not the old one.
             StoreLicence(new Domain.Models.Licence());
+            // The token no longer tells the type and the end of a licence.
+            if (Token != null)
+            {
+                Token.LicenceType = LicenceType.None;
+                Token.LicenceExpirationDate = Token.TrueLicenceExpirationDate = DateTime.MinValue;
+            }
             ExecuteValidate(new Domain.Models.Licence(), forceUpdate: true);
             return _licenceState;
         }

@@ -1,6 +1,7 @@
 using System.IO;
 using Ixsato.Licence.Client.Application.Shared;
 using Ixsato.Licence.Client.Domain.Exceptions;
+using Ixsato.Licence.Common.Licence;
 
 namespace Ixsato.Licence.Client.Application.UseCases.LoadApiKeyFile
 {
@@ -10,12 +11,15 @@ namespace Ixsato.Licence.Client.Application.UseCases.LoadApiKeyFile
     /// </summary>
     public static class ApiKeyFileHandler
     {
-        /// <exception cref="IxsatoException">The file is missing or empty.</exception>
+        /// <exception cref="IxsatoException">The file is missing, empty or holds no API key.</exception>
         public static void ReadFile(string filePath, LicenceSession session)
         {
-            if (!File.Exists(filePath) || new FileInfo(filePath).Length == 0)
+            // Read as the API key storage reads it, so a file that holds no key is refused.
+            var apiKeyFile = File.Exists(filePath) && new FileInfo(filePath).Length > 0 ? new ApiKeyFile(filePath, new object()) : null;
+            apiKeyFile?.StopFileWatcher();
+            if (string.IsNullOrEmpty(apiKeyFile?.ApiKey))
             {
-                throw new IxsatoException($"The API key file {filePath} is missing or empty.", new ApiKeyNotFoundException(), "ApiKeyFileHandler.ReadFile");
+                throw new IxsatoException($"The API key file {filePath} is missing, empty or holds no API key.", new ApiKeyNotFoundException(), "ApiKeyFileHandler.ReadFile");
             }
 
             var apiKeyFilePath = session.PathProvider.ApiKeyFilePath;

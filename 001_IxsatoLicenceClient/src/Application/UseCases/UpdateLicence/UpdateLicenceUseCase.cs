@@ -451,10 +451,10 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                         _session.Logger.Error($"Try to update as eletronic licence: {e.Message}");
                     }
                     
-                    return new UpdateLicenceResponse(new UpdateLicenceAnswer()
-                    {
-                        Status = UpdateLicenceAnswer.NoLicenceInStock
-                    });
+                    // The answer carries the exception, a refusal of the server among them.
+                    var failedAnswer = UpdateLicenceAnswer.CreateInvalid(e);
+                    failedAnswer.Status = UpdateLicenceAnswer.NoLicenceInStock;
+                    return new UpdateLicenceResponse(failedAnswer);
                 }
         }
 
