@@ -230,6 +230,17 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
   }
   #endregion
 
+  #region internal static string GetDataDirectoryPath(string? fileRoot)
+  /// <summary>
+  /// Gets the folder of the data files: fileRoot when it is set, else <see cref="SourceDirectoryPath"/>.
+  /// </summary>
+  [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+  internal static string GetDataDirectoryPath(string? fileRoot)
+  {
+    return string.IsNullOrEmpty(fileRoot) ? SourceDirectoryPath : fileRoot;
+  }
+  #endregion
+
   #region private LicenceManager(ILicenceConfiguration configuration, ILicenceValidator validator)
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private LicenceManager(ILicenceConfiguration configuration, ILicenceValidator validator)
@@ -1304,10 +1315,10 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
 
   #region private void ThrowIfTenDukeRouted(string email)
   /// <summary>
-  /// Validates whether the TenDuke route configuration is healthy for the given email.
+  /// Refuses a sign-in for an email that the migration settings route to TenDuke.
   /// </summary>
   /// <param name="email">Email address to check (login or API key)</param>
-  /// <exception cref="InvalidOperationException">When configuration is invalid</exception>
+  /// <exception cref="InvalidOperationException">When the email is routed to TenDuke</exception>
   [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   private void ThrowIfTenDukeRouted(string email)
   {
@@ -1332,7 +1343,7 @@ public sealed class LicenceManager : ILicenceManager, IDisposable
     _ = TryReadApiKey(out var apiKey);
 
     var licence = _session.Licence;
-    // A failed read or a null licence maps to DateTime.MinValue. That value fails the check below,
+    // A null licence maps to DateTime.MinValue. That value fails the check below,
     // so a missing local licence always takes the API path.
     var licenceExpirationDate = licence?.ExpirationDate ?? DateTime.MinValue;
 

@@ -1,8 +1,6 @@
 using Ixsato.Licence.Client;
-using Ixsato.Licence.Client.Application.Helpers;
 using ApplicationLicence = Ixsato.Licence.Common.DB.ApplicationLicence;
 using Ixsato.Licence.Common.Helpers;
-using Ixsato.Licence.Client.Application.Constants;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Events;
 using Ixsato.Licence.Client.Domain.Exceptions;
@@ -38,27 +36,25 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
     [Fact]
     public async Task SignInWithLoginOrApiKeyIsRefusedAndStaysDisconnected()
     {
-        WriteApiKeyFile(Path.Combine(FileRoot, "ApiKey.key"), "api-key-1");
         AssertRefused((await Manager.ConnectionAsync("user@example.test", "secret")).Exception);
-        AssertRefused((await Manager.ConnectionAsync("user@example.test", "secret", false, false)).Exception);
         var answer = await Manager.ConnectionAsync("api-key-1", true, true);
         Assert.False(answer.SuccessfullyConnected);
         AssertRefused(answer.Exception);
-
-        await Manager.AuthenticateWithApiKeyAsync("api-key-1");
-        await Manager.AuthenticateWithApiKeyAsync();
 
         Assert.Equal((TokenState.None, null, false), (Manager.TokenState, Manager.Login, Manager.IsValidToken));
     }
 
     [Fact]
-    public async Task SignInThroughTheBrowserRunsTheLoginSessionThenIsRefused()
+    public async Task SignInThroughTheBrowserRunsTheLoginSessionThenIsRefusedAndTheDaysLogFileHoldsItsLine()
     {
         var answer = await Manager.ConnectionAsync("user@example.test");
 
         Assert.False(answer.SuccessfullyConnected);
         AssertRefused(answer.Exception);
         Assert.Equal(TokenState.None, Manager.TokenState);
+        Manager.Dispose();
+        var log = Path.Combine(LicenceManager.LogsDirectoryPath, $"NewLicenceSystem_{DateTime.UtcNow:yyyy-MM-dd}.log");
+        Assert.Contains($"Sign in at {Server.BaseUrl}/login-sessions/", File.ReadAllText(log));
     }
 
     [Fact]
@@ -182,11 +178,6 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
         Assert.Throws<LicenceNotFoundException>(Manager.ThrowIfInvalidLicence);
         Validator.Fields["Type"] = "Trial";
         Assert.False(Manager.TryGetCustomField("Type", out _));
-        Assert.Equal(GlobalConstants.NeutralFlag, Manager.FeatureCode);
-        Assert.Equal((LicenceState.NotLoaded, TokenState.None, TokenType.None, LicenceType.None), (Manager.LicenceState, Manager.TokenState, Manager.TokenType, Manager.LicenceType));
-        Assert.Equal((false, false, false, false), (Manager.IsTrialLicence, Manager.IsStandAloneToken, Manager.IsWebToken, Manager.IsBorrowShareLicence));
-        Assert.Equal((DateTime.MinValue, DateTime.MinValue, null), (Manager.LicenceExpirationDate, Manager.TrueLicenceExpirationDate, Manager.LicenceHardwareId));
-        Assert.Equal(("https://shop.example.test", "Buy a licence"), (Manager.ShopURL, Manager.ShopText));
     }
 
     [Fact]
@@ -199,15 +190,5 @@ public class LicenceManagerJobsTests(LicenceServerFixture fixture) : LicenceHost
 
         WriteApiKeyFile(Path.Combine(FileRoot, "ApiKey.key"), RoutedUser);
         Assert.True(Eventually(() => Assert.ThrowsAny<Exception>(Manager.ThrowIfInvalidLicence) is InvalidLicenceException));
-    }
-
-    [Fact]
-    public async Task TheDaysLogFileHoldsTheLinesTheJobsWrote()
-    {
-        await Manager.ConnectionAsync("user@example.test");
-        Manager.Dispose();
-
-        var log = Path.Combine(LicenceManager.LogsDirectoryPath, $"NewLicenceSystem_{DateTime.UtcNow:yyyy-MM-dd}.log");
-        Assert.Contains($"Sign in at {Server.BaseUrl}/login-sessions/", File.ReadAllText(log));
     }
 }

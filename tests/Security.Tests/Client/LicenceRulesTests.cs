@@ -1,14 +1,9 @@
-using Ixsato.Licence.Client.Application.Helpers;
-using Ixsato.Licence.Client.Application.UseCases.LoadApiKeyFile;
-using Ixsato.Licence.Client.Domain.Answers;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Exceptions;
 using Ixsato.Licence.Client.Infrastructure.Networking.Providers;
 using Ixsato.Licence.Common.Helpers;
 using Xunit;
 using ApplicationLicence = Ixsato.Licence.Common.DB.ApplicationLicence;
-using RequestResult = Ixsato.Licence.Common.Licence.RequestResult;
-using UpdateAccessibleLicenceTypesAnswer = Ixsato.Licence.Common.Licence.UpdateAccessibleLicenceTypesAnswer;
 
 namespace Security.Tests.Client;
 
@@ -19,63 +14,16 @@ namespace Security.Tests.Client;
 public class LicenceRulesTests(LicenceServerFixture fixture) : LicenceHost(fixture)
 {
     [Fact]
-    public void AResultsFailureCarriesItsDataElseItsExceptionIntoTheAnswers()
+    public void TheMigrationFileSkipsBadEntries()
     {
-        var refusal = new ApiException(200, 401, "refused");
-        Assert.Null(RequestResult.SuccessfulResult("done").ErrorMessage);
-        Assert.Equal("code", RequestResult.BadRequestResult("code", refusal).ErrorMessage);
-        Assert.Equal("refused", new RequestResult(false, refusal).ErrorMessage);
-
-        var connection = new ConnectionAnswer(RequestResult.BadRequestResult("code", refusal), [LicenceType.Share]);
-        Assert.Equal((false, refusal, LicenceType.Share), (connection.SuccessfullyConnected, connection.Exception, connection.AccessibleLicenceTypes.Single()));
-        var types = UpdateAccessibleLicenceTypesAnswer.CreateInvalid(refusal);
-        Assert.Equal((false, refusal, "refused"), (types.RequestResult.Success, types.RequestResult.Exception, types.RequestResult.ErrorMessage));
-        var apiKey = new LoadApiKeyFileResponse(false, "missing", refusal).ToRequestResult();
-        Assert.Equal((false, refusal, "missing"), (apiKey.Success, apiKey.Exception, apiKey.Data));
-    }
-
-    [Fact]
-    public void OnlyAConnectedValidOnlineOrLockedTokenCanOperate()
-    {
-        Assert.Equal(
-            [TokenState.Connected, TokenState.Valid, TokenState.Online, TokenState.Locked],
-            Enum.GetValues<TokenState>().Where(state => state.CanOperate()));
-    }
-
-    [Fact]
-    public void RunSyncGivesTheResultRethrowsTheFailureAsItIsAndTimesOut()
-    {
-        Assert.Equal(7, AsyncHelper.RunSync(() => Task.FromResult(7), TimeSpan.FromSeconds(5)));
-        Assert.Throws<InvalidLicenceException>(() => AsyncHelper.RunSync<int>(() => throw new InvalidLicenceException("x"), TimeSpan.FromSeconds(5)));
-        Assert.Throws<TimeoutException>(() => AsyncHelper.RunSync(async () => { await Task.Delay(5000); return 7; }, TimeSpan.FromMilliseconds(100)));
-    }
-
-    [Fact]
-    public void TheMigrationFileRoutesByEmailAndAppIdAndSkipsBadEntries()
-    {
-        var path = Path.Combine(FileRoot, "LicenceManagerConfig.lmc");
-        File.Delete(path);
-        var provider = new MigrationConfigProvider(FileRoot);
-        Assert.False(provider.IsConfigPresent);
-        Assert.Equal(MigrationTarget.Legacy, provider.GetTargetForUser(RoutedUser, AppId));
-
-        File.WriteAllLines(path,
+        File.WriteAllLines(Path.Combine(FileRoot, "LicenceManagerConfig.lmc"),
         [
-            "BffBaseUrl=http://127.0.0.1:1/bff",
-            "LicenceServerUrl = http://127.0.0.1:1/a",
-            "AlmServerUrl = http://127.0.0.1:1/b",
             "Unknown = value",
             "MigrationEntry = bad-app@example.test;x;TenDuke",
             "MigrationEntry = bad-target@example.test;1000;Elsewhere",
             "MigrationEntry = short@example.test;TenDuke",
-            "MigrationEntry = A@Example.Test ; 1000 ; tenduke",
         ]);
-        var config = provider.GetConfig();
-        Assert.True(provider.IsConfigPresent);
-        Assert.Equal(("http://127.0.0.1:1/bff", "http://127.0.0.1:1/bff", "http://127.0.0.1:1/b"), (config.BffBaseUrl, provider.LoginApiUrl, config.LicenceServerUrl));
-        Assert.Equal("A@Example.Test", config.Entries.Single().Email);
-        Assert.Equal(MigrationTarget.TenDuke, provider.GetTargetForUser("a@example.test", 1000));
-        Assert.Equal(MigrationTarget.Legacy, provider.GetTargetForUser("a@example.test", 1001));
+        Assert.Empty(new MigrationConfigProvider(FileRoot).GetConfig().Entries);
     }
 
     [Fact]

@@ -13,6 +13,7 @@ using Ixsato.Licence.Client.Domain.Events;
 using Ixsato.Licence.Client.Domain.Exceptions;
 using Ixsato.Licence.Client.Domain.Models;
 using Ixsato.Licence.Client.Domain.Protocol;
+using Ixsato.Licence.Client.Infrastructure.Networking.Http;
 using Ixsato.Licence.Client.Presentation.Util;
 using Newtonsoft.Json;
 
@@ -84,11 +85,12 @@ namespace Ixsato.Licence.Client.Application.Shared
         public bool IsConnectedFromFileToken { get; private set; }
 
         /// <summary>
-        /// True when the migration settings route this user to ten-duke.
+        /// True when the migration settings route this user to ten-duke, as the ten-duke service
+        /// tells.
         /// </summary>
         public bool IsTenDukeRoutedUser(string email)
         {
-            return MigrationConfigProvider?.GetTargetForUser(email, _appId) == MigrationTarget.TenDuke;
+            return MigrationConfigProvider is { } migrationConfig && new TenDukeService(migrationConfig).IsTenDukeRoutedUser(email, _appId);
         }
 
         #region Token
@@ -307,8 +309,6 @@ namespace Ixsato.Licence.Client.Application.Shared
                 Source = source,
                 HardwareId = _validator.LicenceHardwareId,
                 ExpirationDate = _validator.ExpirationDate,
-                ShopURL = _shopUrl,
-                ShopText = _shopText,
                 Type = _validator.TryGetKeyValue("Type", out var type) && Enum.TryParse(type, out LicenceType licenceType) ? licenceType : LicenceType.None,
                 RelativeMass = _validator.TryGetKeyValue("RelativeMass", out var mass) && int.TryParse(mass, out var relativeMass) ? relativeMass : null
             };

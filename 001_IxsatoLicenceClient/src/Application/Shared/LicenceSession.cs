@@ -254,7 +254,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         public LicenceState UnloadLicence(ChangeOrigin changeOrigin)
         {
             // An empty licence is written first, so storage and the in-memory state agree. A later
-            // Load then returns the empty licence, not the old one.
+            // Load then finds no licence, not the old one.
             StoreLicence(new Domain.Models.Licence());
             // The token no longer tells the type and the end of a licence.
             if (Token != null)
@@ -283,8 +283,7 @@ namespace Ixsato.Licence.Client.Application.Shared
 
         public bool TryGetCustomField(string customFieldName, out string value)
         {
-            // The value stays empty when no licence is stored. For a missing key, TryGetValue
-            // overwrites it with the default, which is null for string.
+            // The value stays empty when no licence is stored; otherwise the validator sets it.
             value = string.Empty;
 
             var licence = LoadLicence();

@@ -22,7 +22,7 @@ public class PathProvider(LicenceSession session)
     /// </summary>
     public string ApiKeyFilePath => Path.Combine(DataDirectoryPath, Path.GetFileName(LicenceManager.ApiKeyFilePath));
 
-    private string DataDirectoryPath => string.IsNullOrEmpty(_session.Configuration?.FileRoot) ? LicenceManager.SourceDirectoryPath : _session.Configuration.FileRoot;
+    private string DataDirectoryPath => LicenceManager.GetDataDirectoryPath(_session.Configuration?.FileRoot);
 
     /// <summary>
     /// The licence in active use, as the update last chose it.

@@ -12,18 +12,17 @@ namespace Ixsato.Licence.Client.Domain.Answers
         }
 
         /// <summary>
-        /// The answer of a finished request, with the licence types the user can reach after it.
+        /// The answer of a finished request. The licence types the user can reach after it are read
+        /// from the manager, not kept here.
         /// </summary>
         public ConnectionAnswer(RequestResult requestResult, LicenceType[]? accessibleLicenceTypes = null)
         {
             SuccessfullyConnected = requestResult.Success;
             Exception = requestResult.Exception;
-            AccessibleLicenceTypes = accessibleLicenceTypes ?? [];
         }
 
         public bool SuccessfullyConnected { get; private set; } = false;
         public Exception Exception { get; private set; } = null!;
-        public LicenceType[] AccessibleLicenceTypes { get; private set; } = [];
 
         /// <summary>
         /// Exception stays null on success despite null!, so check SuccessfullyConnected first.

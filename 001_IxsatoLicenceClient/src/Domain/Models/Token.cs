@@ -52,7 +52,7 @@ namespace Ixsato.Licence.Client.Domain.Models
         public TokenType Type { get; set; } = TokenType.None;
 
         /// <summary>
-        /// Type, expiration dates and hardware id of the licence obtained with this token.
+        /// Type and expiration dates of the licence obtained with this token.
         /// TrueLicenceExpirationDate differs from LicenceExpirationDate only for a borrowed shared
         /// licence.
         /// </summary>

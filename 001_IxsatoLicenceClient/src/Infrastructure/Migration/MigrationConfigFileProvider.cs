@@ -26,7 +26,7 @@ public class MigrationConfigProvider : IMigrationConfigProvider
     /// The data directory is fileRoot when it is set, else the one holding the token file.
     /// </summary>
     public MigrationConfigProvider(int appId, string? fileRoot)
-        : this(string.IsNullOrEmpty(fileRoot) ? LicenceManager.SourceDirectoryPath : fileRoot)
+        : this(LicenceManager.GetDataDirectoryPath(fileRoot))
     {
     }
 

@@ -13,9 +13,7 @@ public class LicenceFileApiKeyStorage : IApiKeyStorage
 
     public LicenceFileApiKeyStorage(string? fileRoot)
     {
-        var filePath = string.IsNullOrEmpty(fileRoot)
-            ? LicenceManager.ApiKeyFilePath
-            : Path.Combine(fileRoot, Path.GetFileName(LicenceManager.ApiKeyFilePath));
+        var filePath = Path.Combine(LicenceManager.GetDataDirectoryPath(fileRoot), Path.GetFileName(LicenceManager.ApiKeyFilePath));
 
         _apiKeyFile = new ApiKeyFile(filePath, new object());
         _apiKeyFile.Changed += (_, _) => Changed?.Invoke();

@@ -13,11 +13,7 @@ public class LicenceFileStorage : ILicenceStorage
 
     public LicenceFileStorage(int appId, string? fileRoot)
     {
-        var filePath = LicenceManager.GetLicenceFilePath(appId);
-        if (!string.IsNullOrEmpty(fileRoot))
-        {
-            filePath = Path.Combine(fileRoot, Path.GetFileName(filePath));
-        }
+        var filePath = Path.Combine(LicenceManager.GetDataDirectoryPath(fileRoot), Path.GetFileName(LicenceManager.GetLicenceFilePath(appId)));
 
         _licenceFile = new LicenceFile(filePath, new object());
         _licenceFile.Changed += (_, _) => Changed?.Invoke();

@@ -199,15 +199,10 @@ namespace Ixsato.Licence.Common.Utils.Logging
         /// </summary>
         private static AssemblyInfo CreateAssemblyInfo(Assembly assembly)
         {
-            var name = assembly.GetName();
-            return new AssemblyInfo
-            {
-                Name = name.Name ?? string.Empty,
-                Version = name.Version?.ToString() ?? string.Empty,
-                Location = assembly.Location ?? string.Empty,
-                IsInGAC = assembly.GlobalAssemblyCache,
-                LoadContext = assembly.IsDynamic ? "Dynamic" : System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(assembly)?.ToString() ?? "Unknown"
-            };
+            var info = AssemblyInfo.FromAssembly(assembly);
+            info.IsInGAC = assembly.GlobalAssemblyCache;
+            info.LoadContext = assembly.IsDynamic ? "Dynamic" : System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(assembly)?.ToString() ?? "Unknown";
+            return info;
         }
     }
 

@@ -4,8 +4,7 @@ using Ixsato.Licence.Client.Domain.Answers;
 namespace Ixsato.Licence.Client.Application.UseCases.LoadLicenceFile
 {
     /// <summary>
-    /// Success is always true; the outcome of the load lives in the answer, whose fields are null
-    /// when no licence was found.
+    /// Success is always true; the outcome of the load lives in the answer.
     /// </summary>
     public class LoadLicenceFileResponse : IUseCaseResponse
     {

@@ -1012,7 +1012,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             }
             catch (Exception ex)
             {
-                // A sign-in the manager throws out (a login routed to ten-duke) leaves Loading set.
+                // A sign-in the manager throws out (a login routed to ten-duke) ends the loading here.
                 UnlockLoading();
                 if (ex is LicenceExceptionConnection)
                 {

@@ -224,9 +224,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
             typeof(string), typeof(LicenceControl),
             new FrameworkPropertyMetadata(null, BorrowExpirationDateShareLicencePropertyChanged));
         /// <summary>
-        /// Nullable, with null as the default, so the view can tell "no expiration known" apart
-        /// from a real count of days; zero is a valid count and cannot serve as that marker.
-        /// Changes go through BorrowExpirationDateShareLicencePropertyChanged, the same static callback as
+        /// A string, with null as the default, so the view can tell "no expiration known" apart
+        /// from a count of days. Changes go through BorrowExpirationDateShareLicencePropertyChanged, the same static callback as
         /// BorrowExpirationDateShareLicence, so that callback has to check which property raised
         /// it.
         /// </summary>
@@ -403,7 +402,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             typeof(ICommand), typeof(LicenceControl),
             new FrameworkPropertyMetadata(default(ICommand), FrameworkPropertyMetadataOptions.Journal));
         /// <summary>
-        /// Null until a command object is assigned through the private key. Every ActionCommand
+        /// Null until a command object is assigned through the private key. Every ICommand
         /// property below follows the same rule.
         /// </summary>
         public static readonly DependencyProperty CreateAccountForTrial_GoTo_CommandProperty = _createAccountForTrial_GoTo_CommandPropertyKey.DependencyProperty;
