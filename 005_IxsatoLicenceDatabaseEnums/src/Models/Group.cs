@@ -5,5 +5,8 @@ namespace Ixsato.Licence.Database.Models
     /// </summary>
     public class Group
     {
+        public int Id { get; set; }
+        public string? Name { get; set; }
+        public int OrganizationId { get; set; }
     }
 }

@@ -5,5 +5,6 @@ namespace Ixsato.Licence.Database.Models
     /// </summary>
     public class Hardware
     {
+        public string? Id { get; set; }
     }
 }

@@ -5,5 +5,6 @@ namespace Ixsato.Licence.Database.Models
     /// </summary>
     public class Language
     {
+        public string? Code { get; set; }
     }
 }

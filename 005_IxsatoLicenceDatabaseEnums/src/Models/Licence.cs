@@ -5,5 +5,10 @@ namespace Ixsato.Licence.Database.Models
     /// </summary>
     public class Licence
     {
+        public int Id { get; set; }
+        public int OrderId { get; set; }
+        public string? UserId { get; set; }
+        public string? HardwareId { get; set; }
+        public User? User { get; set; }
     }
 }

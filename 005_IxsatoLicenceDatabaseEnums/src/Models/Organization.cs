@@ -5,5 +5,11 @@ namespace Ixsato.Licence.Database.Models
     /// </summary>
     public class Organization
     {
+        public int Id { get; set; }
+        public string? Name { get; set; }
+        public string? Address { get; set; }
+        public string? Url { get; set; }
+        public bool IsAdministration { get; set; }
+        public string? PreferredLanguageCode { get; set; }
     }
 }

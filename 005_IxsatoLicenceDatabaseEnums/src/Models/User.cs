@@ -5,5 +5,9 @@ namespace Ixsato.Licence.Database.Models
     /// </summary>
     public class User
     {
+        public string? Id { get; set; }
+        public string? Mail { get; set; }
+        public string? Email { get; set; }
+        public UserSettings? Settings { get; set; }
     }
 }

@@ -121,6 +121,9 @@ public class RequestRulesTests
 
         Assert.True(new AuthenticationClient(Options(), Answering(HttpStatusCode.OK, "true")).ValidateToken(_token));
 
+        var group = Assert.Single(new GroupsClient(Options(), Answering(HttpStatusCode.OK, "[{\"Id\":1,\"Name\":\"North\",\"OrganizationId\":7}]")).Get(_token));
+        Assert.Equal((1, "North", 7), (group.Id, group.Name, group.OrganizationId));
+
         var http = new AnsweringHttpClient(() => new HttpResponseMessage(HttpStatusCode.OK) { Content = new ByteArrayContent(new byte[] { 7, 8 }) { Headers = { ContentType = new MediaTypeHeaderValue("application/octet-stream") } } });
         Assert.Equal(new byte[] { 7, 8 }, new UsersClient(Options(), http).DownloadApiKey(_token, "build"));
     }
