@@ -14,5 +14,14 @@ namespace Ixsato.Licence.Services.Exceptions
             : base(httpStatusCode, code, message ?? fallbackMessage)
         {
         }
+
+        /// <summary>
+        /// Initializes a new instance from a response whose type no factory names: it keeps the
+        /// response's status, type and datas.
+        /// </summary>
+        internal ApiClientException(ApiResponseException response, string message)
+            : base(response.StatusCode, response.Type, message, response)
+        {
+        }
     }
 }

@@ -27,7 +27,8 @@ public sealed class ClientJobTests : IDisposable
     private static async Task Refused(string request, Func<Task> call)
     {
         var exception = await Assert.ThrowsAnyAsync<ApiException>(call);
-        Assert.Equal(HttpStatusCode.Unauthorized, exception.CreateResponse().StatusCode);
+        var response = exception.CreateResponse();
+        Assert.Equal((HttpStatusCode.Unauthorized, (ExceptionType)LicenceServer.UnauthorizedExceptionType), (response.StatusCode, response.Type));
         Assert.Equal($"The licence server refuses {request}.", exception.Message);
     }
 
