@@ -91,8 +91,8 @@ namespace Ixsato.Licence.ClientServices.REST.Common
 
         /// <summary>
         /// Maps a refused reply to the exception its error body names (the body of the licence API:
-        /// Message, StatusCode, Type). A body that is not such JSON gives the default exception of
-        /// the status code.
+        /// Message, StatusCode, Type). A body that is not such JSON, or has no StatusCode, gives the
+        /// default exception of the status code.
         /// </summary>
         private static ApiException _getException(HttpStatusCode statusCode, string body)
         {
@@ -105,7 +105,7 @@ namespace Ixsato.Licence.ClientServices.REST.Common
             {
             }
 
-            return error != null
+            return error != null && error.StatusCode != default
                 ? ApiException.FromResponse(error)
                 : ApiException.Default(statusCode, null);
         }

@@ -97,6 +97,9 @@ public class RequestRulesTests
         var notJson = await Assert.ThrowsAsync<ApiServerException>(() => new LanguagesClient(Options(), Answering(HttpStatusCode.BadGateway, "<html>Bad gateway</html>", "text/html")).GetLanguagesAsync());
         Assert.Equal("Server Error [Code:502]", notJson.Message);
 
+        var notAnError = await Assert.ThrowsAsync<ApiClientException>(() => new LanguagesClient(Options(), Answering(HttpStatusCode.NotFound, "{\"error\":\"no such route\"}")).GetLanguagesAsync());
+        Assert.Equal((HttpStatusCode.NotFound, "Client Error [Code:404]"), (notAnError.StatusCode, notAnError.Message));
+
         var empty = await Assert.ThrowsAsync<ApiClientException>(() => new AuthenticationClient(Options(), Answering(HttpStatusCode.Forbidden)).LogoutAsync(_token));
         Assert.Equal("Client Error [Code:403]", empty.Message);
 
