@@ -41,11 +41,11 @@ namespace Ixsato.Licence.ClientServices.REST
             // The query always starts with "ids=", so a null or empty ids array still sends a bare
             // "ids=" parameter. Two ids "a" and "b" give "v2/users?ids=a&ids=b". The nullable
             // flags are appended only when set; a true value renders as "True" through
-            // bool.ToString. Values are concatenated without URL escaping.
-            return await InternalGetAsync<User[]>(token, "v2/users?ids="+string.Join("&ids=",ids??new string[0])
+            // bool.ToString. The ids and the filter are URL-escaped.
+            return await InternalGetAsync<User[]>(token, "v2/users?ids="+string.Join("&ids=",(ids??new string[0]).Select(Uri.EscapeDataString))
                 +((includeClients!=null)?("&includeClients="+includeClients):"")
                 +((includeManager != null) ? ("&includeManager=" + includeManager) : "")
-                + ((filter != null) ? ("&filter=" + filter) : "")
+                + ((filter != null) ? ("&filter=" + Uri.EscapeDataString(filter)) : "")
                 + ((includeOrder != null) ? ("&includeOrder=" + includeOrder) : "")
                 + ((includeLicense != null) ? ("&includeLicense=" + includeLicense) : "")
                 + ((skip != null) ? ("&skip=" + skip) : "") 
@@ -90,9 +90,8 @@ namespace Ixsato.Licence.ClientServices.REST
 
         public async Task<string> GetUserIdFromMailAsync(Token token, string email)
         {
-            // The email is appended as is, so characters such as '+' or '&' reach the query
-            // unescaped.
-            return await InternalGetAsync<string>(token, "v2/users/userIdFromMail?email=" + email);
+            // The email is URL-escaped, so characters such as '+' or '&' stay in it.
+            return await InternalGetAsync<string>(token, "v2/users/userIdFromMail?email=" + Uri.EscapeDataString(email));
         }
         public UserInfo[] GetUserInfoFromEmails(Token token, string[] emails)
         {
@@ -101,9 +100,9 @@ namespace Ixsato.Licence.ClientServices.REST
         public async Task<UserInfo[]> GetUserInfoFromEmailsAsync(Token token, string[] emails)
         {
             // Each email becomes its own "emails" parameter, so ["x@a", "y@b"] yields
-            // "emails=x@a&emails=y@b". The array must not be null, because string.Join is given it
-            // directly. Emails are not escaped.
-            return await InternalGetAsync<UserInfo[]>(token, "v2/users?emails=" + string.Join("&emails=", emails));
+            // "emails=x%40a&emails=y%40b". The array must not be null, because string.Join is given it
+            // directly. Emails are URL-escaped.
+            return await InternalGetAsync<UserInfo[]>(token, "v2/users?emails=" + string.Join("&emails=", emails.Select(Uri.EscapeDataString)));
         }
 
 		public void CreateUser(string email)
@@ -113,7 +112,7 @@ namespace Ixsato.Licence.ClientServices.REST
 		public async Task CreateUserAsync(string email)
 		{
 			// Sends no token and no body; the email travels only in the query string.
-			await InternalPostAsync<object>(null, "v2/users/?email=" + email, null);
+			await InternalPostAsync<object>(null, "v2/users/?email=" + Uri.EscapeDataString(email), null);
         }
 
         public UserInfo[] CreateUsers(CreateUserInfo[] userInfos)

@@ -193,7 +193,7 @@ namespace Ixsato.Licence.ClientServices.REST.Common
                     // of the URL.
                     if (!valid)
                     {
-                        string input = Convert.ToString(o.Value ?? string.Empty);
+                        string input = Convert.ToString(o.Value ?? string.Empty, System.Globalization.CultureInfo.InvariantCulture);
                         string value = _escapeSpecialCharacters(input);
                         if (!string.IsNullOrEmpty(value))
                         {

@@ -54,7 +54,7 @@ public sealed class ClientJobTests : IDisposable
         await Refused("GET /api/v2/users/u1", () => client.GetUserAsync(_token, "u1"));
         await Refused("GET /api/v2/users?ids=a&ids=b&includeClients=True&take=5", () => Task.Run(() => client.GetUsers(_token, new[] { "a", "b" }, includeClients: true, take: 5)));
         await Refused("GET /api/v2/users/managers", () => client.GetManagersAsync(_token));
-        await Refused("GET /api/v2/users/userIdFromMail?email=x@example.com", () => client.GetUserIdFromMailAsync(_token, "x@example.com"));
+        await Refused("GET /api/v2/users/userIdFromMail?email=x%40example.com", () => client.GetUserIdFromMailAsync(_token, "x@example.com"));
         await Refused("POST /api/v2/users", () => client.CreateUsersAsync(new[] { new CreateUserInfo() }));
         await Refused("PUT /api/v2/users/u1", () => client.UpdateUserAsync(_token, "u1", new UserUpdateInfo()));
         await Refused("DELETE /api/v2/users/u1/links", () => client.RemoveUserLinkAsync(_token, "u1"));
@@ -123,7 +123,7 @@ public sealed class ClientJobTests : IDisposable
         await Refused("POST /api/2.0/Licences/CreateLicence?orderId=1&userId=u1", () => client.CreateLicenceAsync(_token, 1, "u1"));
         await Refused("DELETE /api/2.0/Licences/RemoveLicence?orderId=1&userId=u1&hardwareId=hw", () => client.RemoveLicenceAsync(_token, 1, "u1", "hw"));
         await Refused("POST /api/2.0/Licences/GenerateLicenceFile", () => client.GenerateLicenceFileAsync(_token, new LicenceFileInfo { PackageId = 2 }));
-        await Refused("PUT /api/2.0/Licences/UseSharedLicence?appId=5&expiredDateBorrowShareLicence=" + Uri.EscapeDataString(Convert.ToString(new DateTime(2030, 1, 2))),
+        await Refused("PUT /api/2.0/Licences/UseSharedLicence?appId=5&expiredDateBorrowShareLicence=01%2F02%2F2030%2000%3A00%3A00",
             () => client.UseSharedLicenceAsync(_token, 5, new DateTime(2030, 1, 2)));
         await Refused("PUT /api/2.0/Licences?appId=5", () => client.ReleaseSharedLicenceAsync(_token, 5));
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Text;
@@ -61,6 +62,29 @@ public class RequestRulesTests
 
         Assert.Equal("?ids=1,2&names=a%20b,c&searchName=R%26D%20Z%C3%BCrich%2B&includeChildren=True", query);
         Assert.Equal(string.Empty, RestRequest.ToQueryString(null!));
+    }
+
+    [Fact]
+    public async Task QueryValuesDoNotDependOnTheCultureAndAreEscaped()
+    {
+        var http = Answering(HttpStatusCode.OK);
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            await new LicencesClient(Options(), http).UseSharedLicenceAsync(_token, 5, new DateTime(2030, 1, 2));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal("?appId=5&expiredDateBorrowShareLicence=01%2F02%2F2030%2000%3A00%3A00", http.Request!.RequestUri!.Query);
+
+        var users = new UsersClient(Options(), http);
+        await users.GetUsersAsync(_token, filter: "R&D");
+        Assert.Equal("?ids=&filter=R%26D", http.Request.RequestUri!.Query);
+        await users.GetUserIdFromMailAsync(_token, "tom+test@example.test");
+        Assert.Equal("?email=tom%2Btest%40example.test", http.Request.RequestUri!.Query);
     }
 
     [Fact]
