@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Text;
@@ -64,6 +65,29 @@ public class RequestRulesTests
     }
 
     [Fact]
+    public async Task QueryValuesDoNotDependOnTheCultureAndAreEscaped()
+    {
+        var http = Answering(HttpStatusCode.OK);
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            await new LicencesClient(Options(), http).UseSharedLicenceAsync(_token, 5, new DateTime(2030, 1, 2));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal("?appId=5&expiredDateBorrowShareLicence=01%2F02%2F2030%2000%3A00%3A00", http.Request!.RequestUri!.Query);
+
+        var users = new UsersClient(Options(), http);
+        await users.GetUsersAsync(_token, filter: "R&D");
+        Assert.Equal("?ids=&filter=R%26D", http.Request.RequestUri!.Query);
+        await users.GetUserIdFromMailAsync(_token, "tom+test@example.test");
+        Assert.Equal("?email=tom%2Btest%40example.test", http.Request.RequestUri!.Query);
+    }
+
+    [Fact]
     public async Task RequestJoinsHostAndRouteOnceAndCarriesTheTokenInItsHeaderOrQuery()
     {
         var http = Answering(HttpStatusCode.OK, "[]");
@@ -97,6 +121,9 @@ public class RequestRulesTests
         var notJson = await Assert.ThrowsAsync<ApiServerException>(() => new LanguagesClient(Options(), Answering(HttpStatusCode.BadGateway, "<html>Bad gateway</html>", "text/html")).GetLanguagesAsync());
         Assert.Equal("Server Error [Code:502]", notJson.Message);
 
+        var notAnError = await Assert.ThrowsAsync<ApiClientException>(() => new LanguagesClient(Options(), Answering(HttpStatusCode.NotFound, "{\"error\":\"no such route\"}")).GetLanguagesAsync());
+        Assert.Equal((HttpStatusCode.NotFound, "Client Error [Code:404]"), (notAnError.StatusCode, notAnError.Message));
+
         var empty = await Assert.ThrowsAsync<ApiClientException>(() => new AuthenticationClient(Options(), Answering(HttpStatusCode.Forbidden)).LogoutAsync(_token));
         Assert.Equal("Client Error [Code:403]", empty.Message);
 
@@ -120,6 +147,9 @@ public class RequestRulesTests
         Assert.Equal(("u1", true), (token.UserId, token.IsAccepted));
 
         Assert.True(new AuthenticationClient(Options(), Answering(HttpStatusCode.OK, "true")).ValidateToken(_token));
+
+        var group = Assert.Single(new GroupsClient(Options(), Answering(HttpStatusCode.OK, "[{\"Id\":1,\"Name\":\"North\",\"OrganizationId\":7}]")).Get(_token));
+        Assert.Equal((1, "North", 7), (group.Id, group.Name, group.OrganizationId));
 
         var http = new AnsweringHttpClient(() => new HttpResponseMessage(HttpStatusCode.OK) { Content = new ByteArrayContent(new byte[] { 7, 8 }) { Headers = { ContentType = new MediaTypeHeaderValue("application/octet-stream") } } });
         Assert.Equal(new byte[] { 7, 8 }, new UsersClient(Options(), http).DownloadApiKey(_token, "build"));
