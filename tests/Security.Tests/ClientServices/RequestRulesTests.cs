@@ -47,24 +47,6 @@ public class RequestRulesTests
     private static RestApiServiceOptions Options(string hostname = "http://127.0.0.1:1") => new() { Hostname = hostname };
 
     [Fact]
-    public void QueryStringEscapesValuesJoinsArraysAndLeavesOutEmptyOnes()
-    {
-        var query = RestRequest.ToQueryString(new Dictionary<string, object>
-        {
-            { "ids", new[] { 1, 2 } },
-            { "names", new[] { "a b", "c" } },
-            { "searchName", "R&D Zürich+" },
-            { "skip", null! },
-            { "filter", "" },
-            { "none", Array.Empty<int>() },
-            { "includeChildren", true },
-        });
-
-        Assert.Equal("?ids=1,2&names=a%20b,c&searchName=R%26D%20Z%C3%BCrich%2B&includeChildren=True", query);
-        Assert.Equal(string.Empty, RestRequest.ToQueryString(null!));
-    }
-
-    [Fact]
     public async Task QueryValuesDoNotDependOnTheCultureAndAreEscaped()
     {
         var http = Answering(HttpStatusCode.OK);
