@@ -100,8 +100,8 @@ namespace Ixsato.Licence.ClientServices.REST
         public async Task<UserInfo[]> GetUserInfoFromEmailsAsync(Token token, string[] emails)
         {
             // Each email becomes its own "emails" parameter, so ["x@a", "y@b"] yields
-            // "emails=x%40a&emails=y%40b". The array must not be null, because string.Join is given it
-            // directly. Emails are URL-escaped.
+            // "emails=x%40a&emails=y%40b". Emails are URL-escaped; the array must not be null, because
+            // Select is called on it directly.
             return await InternalGetAsync<UserInfo[]>(token, "v2/users?emails=" + string.Join("&emails=", emails.Select(Uri.EscapeDataString)));
         }
 

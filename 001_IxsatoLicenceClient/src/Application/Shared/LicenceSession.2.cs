@@ -109,9 +109,10 @@ namespace Ixsato.Licence.Client.Application.Shared
         }
 
         /// <summary>
-        /// The session's token and its state. An online token reads as locked once the connection
-        /// was lost. With disableHardwareIds, a machine whose hardware id cannot be read gets its
-        /// hardware ids disabled on the token.
+        /// The session's token and its state as the use cases read it: a token the server accepted
+        /// (stored as Valid) reads as Online while the connection holds and as Locked once the
+        /// connection was lost; every other state reads as stored. With disableHardwareIds, a
+        /// machine whose hardware id cannot be read gets its hardware ids disabled on the token.
         /// </summary>
         /// <exception cref="TokenNotSetException">The session holds no token.</exception>
         public TokenState GetTokenState(out Token token, bool disableHardwareIds = false)
@@ -132,7 +133,12 @@ namespace Ixsato.Licence.Client.Application.Shared
                 return TokenState.BadToken;
             }
 
-            return token.State == TokenState.Online && HasRecentlyLostConnection ? TokenState.Locked : token.State;
+            if (token.State != TokenState.Valid)
+            {
+                return token.State;
+            }
+
+            return HasRecentlyLostConnection ? TokenState.Locked : TokenState.Online;
         }
 
         /// <summary>
@@ -384,7 +390,7 @@ namespace Ixsato.Licence.Client.Application.Shared
             var licenceState = _licenceState;
             TakeUpStoredToken();
 
-            if (Token != null && DateTime.Now - _lastCheckLicence >= _timeBetweenCheckLicence)
+            if (Token != null && IsLicenceCheckDue)
             {
                 // A refused or unreachable licence server is logged; the stored licence is checked
                 // all the same.
@@ -548,14 +554,25 @@ namespace Ixsato.Licence.Client.Application.Shared
         }
 
         /// <summary>
+        /// A licence check is due TimeBetweenCheckLicence after the last one. A clock set back
+        /// gives a negative time since the last check, which checks again.
+        /// </summary>
+        private bool IsLicenceCheckDue
+        {
+            get
+            {
+                var sinceLastCheck = DateTime.Now - _lastCheckLicence;
+                return sinceLastCheck < TimeSpan.Zero || sinceLastCheck >= _timeBetweenCheckLicence;
+            }
+        }
+
+        /// <summary>
         /// Validates the licence and sets the licence state. Unless forced, a state checked less
         /// than TimeBetweenCheckLicence ago is kept.
         /// </summary>
         private void ExecuteValidate(Domain.Models.Licence? licence, bool forceUpdate = false)
         {
-            // A clock set back gives a negative time since the last check, which checks again.
-            var sinceLastCheck = DateTime.Now - _lastCheckLicence;
-            if (!forceUpdate && _licenceState != LicenceState.NotLoaded && sinceLastCheck >= TimeSpan.Zero && sinceLastCheck < _timeBetweenCheckLicence)
+            if (!forceUpdate && _licenceState != LicenceState.NotLoaded && !IsLicenceCheckDue)
             {
                 return;
             }

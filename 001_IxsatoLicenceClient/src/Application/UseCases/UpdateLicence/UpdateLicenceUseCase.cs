@@ -227,11 +227,9 @@ namespace Ixsato.Licence.Client.Application.UseCases.UpdateLicence
                                     break;
                                 }
                             default:
-                                return new UpdateLicenceResponse(
-                                    new UpdateLicenceAnswer()
-                                    {
-                                        Status = UpdateLicenceAnswer.Failure
-                                    });
+                                // The failure carries the borrow's exception, a refusal of the
+                                // server among them.
+                                return new UpdateLicenceResponse(UpdateLicenceAnswer.CreateInvalid(licenceAnswer.Error!));
                         }
                     }
                     else

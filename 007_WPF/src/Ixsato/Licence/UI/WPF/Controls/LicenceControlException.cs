@@ -4,12 +4,13 @@ namespace Ixsato.Licence.UI.WPF.Controls
 {
     /// <summary>
     /// Failure of one of the licence control's actions, built from the exception of the manager's
-    /// answer. ErrorCode picks the message the control shows; Content is the answer's own text.
+    /// answer. ErrorCode picks the message the control shows; Content is the answer's own text,
+    /// or "Unknown error" when the answer carries no exception.
     /// </summary>
     public abstract class LicenceControlException : Exception
     {
         protected LicenceControlException(int errorCode, Exception exception)
-            : base(exception?.Message, exception)
+            : base(exception?.Message ?? Resources.Exception_Unknown, exception)
         {
             ErrorCode = errorCode;
         }
