@@ -53,4 +53,34 @@ public class LoggingTests : IDisposable
         Assert.Contains("ERROR 'QuietTest' error line", text);
         Assert.DoesNotContain("info line", text);
     }
+
+    [Fact]
+    public void FullFileIsMovedAsideAndTheDaysFileStartsAgain()
+    {
+        using (var logger = new LicenceFileLogger("RotateTest", new LicenceLoggerSettings { LogDirectory = _dir, MaxFileSizeBytes = 4096 }))
+            for (var i = 0; i < 200; i++)
+                logger.Error($"error line {i}");
+
+        var files = Directory.GetFiles(_dir, "RotateTest_*.log");
+        Assert.True(files.Length > 1);
+        Assert.True(new FileInfo(Path.Combine(_dir, $"RotateTest_{DateTime.Now:yyyyMMdd}.log")).Length < 4096);
+        Assert.Equal(200, files.Sum(f => File.ReadAllLines(f).Count(l => l.Contains("ERROR 'RotateTest' error line"))));
+    }
+
+    [Fact]
+    public void LoggerStartsWhenTheLastHolderOfItsMutexEndedWithoutReleasingIt()
+    {
+        Mutex? left = null;
+        var holder = new Thread(() => (left = new Mutex(false, @"Local\Ixsato_Logger_Writer_AbandonedTest")).WaitOne());
+        holder.Start();
+        holder.Join();
+
+        using (left)
+        using (var logger = new LicenceFileLogger("AbandonedTest", _dir))
+        {
+            logger.Error("error line");
+            logger.Flush();
+            Assert.Contains("ERROR 'AbandonedTest' error line", DayFile("AbandonedTest"));
+        }
+    }
 }

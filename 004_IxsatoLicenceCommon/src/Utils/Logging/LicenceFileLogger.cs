@@ -75,14 +75,11 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         // When settings give no directory, logs go under LocalApplicationData/IXSATO/Logs.
         _logDirectory = settings.LogDirectory ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IXSATO", "Logs");
 
-        // Mutex für Multiprozess-Singleton: WaitOne mit Timeout, falls ein anderer Prozess den Mutex crasht
+        // Mutex für Multiprozess-Singleton; the writer thread takes it (see WriterLoop).
         var mutexName = $@"Local\Ixsato_Logger_Writer_{applicationId}";
         // The mutex name includes the application id, so only processes using the same id contend
         // for it.
         _logMutex = new Mutex(false, mutexName);
-        // The result of WaitOne is not checked: after the 5 second timeout construction goes on
-        // without owning the mutex.
-        _logMutex.WaitOne(TimeSpan.FromSeconds(5));
 
         _isVerbose = CheckVerboseMode();
 
@@ -337,6 +334,14 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
     /// </summary>
     private void WriterLoop()
     {
+        // Mutex für Multiprozess-Singleton: WaitOne mit Timeout, falls ein anderer Prozess den Mutex crasht.
+        // Taken on this thread, which runs until Dispose and releases it at its end; a mutex left
+        // by a crashed holder is owned all the same. After the 5 second timeout the writer goes on
+        // without owning it.
+        bool ownsMutex;
+        try { ownsMutex = _logMutex.WaitOne(TimeSpan.FromSeconds(5)); }
+        catch (AbandonedMutexException) { ownsMutex = true; }
+
         // The take waits at most FlushIntervalMs, so the writer is flushed that often; after
         // CompleteAdding it fails once the queue is empty, which ends the loop.
         var lastFlush = DateTime.Now;
@@ -386,20 +391,26 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         try
         {
             // Writes whatever the loop left behind; normally empty because the loop only exits
-            // once the queue is drained.
-            foreach (var entry in _logQueue)
+            // once the queue is drained. Under the file lock, as a Flush may still be running.
+            lock (_fileLock)
             {
-                if (!entry.IsFlushSignal)
-                    WriteLogEntry(entry);
-            }
+                foreach (var entry in _logQueue)
+                {
+                    if (!entry.IsFlushSignal)
+                        WriteLogEntry(entry);
+                }
 
-            FlushWriter();
-            CloseWriter();
+                FlushWriter();
+                CloseWriter();
+            }
         }
         catch
         {
             // Beim Shutdown alle Fehler ignorieren
         }
+
+        if (ownsMutex)
+            _logMutex.ReleaseMutex();
     }
 
     /// <summary>
@@ -501,11 +512,15 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
     /// </summary>
     private void RotateLogFile()
     {
-        // Captured before CloseWriter resets the date to default.
+        // Captured before CloseWriter resets the date and path.
         var date = _currentFileDate;
+        var path = _currentFilePath!;
         CloseWriter();
-        // Reopens the same date's name in append mode, so the file is not replaced and its size is
-        // already past the limit; every following entry triggers another reopen.
+        // Moves the full file aside under the pattern with the time after the id, e.g.
+        // "Col_1530001234567_20240101.log", so the cleanup still reads its date, and starts the
+        // day's name again empty. If the move fails (another process holds the file), it appends on.
+        try { File.Move(path, Path.Combine(_logDirectory, _settings.LogFilePattern.Replace("{AppId}", $"{_applicationId}_{DateTime.Now:HHmmssfffffff}").Replace("{Date}", date.ToString("yyyyMMdd")))); }
+        catch { /* ignore */ }
         OpenNewLogFile(date);
     }
 
@@ -726,9 +741,9 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
 
         try
         {
-            // Waits at most 5 seconds; if the writer is still running, later steps close the
-            // writer under it.
-            _writerThread.Join(TimeSpan.FromSeconds(5));
+            // Waits until the writer has written the queue out and closed the file, so nothing
+            // below closes the writer or disposes the queue under it.
+            _writerThread.Join();
         }
         catch
         {
@@ -754,8 +769,8 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
         AppDomain.CurrentDomain.AssemblyLoad -= OnAssemblyLoad;
         _logQueue.Dispose();
 
-        // Mutex freigeben für Multiprozess-Singleton
-        try { _logMutex.ReleaseMutex(); } catch { /* ignore */ }
+        // The writer thread has released the mutex; only the handle is left to close.
+        _logMutex.Dispose();
     }
 
     /// <summary>

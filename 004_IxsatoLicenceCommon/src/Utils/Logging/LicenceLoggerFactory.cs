@@ -19,6 +19,7 @@ public static class LicenceLoggerFactory
     private static ILicenceLogger? _logger;
     private static LicenceFileLogger? _fileLogger;
     private static bool _initialized;
+    private static bool _fileOperationLoggerConnected;
 
     // ----- Öffentliche API ---------------------------------
     public static ILicenceLogger Logger => _logger ?? throw new InvalidOperationException("Logger not initialized. Call Initialize() first.");
@@ -73,8 +74,12 @@ public static class LicenceLoggerFactory
     /// </summary>
     private static void ConnectFileOperationLogger()
     {
-        // Handlers are added on every initialization and never removed; after Shutdown and a new
-        // Initialize each event runs the handlers once per initialization.
+        // Handlers are added once per process: they log through whichever logger is current, so
+        // after Shutdown and a new Initialize each event is still logged once.
+        if (_fileOperationLoggerConnected)
+            return;
+        _fileOperationLoggerConnected = true;
+
         FileOperationLoggingEvents.OnWarn += (source, message, ex) =>
         {
             if (ex != null)
@@ -108,7 +113,7 @@ public static class LicenceLoggerFactory
         {
             if (_fileLogger != null)
             {
-                // Blocks for up to 5 seconds while the writer thread drains the queue.
+                // Blocks until the writer thread has drained the queue.
                 _fileLogger.Dispose();
                 _fileLogger = null;
             }
