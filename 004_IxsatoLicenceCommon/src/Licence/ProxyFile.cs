@@ -5,6 +5,7 @@ using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Xml.Serialization;
+using Ixsato.Licence.Common.Utils;
 
 namespace Ixsato.Licence.Common.Licence
 {
@@ -199,23 +200,25 @@ namespace Ixsato.Licence.Common.Licence
         /// <summary>
         /// Reads the proxy file from disk
         /// </summary>
-        private void UpdateFromFile()
+        /// <returns>False if the file was missing or unreadable and the values were kept</returns>
+        private bool UpdateFromFile()
         {
             lock (_lock)
             {
                 _fileInfo.Refresh();
 
                 if (!_fileInfo.Exists)
-                    return;
+                    return false;
 
                 var proxyFileNew = ReadFile();
                 if (proxyFileNew == null)
-                    return;
+                    return false;
 
                 _server = proxyFileNew._server;
                 _port = proxyFileNew._port;
                 _login = proxyFileNew._login;
                 _password = proxyFileNew._password;
+                return true;
             }
         }
 
@@ -238,7 +241,8 @@ namespace Ixsato.Licence.Common.Licence
 
             try
             {
-                using (Stream stream = _fileInfo.OpenRead())
+                // Waits while the writer still holds the file it has just changed, as LicenceFile does.
+                using (Stream stream = _fileInfo.Open(FileMode.Open, FileAccess.Read, TimeSpan.FromSeconds(2)).GetAwaiter().GetResult())
                     return Deserialize(stream);
             }
             catch
@@ -314,8 +318,9 @@ namespace Ixsato.Licence.Common.Licence
 
         private void File_Changed(object sender, FileSystemEventArgs e)
         {
-            UpdateFromFile();
-            _changed?.Invoke(this, new());
+            // Raised only when the new values were read; a write still going on raises another event.
+            if (UpdateFromFile())
+                _changed?.Invoke(this, new());
         }
 
 

@@ -8,8 +8,8 @@ namespace Ixsato.Licence.Common.Utils
     {
         /// <summary>
         /// Every timer is kept here so it stays referenced until it fires; a System.Threading.Timer
-        /// with no live reference can be collected before its callback runs. Entries are never
-        /// removed, so the list grows by one per call.
+        /// with no live reference can be collected before its callback runs. Each one is removed
+        /// from the list and disposed once its callback has run.
         /// </summary>
         private static volatile List<Timer> _timers;
         private static object lockobj;
@@ -29,14 +29,22 @@ namespace Ixsato.Licence.Common.Utils
         {
             // Fires once after the delay; the infinite period stops any repeat. The action runs on
             // a thread-pool thread, and an exception it throws is not caught here.
-            var timer = new Timer(state =>
-            {
-                action();
-            }, null, timeSpanDelay, Timeout.InfiniteTimeSpan);
-
-            // The lock guards the shared list, since calls can come from several threads at once.
+            Timer timer = null;
+            // The lock guards the shared list, since calls can come from several threads at once. It
+            // is held until the timer is listed, so the callback, which takes it to remove and
+            // dispose the timer, finds it there.
             lock (lockobj)
+            {
+                timer = new Timer(state =>
+                {
+                    action();
+                    lock (lockobj)
+                        _timers.Remove(timer);
+                    timer.Dispose();
+                }, null, timeSpanDelay, Timeout.InfiniteTimeSpan);
+
                 _timers.Add(timer);
+            }
         }
 
         /// <summary>
@@ -48,13 +56,19 @@ namespace Ixsato.Licence.Common.Utils
         {
             var timeSpanDelay = TimeSpan.FromMilliseconds(millisecondsDelay);
 
-            var timer = new Timer(state =>
-            {
-                action();
-            }, null, timeSpanDelay, Timeout.InfiniteTimeSpan);
-
+            Timer timer = null;
             lock (lockobj)
+            {
+                timer = new Timer(state =>
+                {
+                    action();
+                    lock (lockobj)
+                        _timers.Remove(timer);
+                    timer.Dispose();
+                }, null, timeSpanDelay, Timeout.InfiniteTimeSpan);
+
                 _timers.Add(timer);
+            }
         }
 
         /// <summary>
@@ -66,13 +80,19 @@ namespace Ixsato.Licence.Common.Utils
             // Uses a fixed delay of 500 ms.
             var timeSpanDelay = TimeSpan.FromMilliseconds(500);
 
-            var timer = new Timer(state =>
-            {
-                action();
-            }, null, timeSpanDelay, Timeout.InfiniteTimeSpan);
-
+            Timer timer = null;
             lock (lockobj)
+            {
+                timer = new Timer(state =>
+                {
+                    action();
+                    lock (lockobj)
+                        _timers.Remove(timer);
+                    timer.Dispose();
+                }, null, timeSpanDelay, Timeout.InfiniteTimeSpan);
+
                 _timers.Add(timer);
+            }
         }
     }
 }

@@ -19,23 +19,13 @@ namespace Ixsato.Licence.Common.Utils
             long currentPosition = stream.Position;
             stream.Position = 0;
 
-            // The reader is not disposed, which would also close the caller's stream.
-            var reader = new StreamReader(stream);
-            string strstream = reader.ReadToEnd();
-
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
 
-            // The text is encoded again as UTF-8 before parsing, whatever encoding the reader
-            // detected.
-            using (MemoryStream memory = new MemoryStream(Encoding.UTF8.GetBytes(strstream)))
-            {
-                memory.Position = 0;
-                var xdoc = XmlReader.Create(memory);
-                if (xmlSerializer.CanDeserialize(xdoc))
-                    root = (T)xmlSerializer.Deserialize(xdoc);
-
-                memory.Close();
-            }
+            // The XML reader takes the encoding from the bytes (byte order mark or XML
+            // declaration) and leaves the caller's stream open.
+            var xdoc = XmlReader.Create(stream);
+            if (xmlSerializer.CanDeserialize(xdoc))
+                root = (T)xmlSerializer.Deserialize(xdoc);
 
             stream.Position = currentPosition;
 
