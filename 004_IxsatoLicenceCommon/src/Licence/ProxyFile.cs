@@ -5,7 +5,6 @@ using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Xml.Serialization;
-using Ixsato.Licence.Common.Utils;
 
 namespace Ixsato.Licence.Common.Licence
 {
@@ -241,8 +240,7 @@ namespace Ixsato.Licence.Common.Licence
 
             try
             {
-                // Waits while the writer still holds the file it has just changed, as LicenceFile does.
-                using (Stream stream = _fileInfo.Open(FileMode.Open, FileAccess.Read, TimeSpan.FromSeconds(2)).GetAwaiter().GetResult())
+                using (Stream stream = _fileInfo.OpenRead())
                     return Deserialize(stream);
             }
             catch
