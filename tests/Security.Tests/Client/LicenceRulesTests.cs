@@ -1,5 +1,9 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using Ixsato.Licence.Client.Domain.Enums;
 using Ixsato.Licence.Client.Domain.Exceptions;
+using Ixsato.Licence.Client.Infrastructure.Api.Http;
 using Ixsato.Licence.Client.Infrastructure.Networking.Providers;
 using Ixsato.Licence.Common.Helpers;
 using Xunit;
@@ -64,6 +68,30 @@ public class LicenceRulesTests(LicenceServerFixture fixture) : LicenceHost(fixtu
         }
         Assert.False(File.Exists(Path.Combine(FileRoot, "ApiKey.key")));
         Assert.Throws<LicenceNotFoundException>(Manager.ThrowIfInvalidLicence);
+    }
+
+    [Fact]
+    public async Task AnErrorStatusComesBackAsApiExceptionWithItsStatusWhateverItsBody()
+    {
+        using (var refused = new RestRequest(Server.BaseUrl).SetVerb(HttpVerbs.GET).SetRoute("/api/user-1/licence/downloadToken"))
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Assert.ThrowsAsync<ApiException>(refused.ExecuteAsync<byte[]>)).StatusCode);
+
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var host = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}";
+        probe.Stop();
+        using var listener = new HttpListener { Prefixes = { host + "/" } };
+        listener.Start();
+        foreach (var body in new[] { "", "<html>Bad gateway</html>" })
+            foreach (var send in new Func<RestRequest, Task>[] { r => r.ExecuteAsync<string>(), r => r.ExecuteAsync<byte[]>() })
+            {
+                using var request = new RestRequest(host).SetVerb(HttpVerbs.GET).SetRoute("/licence");
+                var sent = send(request);
+                var context = await listener.GetContextAsync();
+                context.Response.StatusCode = 502;
+                context.Response.Close(Encoding.UTF8.GetBytes(body), false);
+                Assert.Equal(HttpStatusCode.BadGateway, (await Assert.ThrowsAsync<ApiException>(() => sent)).StatusCode);
+            }
     }
 
     private static void WriteLicenceFile(string path, params ApplicationLicence[] licences)

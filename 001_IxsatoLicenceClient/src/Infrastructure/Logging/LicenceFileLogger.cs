@@ -140,32 +140,40 @@ public sealed class LicenceLogger : ILicenceLogger, IDisposable
         // dropped earlier.
         if (level < _minimumLevel) return;
 
-        if (!_queue.TryAdd(new LogEntry
+        try
         {
-            Timestamp = DateTime.UtcNow,
-            Level = level,
-            Message = message,
-            Exception = exception,
-            Context = context,
-            Caller = caller
-        }, _settings.EnqueueTimeoutMs))
-        {
-            // Queue full — drop oldest entry and retry
-            if (_queue.TryTake(out _))
+            if (!_queue.TryAdd(new LogEntry
             {
-                // When the queue stays full for EnqueueTimeoutMs, one entry is dropped to make
-                // room; the second add does not wait and can still fail if another thread fills
-                // the gap.
-                _queue.TryAdd(new LogEntry
+                Timestamp = DateTime.UtcNow,
+                Level = level,
+                Message = message,
+                Exception = exception,
+                Context = context,
+                Caller = caller
+            }, _settings.EnqueueTimeoutMs))
+            {
+                // Queue full — drop oldest entry and retry
+                if (_queue.TryTake(out _))
                 {
-                    Timestamp = DateTime.UtcNow,
-                    Level = level,
-                    Message = message,
-                    Exception = exception,
-                    Context = context,
-                    Caller = caller
-                });
+                    // When the queue stays full for EnqueueTimeoutMs, one entry is dropped to make
+                    // room; the second add does not wait and can still fail if another thread fills
+                    // the gap.
+                    _queue.TryAdd(new LogEntry
+                    {
+                        Timestamp = DateTime.UtcNow,
+                        Level = level,
+                        Message = message,
+                        Exception = exception,
+                        Context = context,
+                        Caller = caller
+                    });
+                }
             }
+        }
+        catch (InvalidOperationException)
+        {
+            // Dispose ran after the check above (adding completed, or the queue disposed): the
+            // entry is dropped, as one logged after Dispose is.
         }
     }
 
@@ -230,7 +238,7 @@ public sealed class LicenceLogger : ILicenceLogger, IDisposable
         var entryText = new StringBuilder();
         entryText.Append(entry.Timestamp.ToUniversalTime().ToString("o"));
         entryText.Append(" ");
-        entryText.Append(entry.Timestamp.ToLocalTime().ToString("HH:mm:ss.fffZ"));
+        entryText.Append(entry.Timestamp.ToLocalTime().ToString("HH:mm:ss.fff"));
         entryText.Append(" [");
         entryText.Append(entry.Level.ToString());
         entryText.Append("] ");
@@ -308,22 +316,24 @@ public sealed class LicenceLogger : ILicenceLogger, IDisposable
     }
 
     /// <summary>
-    /// Join waits at most one second; entries not yet written by then may be lost, and disposing
-    /// the queue can make the writer thread fail.
+    /// Join waits at most one second; entries not yet written by then may be lost. A writer thread
+    /// still running then keeps reading the queue, so the queue is left undisposed under it.
     /// </summary>
     public void Dispose()
     {
         _disposed = true;
+        var writerEnded = true;
         try
         {
             _queue.CompleteAdding();
-            _writerThread?.Join(1000);
+            writerEnded = _writerThread?.Join(1000) ?? true;
         }
         catch
         {
             // Swallow
         }
-        _queue.Dispose();
+        if (writerEnded)
+            _queue.Dispose();
     }
 
     private class LogEntry

@@ -5,6 +5,6 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http;
 /// </summary>
 public interface IHttpClient : IDisposable
 {
-    Task<HttpResponseMessage> SendAsync(HttpRequestMessage request);
+    Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken = default);
     TimeSpan Timeout { get; set; }
 }

@@ -25,9 +25,9 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http
 
     #region Public Methods
 
-    public Task<HttpResponseMessage> SendAsync(HttpRequestMessage request)
+    public Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken = default)
     {
-      return _client.SendAsync(request);
+      return _client.SendAsync(request, cancellationToken);
     }
 
     #endregion Public Methods
@@ -35,11 +35,11 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http
     #region IDisposable Logic
 
     /// <summary>
-    /// The inner HttpClient is not disposed here, so its connections stay open until it is
-    /// collected.
+    /// Disposes the inner HttpClient, closing its connections.
     /// </summary>
     public void Dispose()
     {
+      _client.Dispose();
       GC.SuppressFinalize(this);
     }
 

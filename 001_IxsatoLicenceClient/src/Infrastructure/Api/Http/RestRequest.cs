@@ -85,7 +85,8 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http
     }
 
     /// <summary>
-    /// The Timeout property is never applied here; the client's own timeout governs the call.
+    /// A Timeout above 0 cancels the call once it has run that long, as the client's own timeout
+    /// does (TaskCanceledException); 0 leaves only the client's timeout.
     /// </summary>
     public async Task<T> ExecuteAsync<T>()
     {
@@ -107,7 +108,8 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http
         }
       }
 
-      using HttpResponseMessage httpResponse = await _httpClient.SendAsync(requestMessage);
+      using CancellationTokenSource timeout = new CancellationTokenSource(Timeout > 0 ? Timeout : System.Threading.Timeout.Infinite);
+      using HttpResponseMessage httpResponse = await _httpClient.SendAsync(requestMessage, timeout.Token);
 
       //Response return
       if (typeof(T) == typeof(object))
@@ -124,7 +126,7 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http
           return (T)(object)content;
 
         //try to read and interpret error
-        ApiErrorResponse error = JsonConvert.DeserializeObject<ApiErrorResponse>(content);
+        ApiErrorResponse error = ReadError(content, httpResponse);
         throw new ApiException(error.Type, error.StatusCode, $"{httpResponse.ReasonPhrase}:{error.Message}");
       }
 
@@ -140,7 +142,7 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http
           return JsonConvert.DeserializeObject<T>(responseString);
 
         //try to read and interpret error
-        ApiErrorResponse error = JsonConvert.DeserializeObject<ApiErrorResponse>(responseString);
+        ApiErrorResponse error = ReadError(responseString, httpResponse);
         // Unlike the string branch, this uses the HTTP status code and leaves out the server's
         // error message.
         throw new ApiException(error.Type, (int)httpResponse.StatusCode, $"{httpResponse.ReasonPhrase}");
@@ -176,6 +178,21 @@ namespace Ixsato.Licence.Client.Infrastructure.Api.Http
       }
 
       return url;
+    }
+
+    /// <summary>
+    /// An empty or non-JSON error body (an HTML error page, say) gives only the HTTP status code.
+    /// </summary>
+    private static ApiErrorResponse ReadError(string content, HttpResponseMessage httpResponse)
+    {
+      try
+      {
+        return JsonConvert.DeserializeObject<ApiErrorResponse>(content) ?? new ApiErrorResponse { StatusCode = (int)httpResponse.StatusCode };
+      }
+      catch (JsonException)
+      {
+        return new ApiErrorResponse { StatusCode = (int)httpResponse.StatusCode };
+      }
     }
 
     private HttpContent CreateContent()
