@@ -273,7 +273,7 @@ namespace Ixsato.Licence.ClientServices.REST
         #region Subgroup Members
 
         /// <summary>
-        /// Returns all Users that are directly assigned to the Group.
+        /// Returns all Groups that are directly assigned to the Group.
         /// The Session-Key gets renewed if valid.
         /// </summary>
         /// <param name="token"></param>
@@ -283,20 +283,19 @@ namespace Ixsato.Licence.ClientServices.REST
         /// <param name="skip"></param>
         /// <param name="take"></param>
         /// <returns></returns>
-        public User[] GetGroups(Token token, int id, string searchName = null, bool? includeChildren = null, int? skip = null, int? take = null)
+        public Group[] GetGroups(Token token, int id, string searchName = null, bool? includeChildren = null, int? skip = null, int? take = null)
         {
             // Subgroups are reached through a second "Groups" segment after the parent id, giving
             // "Groups/{id}/Groups".
             string url = UrlHelper.Combine(ClientServiceUrl, "Groups");
             if (id != default(int)) url = UrlHelper.Combine(url, id);
             url = UrlHelper.Combine(url, "Groups");
-            // The result is mapped to User[] although the path lists subgroups; the mapped type
-            // and the path must be changed together.
-            return CallServiceAndMapResult<User[]>(url, ToQueryString(token, new Dictionary<string, object>() { { "searchName", searchName }, { "includeChildren", includeChildren }, { "skip", skip }, { "take", take } }));
+            // The subgroups are read as Group records, as Get reads the groups.
+            return CallServiceAndMapResult<Group[]>(url, ToQueryString(token, new Dictionary<string, object>() { { "searchName", searchName }, { "includeChildren", includeChildren }, { "skip", skip }, { "take", take } }));
         }
 
         /// <summary>
-        /// Returns all Users that are directly assigned to the Group.
+        /// Returns all Groups that are directly assigned to the Group.
         /// The Session-Key gets renewed if valid.
         /// </summary>
         /// <param name="token"></param>
@@ -306,12 +305,12 @@ namespace Ixsato.Licence.ClientServices.REST
         /// <param name="skip"></param>
         /// <param name="take"></param>
         /// <returns></returns>
-        public async Task<User[]> GetGroupsAsync(Token token, int id, string searchName = null, bool? includeChildren = null, int? skip = null, int? take = null)
+        public async Task<Group[]> GetGroupsAsync(Token token, int id, string searchName = null, bool? includeChildren = null, int? skip = null, int? take = null)
         {
             string url = UrlHelper.Combine(ClientServiceUrl, "Groups");
             if (id != default(int)) url = UrlHelper.Combine(url, id);
             url = UrlHelper.Combine(url, "Groups");
-            return await Task.Run(() => CallServiceAndMapResult<User[]>(url, ToQueryString(token, new Dictionary<string, object>() { { "searchName", searchName }, { "includeChildren", includeChildren }, { "skip", skip }, { "take", take } })));
+            return await Task.Run(() => CallServiceAndMapResult<Group[]>(url, ToQueryString(token, new Dictionary<string, object>() { { "searchName", searchName }, { "includeChildren", includeChildren }, { "skip", skip }, { "take", take } })));
         }
 
         /// <summary>

@@ -122,7 +122,7 @@ public class RequestRulesTests
     }
 
     [Fact]
-    public void AnswerIsReadAsTheTypeTheMemberReturns()
+    public async Task AnswerIsReadAsTheTypeTheMemberReturns()
     {
         var client = new AuthenticationClient(Options(), Answering(HttpStatusCode.OK, "{\"UserId\":\"u1\",\"IsAccepted\":true}"));
         var token = client.Login(new Authenticate());
@@ -130,8 +130,9 @@ public class RequestRulesTests
 
         Assert.True(new AuthenticationClient(Options(), Answering(HttpStatusCode.OK, "true")).ValidateToken(_token));
 
-        var group = Assert.Single(new GroupsClient(Options(), Answering(HttpStatusCode.OK, "[{\"Id\":1,\"Name\":\"North\",\"OrganizationId\":7}]")).Get(_token));
-        Assert.Equal((1, "North", 7), (group.Id, group.Name, group.OrganizationId));
+        var groups = new GroupsClient(Options(), Answering(HttpStatusCode.OK, "[{\"Id\":1,\"Name\":\"North\",\"OrganizationId\":7}]"));
+        foreach (var group in new[] { Assert.Single(groups.Get(_token)), Assert.Single(groups.GetGroups(_token, 4)), Assert.Single(await groups.GetGroupsAsync(_token, 4)) })
+            Assert.Equal((1, "North", 7), (group.Id, group.Name, group.OrganizationId));
 
         var http = new AnsweringHttpClient(() => new HttpResponseMessage(HttpStatusCode.OK) { Content = new ByteArrayContent(new byte[] { 7, 8 }) { Headers = { ContentType = new MediaTypeHeaderValue("application/octet-stream") } } });
         Assert.Equal(new byte[] { 7, 8 }, new UsersClient(Options(), http).DownloadApiKey(_token, "build"));
