@@ -6,7 +6,7 @@ namespace Ixsato.Licence.ClientServices.REST.Common;
 /// <summary>
 /// Constantly sets a value determining the version of the API this client consumes.
 /// </summary>
-[AttributeUsage(validOn: AttributeTargets.Class, AllowMultiple = true)]
+[AttributeUsage(validOn: AttributeTargets.Class, AllowMultiple = false)]
 public sealed class ApiVersionAttribute(string version) : Attribute
 {
     private readonly string _version = version;
@@ -37,8 +37,7 @@ public sealed class ApiVersionAttribute(string version) : Attribute
         // Only attributes declared directly on the type count, so a subclass of a versioned client
         // gets no version unless it repeats the attribute.
         var customAttributes = clientType.GetCustomAttributes(inherit: false);
-        // The attribute allows multiple uses, yet SingleOrDefault throws InvalidOperationException
-        // when a class carries two of them.
+        // A class carries the attribute once at most, so SingleOrDefault finds its one version.
         var apiVersionAttribute = customAttributes.OfType<ApiVersionAttribute>().SingleOrDefault();
 
         // With no attribute the version is empty, so the default route base becomes "api/" and the

@@ -31,7 +31,7 @@ public abstract partial class ClientBase
     {
         using (request)
         {
-            var response = await _initRestRequet().SendAsync<object>(request);
+            var response = await _initRestRequet().SendAsync<object>(request).ConfigureAwait(false);
             return response != null
                 ? LogijaHelper.GetLogijaResponse<T>(response)
                 : default(T);

@@ -8,16 +8,15 @@ namespace Ixsato.Licence.ClientServices.REST.Common;
 public static class DateTimeHelper
 {
     /// <summary>
-    /// Formats the given DateTime as a general date/time string
-    /// using the current culture.
+    /// Formats the given DateTime, converted to UTC, as a general date/time string
+    /// using the invariant culture.
     /// </summary>
     /// <param name="datetime"></param>
     /// <returns></returns>
     public static string DateTimeToUTCString(DateTime datetime)
     {
-        // Despite the name, no conversion to UTC happens: the value is formatted as is with the
-        // current culture's "G" pattern, so the output differs between machines with different
-        // cultures.
-        return datetime.ToString("G");
+        // A local or unspecified time is converted to UTC; the invariant "G" pattern
+        // (MM/dd/yyyy HH:mm:ss) gives the same output on every machine.
+        return datetime.ToUniversalTime().ToString("G", System.Globalization.CultureInfo.InvariantCulture);
     }
 }

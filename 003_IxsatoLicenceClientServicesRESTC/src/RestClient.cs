@@ -14,7 +14,7 @@ public class RestClient
 
     public async Task<RestResponse<T>> ExecuteAsync<T>(RestRequest request)
     {
-        var response = await request.ExecuteAsync<object>();
+        var response = await request.ExecuteAsync<object>().ConfigureAwait(false);
         return new RestResponse<T>(response != null ? LogijaHelper.GetLogijaResponse<T>(response) : default(T));
     }
 }

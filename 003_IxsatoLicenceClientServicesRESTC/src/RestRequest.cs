@@ -211,7 +211,7 @@ namespace Ixsato.Licence.ClientServices.REST.Common
         {
             using (HttpRequestMessage request = CreateRequestMessage())
             {
-                return await SendAsync<T>(request);
+                return await SendAsync<T>(request).ConfigureAwait(false);
             }
         }
 
@@ -233,22 +233,23 @@ namespace Ixsato.Licence.ClientServices.REST.Common
 
         public async Task<T> SendAsync<T>(HttpRequestMessage request)
         {
-            using (HttpResponseMessage response = await _client.SendAsync(request))
+            using (HttpResponseMessage response = await _client.SendAsync(request).ConfigureAwait(false))
             {
                 // A non-success status is mapped to an exception from its status and body; only
                 // a successful reply is read as T.
                 if (!response.IsSuccessStatusCode)
                     throw _getException(response);
 
-                return await _getResponseResult<T>(response);
+                return await _getResponseResult<T>(response).ConfigureAwait(false);
             }
         }
 
         public T Execute<T>()
         {
             // Blocks the caller. Failures surface wrapped in an AggregateException from Task.Wait,
-            // not as ApiException directly.
-            return TaskExtension.WaitSynchronously(async () => await ExecuteAsync<T>());
+            // not as ApiException directly. The request's awaits do not resume on the caller's
+            // context, so a blocked UI thread does not hold them up.
+            return TaskExtension.WaitSynchronously(async () => await ExecuteAsync<T>().ConfigureAwait(false));
         }
 
         private string _computeUrl()
@@ -286,12 +287,12 @@ namespace Ixsato.Licence.ClientServices.REST.Common
             // other T fails in the cast with an InvalidCastException.
             if (response.Content?.Headers.Any(x => x.Key == "Content-Type" && x.Value.Contains("application/octet-stream")) == true)
             {
-                byte[] o = await response.Content.ReadAsByteArrayAsync();
+                byte[] o = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 return (T)(object)o;
             }
             else
             {
-                string o = await response.Content.ReadAsStringAsync();
+                string o = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 return JsonConvert.DeserializeObject<T>(o);
             }
         }

@@ -105,6 +105,28 @@ public sealed class ClientJobTests : IDisposable
         await Refused("DELETE /api/2.0/Groups/4/Groups/9?token=AQID", () => client.DeleteGroupAsync(_token, 4, 9));
     }
 
+    /// <summary>A UI thread's context: what is posted to it waits for its thread, which is blocked in the call.</summary>
+    private sealed class BlockedThreadContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object? state) { }
+    }
+
+    [Fact]
+    public void SyncCallsFromAThreadWithASynchronizationContextReturn()
+    {
+        var errors = new Exception?[2];
+        var thread = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new BlockedThreadContext());
+            errors[0] = Record.Exception(() => new RestRequest(_server.BaseUrl).SetRoute("api/2.0/Languages").Execute<object>());
+            errors[1] = Record.Exception(() => new GroupsClient(Options).Get(_token));
+        }) { IsBackground = true };
+        thread.Start();
+        Assert.True(thread.Join(TimeSpan.FromSeconds(20)));
+        Assert.IsAssignableFrom<ApiException>(errors[0]?.InnerException);
+        Assert.IsAssignableFrom<ApiException>(errors[1]);
+    }
+
     [Fact]
     public async Task Languages()
     {

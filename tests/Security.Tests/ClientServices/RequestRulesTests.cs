@@ -62,6 +62,9 @@ public class RequestRulesTests
         }
         Assert.Equal("?appId=5&expiredDateBorrowShareLicence=01%2F02%2F2030%2000%3A00%3A00", http.Request!.RequestUri!.Query);
 
+        await new GroupsClient(Options(), http).GetAsync(_token, searchName: "Zürich & Co");
+        Assert.Equal("?token=%2B%2F8B&searchName=Z%C3%BCrich%20%26%20Co", http.Request.RequestUri!.Query);
+
         var users = new UsersClient(Options(), http);
         await users.GetUsersAsync(_token, filter: "R&D");
         Assert.Equal("?ids=&filter=R%26D", http.Request.RequestUri!.Query);
