@@ -62,6 +62,9 @@ public class RequestRulesTests
         }
         Assert.Equal("?appId=5&expiredDateBorrowShareLicence=01%2F02%2F2030%2000%3A00%3A00", http.Request!.RequestUri!.Query);
 
+        await new GroupsClient(Options(), http).GetAsync(_token, searchName: "Zürich & Co");
+        Assert.Equal("?token=%2B%2F8B&searchName=Z%C3%BCrich%20%26%20Co", http.Request.RequestUri!.Query);
+
         var users = new UsersClient(Options(), http);
         await users.GetUsersAsync(_token, filter: "R&D");
         Assert.Equal("?ids=&filter=R%26D", http.Request.RequestUri!.Query);
@@ -122,7 +125,7 @@ public class RequestRulesTests
     }
 
     [Fact]
-    public void AnswerIsReadAsTheTypeTheMemberReturns()
+    public async Task AnswerIsReadAsTheTypeTheMemberReturns()
     {
         var client = new AuthenticationClient(Options(), Answering(HttpStatusCode.OK, "{\"UserId\":\"u1\",\"IsAccepted\":true}"));
         var token = client.Login(new Authenticate());
@@ -130,8 +133,9 @@ public class RequestRulesTests
 
         Assert.True(new AuthenticationClient(Options(), Answering(HttpStatusCode.OK, "true")).ValidateToken(_token));
 
-        var group = Assert.Single(new GroupsClient(Options(), Answering(HttpStatusCode.OK, "[{\"Id\":1,\"Name\":\"North\",\"OrganizationId\":7}]")).Get(_token));
-        Assert.Equal((1, "North", 7), (group.Id, group.Name, group.OrganizationId));
+        var groups = new GroupsClient(Options(), Answering(HttpStatusCode.OK, "[{\"Id\":1,\"Name\":\"North\",\"OrganizationId\":7}]"));
+        foreach (var group in new[] { Assert.Single(groups.Get(_token)), Assert.Single(groups.GetGroups(_token, 4)), Assert.Single(await groups.GetGroupsAsync(_token, 4)) })
+            Assert.Equal((1, "North", 7), (group.Id, group.Name, group.OrganizationId));
 
         var http = new AnsweringHttpClient(() => new HttpResponseMessage(HttpStatusCode.OK) { Content = new ByteArrayContent(new byte[] { 7, 8 }) { Headers = { ContentType = new MediaTypeHeaderValue("application/octet-stream") } } });
         Assert.Equal(new byte[] { 7, 8 }, new UsersClient(Options(), http).DownloadApiKey(_token, "build"));
