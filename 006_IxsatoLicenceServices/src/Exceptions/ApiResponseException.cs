@@ -55,7 +55,9 @@ namespace Ixsato.Licence.Services.Exceptions
 
 
         /// <summary>
-        /// Convert Exception into ApiResponseException.
+        /// Convert Exception into ApiResponseException. Its datas hold the "Description" (the
+        /// exception's message) and "MethodName" (the throwing method, else "UnknownSource") that
+        /// the MethodError factory reads.
         /// </summary>
         /// <param name="ex">The exception.</param>
         /// <returns>ApiResponseException</returns>
@@ -66,6 +68,10 @@ namespace Ixsato.Licence.Services.Exceptions
                 Type = ExceptionType.InternalServerErrorException_MethodError,
                 Message = ex.Message,
                 Datas = new Dictionary<string, object>(ex.Data.Count)
+                {
+                    { "Description", ex.Message },
+                    { "MethodName", ex.TargetSite?.Name ?? "UnknownSource" }
+                }
             };
     }
 }

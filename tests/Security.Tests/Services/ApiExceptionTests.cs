@@ -48,6 +48,7 @@ public class ApiExceptionTests
 
         var fromException = ApiResponseException.FromException(new InvalidOperationException("boom"));
         Assert.Equal((HttpStatusCode.InternalServerError, ExceptionType.InternalServerErrorException_MethodError, "boom"), (fromException.StatusCode, fromException.Type, fromException.Message));
+        Assert.Equal("Server error: boom in UnknownSource", ApiException.FromResponse(fromException).Message);
     }
 
     [Fact]

@@ -42,8 +42,8 @@ namespace Ixsato.Licence.Services.Common.Telemetry
             _failureSamplingRate = failureSamplingRate;
             // A null list becomes an empty one, so Process never has to check for null.
             _excludedDependencies = excludedDependencies ?? new List<string>();
-            // A single Random is created per filter and reused for every sampling decision.
-            _random = new Random();
+            // The thread-safe Random.Shared is reused for every sampling decision.
+            _random = Random.Shared;
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Ixsato.Licence.Services.Common.Telemetry
         /// </summary>
         private readonly Dictionary<string, double> _specificRates;
         /// <summary>
-        /// Random is not thread-safe; Process shares this one instance across all callers.
+        /// Random.Shared is thread-safe, so Process shares this one instance across all callers.
         /// </summary>
         private readonly Random _random;
 
@@ -35,7 +35,7 @@ namespace Ixsato.Licence.Services.Common.Telemetry
             _next = next;
             _categoryRates = categoryRates ?? new Dictionary<string, double>();
             _specificRates = specificRates ?? new Dictionary<string, double>();
-            _random = new Random();
+            _random = Random.Shared;
         }
 
         public void Process(ITelemetry item)

@@ -28,7 +28,7 @@ namespace Ixsato.Licence.Services.Common.Telemetry
             // Null or unknown text yields Warning, so only Warning, Error and Critical pass
             // unsampled by default.
             _minimumSeverityLevel = ParseSeverityLevel(settings.MinimumSeverityLevel);
-            _random = new Random();
+            _random = Random.Shared;
         }
 
         public void Process(ITelemetry item)
