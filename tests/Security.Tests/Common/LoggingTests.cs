@@ -40,7 +40,8 @@ public class LoggingTests : IDisposable
     [Fact]
     public void QuietLoggerWritesErrorsOnly()
     {
-        using (var logger = new LicenceFileLogger("QuietTest", _dir))
+        var logger = new LicenceFileLogger("QuietTest", _dir);
+        using (logger)
         {
             logger.Info("info line");
             logger.Error("error line");
@@ -49,9 +50,12 @@ public class LoggingTests : IDisposable
             Assert.True(SpinWait.SpinUntil(() => File.Exists(path) && DayFile("QuietTest").Contains("error line"), 5000));
         }
 
+        // A line logged after Dispose is dropped, not thrown into the caller.
+        logger.Error("late line");
         var text = DayFile("QuietTest");
         Assert.Contains("ERROR 'QuietTest' error line", text);
         Assert.DoesNotContain("info line", text);
+        Assert.DoesNotContain("late line", text);
     }
 
     [Fact]

@@ -255,7 +255,7 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
                         Caller = "OnAssemblyLoad",
                         ThreadId = Thread.CurrentThread.ManagedThreadId
                     };
-        _logQueue.TryAdd(entry);
+        try { _logQueue.TryAdd(entry); } catch (InvalidOperationException) { }
     }
 
     private void EnsureLogDirectoryExists()
@@ -306,8 +306,8 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
                         ThreadId = Thread.CurrentThread.ManagedThreadId
                     };
 
-        // Fails silently once the queue has been completed by Dispose.
-        _logQueue.TryAdd(entry);
+        // Dropped once Dispose has completed or disposed the queue (TryAdd then throws).
+        try { _logQueue.TryAdd(entry); } catch (InvalidOperationException) { }
     }
 
     /// <summary>
@@ -324,7 +324,7 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
                         IsRawMessage = true
                     };
 
-        _logQueue.TryAdd(entry);
+        try { _logQueue.TryAdd(entry); } catch (InvalidOperationException) { }
     }
 
     /// <summary>
