@@ -56,19 +56,7 @@ namespace Ixsato.Licence.Common.Utils
         {
             var timeSpanDelay = TimeSpan.FromMilliseconds(millisecondsDelay);
 
-            Timer timer = null;
-            lock (lockobj)
-            {
-                timer = new Timer(state =>
-                {
-                    action();
-                    lock (lockobj)
-                        _timers.Remove(timer);
-                    timer.Dispose();
-                }, null, timeSpanDelay, Timeout.InfiniteTimeSpan);
-
-                _timers.Add(timer);
-            }
+            Call(action, timeSpanDelay);
         }
 
         /// <summary>
@@ -80,19 +68,7 @@ namespace Ixsato.Licence.Common.Utils
             // Uses a fixed delay of 500 ms.
             var timeSpanDelay = TimeSpan.FromMilliseconds(500);
 
-            Timer timer = null;
-            lock (lockobj)
-            {
-                timer = new Timer(state =>
-                {
-                    action();
-                    lock (lockobj)
-                        _timers.Remove(timer);
-                    timer.Dispose();
-                }, null, timeSpanDelay, Timeout.InfiniteTimeSpan);
-
-                _timers.Add(timer);
-            }
+            Call(action, timeSpanDelay);
         }
     }
 }
