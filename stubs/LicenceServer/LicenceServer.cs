@@ -1,7 +1,8 @@
 // Stand-in for the servers the client talks to and that can't be had here: the licence REST API
-// (001's Infrastructure/Api adapters, 002's clients through 003), the 10Duke licence API, the BFF
-// login-sessions API and Auth0. It stands in for a licence server, so it always refuses: every
-// path but the sign-in routes answers 401 with the error body the clients read
+// (Ixsato.Licence.Client's Infrastructure/Api adapters, the Ixsato.Licence.ClientServices.REST
+// clients), the 10Duke licence API, the BFF login-sessions API and Auth0. It stands in for a
+// licence server, so it always refuses: every path but the sign-in routes answers 401 with the
+// error body the clients read
 // ({Message, StatusCode, Type}, Type 200 = UnauthorizedException_Default). The sign-in services
 // are a plain stand-in: they hand out random tokens and take back only the ones they handed out.
 // It grants no licence, no key.

@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's runtime class that 004's RuntimeInitializers.cs calls. The real
+// Stand-in for the obfuscator's runtime class that Ixsato.Licence.Common's RuntimeInitializers.cs calls. The real
 // runtime ships with the obfuscated build only; this one does nothing and decodes nothing.
 // Compiled into Ixsato.Licence.Common (see its project file).
 

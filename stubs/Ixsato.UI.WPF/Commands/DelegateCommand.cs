@@ -1,5 +1,5 @@
 // Stand-in for the maker's Ixsato.UI.WPF library (not available here): its command classes.
-// Only the constructors the licence control (007) calls.
+// Only the constructors the licence control (Ixsato.Licence.UI.WPF) calls.
 using System;
 using System.Windows.Input;
 

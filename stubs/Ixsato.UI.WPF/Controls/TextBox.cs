@@ -1,5 +1,5 @@
 // Stand-in for the maker's Ixsato.UI.WPF library (not available here): its text box control.
-// Only what the licence control (007) uses: a WPF TextBox under this name, styled as the plain one.
+// Only what the licence control (Ixsato.Licence.UI.WPF) uses: a WPF TextBox under this name, styled as the plain one.
 namespace Ixsato.UI.WPF.Controls
 {
     /// <summary>

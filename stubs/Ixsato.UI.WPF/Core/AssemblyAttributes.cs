@@ -1,5 +1,5 @@
 // Stand-in for the maker's core and WPF libraries (not available here): the marker attributes that
-// 007's assemblyinfo.cs puts on its assembly. They only mark it; nothing here reads them.
+// Ixsato.Licence.UI.WPF's assemblyinfo.cs puts on its assembly. They only mark it; nothing here reads them.
 using System;
 
 namespace Ixsato.Core.Assemblies

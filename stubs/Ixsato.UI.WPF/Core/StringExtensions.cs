@@ -1,5 +1,5 @@
 // Stand-in for the maker's core library Ixsato.Core (not available here): its text helpers.
-// Only the two extensions the licence control (007) calls.
+// Only the two extensions the licence control (Ixsato.Licence.UI.WPF) calls.
 using System;
 
 namespace Ixsato.Core.Utils

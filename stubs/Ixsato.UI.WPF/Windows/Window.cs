@@ -1,5 +1,5 @@
 // Stand-in for the maker's Ixsato.UI.WPF library (not available here): its themed window base class.
-// Only what the licence dialog (007) uses: a plain WPF Window it can derive from and name in XAML.
+// Only what the licence dialog (Ixsato.Licence.UI.WPF) uses: a plain WPF Window it can derive from and name in XAML.
 namespace Ixsato.UI.WPF.Windows
 {
     /// <summary>
