@@ -1,7 +1,7 @@
 namespace Ixsato.Licence.Services.Exceptions
 {
     /// <summary>
-    /// The error types exchanged with the licence server (the same list as 001's Domain.Enums.ExceptionType).
+    /// The error types exchanged with the licence server (the same list as Ixsato.Licence.Client.Domain.Enums.ExceptionType).
     /// </summary>
     public enum ExceptionType
     {
