@@ -1,7 +1,7 @@
 namespace Ixsato.Licence.Services.Exceptions
 {
     /// <summary>
-    /// The error types exchanged with the licence server (the same list as Ixsato.Licence.Client.Domain.Enums.ExceptionType).
+    /// The error types exchanged with the licence server: those of Ixsato.Licence.Client.Domain.Enums.ExceptionType, and the marker InternalServerError.
     /// </summary>
     public enum ExceptionType
     {
