@@ -112,9 +112,9 @@ public abstract partial class ClientBase : IDisposable
         // needed.
         restRequest.Route = _computeRoute(route);
 
-        var client = restRequest.ExecutePOST(body);
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = restRequest.ExecutePOST(body);
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -133,9 +133,9 @@ public abstract partial class ClientBase : IDisposable
         restRequest.Route = _computeRoute(route + RestRequest.ToQueryString(queryParameters));
         restRequest.Token = token.LICENCEINFOID;
 
-        var client = restRequest.ExecutePOST(body);
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = restRequest.ExecutePOST(body);
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -154,9 +154,9 @@ public abstract partial class ClientBase : IDisposable
         // Like the untokened POST, no query parameters can be attached here.
         restRequest.Route = _computeRoute(route);
 
-        var client = restRequest.ExecutePUT(body);
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = restRequest.ExecutePUT(body);
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -175,9 +175,9 @@ public abstract partial class ClientBase : IDisposable
         restRequest.Route = _computeRoute(route + RestRequest.ToQueryString(queryParameters));
         restRequest.Token = token.LICENCEINFOID;
 
-        var client = restRequest.ExecutePUT(body);
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = restRequest.ExecutePUT(body);
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -196,9 +196,9 @@ public abstract partial class ClientBase : IDisposable
         restRequest.Token = token.LICENCEINFOID;
 
         // DELETE exists only in the tokened form; there is no anonymous delete.
-        var client = restRequest.ExecuteDELETE();
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = restRequest.ExecuteDELETE();
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -239,9 +239,9 @@ public abstract partial class ClientBase : IDisposable
         restRequest.Route = _computeRoute(route + RestRequest.ToQueryString(queryParameters));
         restRequest.Token = token.LICENCEINFOID;
 
-        var client = await restRequest.ExecuteGETAsync();
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = await restRequest.ExecuteGETAsync();
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -260,9 +260,9 @@ public abstract partial class ClientBase : IDisposable
         // Body defaults to null here, unlike the synchronous POST where it is required.
         restRequest.Route = _computeRoute(route);
 
-        var client = await restRequest.ExecutePOSTAsync(body);
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = await restRequest.ExecutePOSTAsync(body);
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -281,9 +281,9 @@ public abstract partial class ClientBase : IDisposable
         restRequest.Route = _computeRoute(route + RestRequest.ToQueryString(queryParameters));
         restRequest.Token = token.LICENCEINFOID;
 
-        var client = await restRequest.ExecutePOSTAsync(body);
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = await restRequest.ExecutePOSTAsync(body);
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -301,9 +301,9 @@ public abstract partial class ClientBase : IDisposable
         var restRequest = _initRestRequet();
         restRequest.Route = _computeRoute(route);
 
-        var client = await restRequest.ExecutePUTAsync(body);
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = await restRequest.ExecutePUTAsync(body);
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -322,9 +322,9 @@ public abstract partial class ClientBase : IDisposable
         restRequest.Route = _computeRoute(route + RestRequest.ToQueryString(queryParameters));
         restRequest.Token = token.LICENCEINFOID;
 
-        var client = await restRequest.ExecutePUTAsync(body);
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = await restRequest.ExecutePUTAsync(body);
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
@@ -342,9 +342,9 @@ public abstract partial class ClientBase : IDisposable
         restRequest.Route = _computeRoute(route + RestRequest.ToQueryString(queryParameters));
         restRequest.Token = token.LICENCEINFOID;
 
-        var client = await restRequest.ExecuteDELETEAsync();
-        return client != null
-            ? LogijaHelper.GetLogijaResponse<T>(client)
+        var clientResponse = await restRequest.ExecuteDELETEAsync();
+        return clientResponse != null
+            ? LogijaHelper.GetLogijaResponse<T>(clientResponse)
             : default(T);
     }
 
