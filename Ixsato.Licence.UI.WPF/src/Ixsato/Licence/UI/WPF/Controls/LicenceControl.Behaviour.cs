@@ -722,14 +722,14 @@ namespace Ixsato.Licence.UI.WPF.Controls
                     // TimeSpan.Days truncates toward zero. An expiry 10 days and 20 hours ahead
                     // shows 10, and one 20 hours ahead shows 0. A date already past gives zero or
                     // a negative count.
-                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _borrowExpirationDateShareLicence == null ? "" : ((TimeSpan)((DateTime)_borrowExpirationDateShareLicence - DateTime.Now)).Days.ToString());
+                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _borrowExpirationDateShareLicence == null ? "" : ((DateTime)_borrowExpirationDateShareLicence - DateTime.Now).Days.ToString());
                 }
                 else
                 {
                     // In "dd/MM/yyyy" the '/' is the current culture's date separator, so the
                     // output follows the user's culture.
                     LicenceExpirationDate = string.Format(Controls.Resources.LicenceExpirationDate, _licenceExpirationDate == null ? "" : ((DateTime)_licenceExpirationDate).ToString("dd/MM/yyyy"));
-                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _licenceExpirationDate == null ? "" : ((TimeSpan)((DateTime)_licenceExpirationDate - DateTime.Now)).Days.ToString());
+                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _licenceExpirationDate == null ? "" : ((DateTime)_licenceExpirationDate - DateTime.Now).Days.ToString());
                 }
             }
         }
@@ -751,7 +751,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         private async Task _updateHardwareId()
         {
             if (LicenceManager?.LicenceHardwareId != null)
-                HardWareId = String.Format("{0}", ((string)LicenceManager?.LicenceHardwareId));
+                HardWareId = LicenceManager?.LicenceHardwareId;
         }
         /// <summary>
         /// Only sets the status in file mode and never clears it when leaving that mode.

@@ -126,7 +126,7 @@ namespace Ixsato.Licence.UI.WPF.Windows
 			ShopTextProperty = DependencyProperty.Register("ShopText", typeof(string), typeof(WindowLicence));
 			// Without this override WPF would keep using the base Window style and ignore the
 			// template defined for this type.
-			DefaultStyleKeyProperty.OverrideMetadata(typeof(WindowLicence), new FrameworkPropertyMetadata((object)typeof(WindowLicence)));
+			DefaultStyleKeyProperty.OverrideMetadata(typeof(WindowLicence), new FrameworkPropertyMetadata(typeof(WindowLicence)));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
