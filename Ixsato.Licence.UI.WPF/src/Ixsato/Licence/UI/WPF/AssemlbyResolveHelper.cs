@@ -13,18 +13,18 @@ namespace Ixsato.Licence.UI.WPF
 	/// </summary>
 	public class AssemlbyResolveHelper
 	{
-		private List<string> _assemlbyNames;
+		private List<string> _assemblyNames;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public AssemlbyResolveHelper(string assemblyName)
 		{
-			_assemlbyNames = new List<string> { assemblyName };
+			_assemblyNames = new List<string> { assemblyName };
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public AssemlbyResolveHelper(List<string> assemblyNames)
 		{
-			_assemlbyNames = assemblyNames;
+			_assemblyNames = assemblyNames;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -33,7 +33,7 @@ namespace Ixsato.Licence.UI.WPF
 			// Only the names held are resolved, from the folder of this assembly; any other
 			// name, or a file that is not there, is left to the other handlers.
 			string name = new AssemblyName(args.Name).Name;
-			if (!_assemlbyNames.Contains(name))
+			if (!_assemblyNames.Contains(name))
 				return null;
 			string path = Path.Combine(Path.GetDirectoryName(typeof(AssemlbyResolveHelper).Assembly.Location), name + ".dll");
 			return File.Exists(path) ? Assembly.LoadFrom(path) : null;

@@ -448,7 +448,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if(LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 Login = _tbx_Login?.Text;
@@ -502,7 +502,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 var answer = await LicenceManager.UpdateLicenceAsync();
@@ -524,7 +524,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 var answer = await LicenceManager.BorrowShareLicenceAsync(BorrowExpirationDateShareLicence);
@@ -544,7 +544,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 var answer = await LicenceManager.ReleaseBorrowShareLicenceAsync();
@@ -564,7 +564,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 var answer = await LicenceManager.CreateAccountAsync(_tbx_TrialEmail?.Text.TrimSafe());
@@ -875,7 +875,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         {
             _ = _updateShownPanel();
         }
-        private async Task _invalidCreateAcount()
+        private async Task _invalidCreateAccount()
         {
             // The account panel flag is the control's own state; without a manager no account
             // can be created.
