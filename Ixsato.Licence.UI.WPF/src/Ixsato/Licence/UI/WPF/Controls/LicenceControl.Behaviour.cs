@@ -815,8 +815,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// <summary>
         /// Refreshes every displayed value from the manager. None of these workers awaits anything,
         /// so each one runs to completion before the next starts even though the tasks are
-        /// discarded. The order therefore matters: the licence type must be set before validity is
-        /// computed, because validity reads the control's own LicenceType.
+        /// discarded. The order therefore matters: the login state must be set before the shown
+        /// panel is chosen, because the panel reads the control's own IsLogged.
         /// </summary>
         private async Task _initializeAsync()
         {
