@@ -448,7 +448,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if(LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 Login = _tbx_Login?.Text;
@@ -502,7 +502,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 var answer = await LicenceManager.UpdateLicenceAsync();
@@ -524,7 +524,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 var answer = await LicenceManager.BorrowShareLicenceAsync(BorrowExpirationDateShareLicence);
@@ -544,7 +544,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 var answer = await LicenceManager.ReleaseBorrowShareLicenceAsync();
@@ -564,7 +564,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
             if (LockLoading())
             {
                 await _clearMessage();
-                await _invalidCreateAcount();
+                await _invalidCreateAccount();
                 await _invalidReconnect();
                 await _invalidPassword();
                 var answer = await LicenceManager.CreateAccountAsync(_tbx_TrialEmail?.Text.TrimSafe());
@@ -722,14 +722,14 @@ namespace Ixsato.Licence.UI.WPF.Controls
                     // TimeSpan.Days truncates toward zero. An expiry 10 days and 20 hours ahead
                     // shows 10, and one 20 hours ahead shows 0. A date already past gives zero or
                     // a negative count.
-                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _borrowExpirationDateShareLicence == null ? "" : ((TimeSpan)((DateTime)_borrowExpirationDateShareLicence - DateTime.Now)).Days.ToString());
+                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _borrowExpirationDateShareLicence == null ? "" : ((DateTime)_borrowExpirationDateShareLicence - DateTime.Now).Days.ToString());
                 }
                 else
                 {
                     // In "dd/MM/yyyy" the '/' is the current culture's date separator, so the
                     // output follows the user's culture.
                     LicenceExpirationDate = string.Format(Controls.Resources.LicenceExpirationDate, _licenceExpirationDate == null ? "" : ((DateTime)_licenceExpirationDate).ToString("dd/MM/yyyy"));
-                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _licenceExpirationDate == null ? "" : ((TimeSpan)((DateTime)_licenceExpirationDate - DateTime.Now)).Days.ToString());
+                    LicenceExpirationDays = string.Format(Controls.Resources.LicenceExpirationDays, _licenceExpirationDate == null ? "" : ((DateTime)_licenceExpirationDate - DateTime.Now).Days.ToString());
                 }
             }
         }
@@ -751,7 +751,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         private async Task _updateHardwareId()
         {
             if (LicenceManager?.LicenceHardwareId != null)
-                HardWareId = String.Format("{0}", ((string)LicenceManager?.LicenceHardwareId));
+                HardWareId = LicenceManager?.LicenceHardwareId;
         }
         /// <summary>
         /// Only sets the status in file mode and never clears it when leaving that mode.
@@ -815,8 +815,8 @@ namespace Ixsato.Licence.UI.WPF.Controls
         /// <summary>
         /// Refreshes every displayed value from the manager. None of these workers awaits anything,
         /// so each one runs to completion before the next starts even though the tasks are
-        /// discarded. The order therefore matters: the licence type must be set before validity is
-        /// computed, because validity reads the control's own LicenceType.
+        /// discarded. The order therefore matters: the login state must be set before the shown
+        /// panel is chosen, because the panel reads the control's own IsLogged.
         /// </summary>
         private async Task _initializeAsync()
         {
@@ -875,7 +875,7 @@ namespace Ixsato.Licence.UI.WPF.Controls
         {
             _ = _updateShownPanel();
         }
-        private async Task _invalidCreateAcount()
+        private async Task _invalidCreateAccount()
         {
             // The account panel flag is the control's own state; without a manager no account
             // can be created.
