@@ -28,10 +28,9 @@ namespace Ixsato.Licence.ClientServices.REST
         {
             // No token is sent because the caller has none before signing in; the credentials
             // travel in the body.
-            var res = Request("Login", Method.Post, authenticate, null);
             // Casting a null result to Token yields null, which is the documented failure value; a
             // non-Token object would throw InvalidCastException.
-            return (Token)res;
+            return (Token)Request("Login", Method.Post, authenticate, null);
         }
 
         /// <summary>
@@ -88,8 +87,7 @@ namespace Ixsato.Licence.ClientServices.REST
         {
             // The unboxing cast needs Request to return a boxed bool; a null or any other type
             // throws instead of yielding false.
-            var result = (bool)Request("ValidateToken", Method.Post, null, token);
-            return result;
+            return (bool)Request("ValidateToken", Method.Post, null, token);
         }
 
         /// <summary>
@@ -97,10 +95,8 @@ namespace Ixsato.Licence.ClientServices.REST
         /// </summary>
         public async Task< bool> ValidateTokenAsync(Token token)
         {
-            // The awaited value is already a bool, so the cast converts nothing; a failed request
-            // surfaces as a faulted task rather than as false.
-            var result = (bool)await RequestAsync<bool>("ValidateToken", Method.Post, null, token);
-            return result;
+            // A failed request surfaces as a faulted task rather than as false.
+            return await RequestAsync<bool>("ValidateToken", Method.Post, null, token);
         }
         #endregion
 
