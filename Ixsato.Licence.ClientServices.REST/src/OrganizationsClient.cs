@@ -41,8 +41,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // The filter and paging values are passed through unchanged; null means the argument was
       // omitted, and this class adds no defaults, range checks or validation of its own.
-      var organization = client.Get(token.TokenString, ids, searchName, rightTypes, skip, take);
-      return organization;
+      return client.Get(token.TokenString, ids, searchName, rightTypes, skip, take);
     }
 
     /// <summary>
@@ -64,10 +63,9 @@ namespace Ixsato.Licence.ClientServices.REST
       // Because this method is not marked async, an exception thrown by GetClient or by the
       // service call before it returns a task reaches the caller directly instead of being stored
       // in the returned Task.
-      var organization = client.GetAsync(token.TokenString, ids, searchName, rightTypes, skip, take);
       // The service task is handed back without awaiting, so completion, faults and cancellation
       // come straight from the service client.
-      return organization;
+      return client.GetAsync(token.TokenString, ids, searchName, rightTypes, skip, take);
     }
 
     /// <summary>
@@ -84,8 +82,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // Only the token string reaches the service, so what the caller may do is decided by the
       // service for that token, not by this class.
-      var organization = client.Create(token.TokenString, organizationInfo);
-      return organization;
+      return client.Create(token.TokenString, organizationInfo);
     }
 
     /// <summary>
@@ -102,8 +99,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // The returned task is the service task itself; awaiting it yields the created organization
       // or rethrows the service failure.
-      var organization = client.CreateAsync(token.TokenString, organizationInfo);
-      return organization;
+      return client.CreateAsync(token.TokenString, organizationInfo);
     }
 
     /// <summary>
@@ -121,8 +117,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // The id names the organization to change; organizationInfo is forwarded as given, with no
       // check that it agrees with that id.
-      var organization = client.Update(token.TokenString, id, organizationInfo);
-      return organization;
+      return client.Update(token.TokenString, id, organizationInfo);
     }
 
     /// <summary>
@@ -140,8 +135,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // As in the other awaitable calls, failures thrown before the service task exists surface at
       // this call rather than in the Task.
-      var organization = client.UpdateAsync(token.TokenString, id, organizationInfo);
-      return organization;
+      return client.UpdateAsync(token.TokenString, id, organizationInfo);
     }
 
     /// <summary>
@@ -173,8 +167,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // The returned Task carries no value; awaiting it is the only way to observe whether the
       // delete succeeded.
-      var task = client.DeleteAsync(token.TokenString, id);
-      return task;
+      return client.DeleteAsync(token.TokenString, id);
     }
 
     /// <summary>
@@ -194,8 +187,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // Members are fetched by the id of one organization; searchName, skip and take are forwarded
       // unchanged for the service to apply.
-      var users = client.GetMembers(token.TokenString, id, searchName, skip, take);
-      return users;
+      return client.GetMembers(token.TokenString, id, searchName, skip, take);
     }
 
     /// <summary>
@@ -215,8 +207,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // The array of users comes from the service task unchanged; this method does no filtering or
       // paging of its own.
-      var users = client.GetMembersAsync(token.TokenString, id, searchName, skip, take);
-      return users;
+      return client.GetMembersAsync(token.TokenString, id, searchName, skip, take);
     }
 
     /// <summary>
@@ -250,8 +241,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // The task is returned without awaiting, so the membership change has not finished until the
       // caller awaits it.
-      var task = client.AddMemberAsync(token.TokenString, id, userId);
-      return task;
+      return client.AddMemberAsync(token.TokenString, id, userId);
     }
 
     /// <summary>
@@ -285,8 +275,7 @@ namespace Ixsato.Licence.ClientServices.REST
       var client = this.GetClient<Services.Organizations.v_2.OrganizationsClient>();
       // The returned task is the service task, so cancellation and faults come from the service
       // client unchanged.
-      var task = client.DeleteMemberAsync(token.TokenString, id, userId);
-      return task;
+      return client.DeleteMemberAsync(token.TokenString, id, userId);
     }
   }
 }
