@@ -128,10 +128,10 @@ namespace Ixsato.Licence.ClientServices.REST
             // The dictionary is flattened to an array of context/right pairs for the body. A null
             // rights argument throws ArgumentNullException here, before any request is built, and
             // an empty one sends an empty array.
-            var rights1 = rights.Select(p => new ValueRights<TRightEnum>() { Context = p.Key, Right = p.Value }).ToArray();
+            var rightPairs = rights.Select(p => new ValueRights<TRightEnum>() { Context = p.Key, Right = p.Value }).ToArray();
             // The overwrite argument is sent under the field name "add"; when it is left null the
             // field goes out as null.
-            var request = this.CreateRequestWithBody(Method.PUT, uri, token, new { rights = rights1, add = overwrite });
+            var request = this.CreateRequestWithBody(Method.PUT, uri, token, new { rights = rightPairs, add = overwrite });
             Execute(request);
         }
 
@@ -142,8 +142,8 @@ namespace Ixsato.Licence.ClientServices.REST
         public Task SetUserRightsAsync(Token token, int id, string userId, IDictionary<TRightEnum, RightAccess> rights, bool? overwrite = null)
         {
             string uri = $"api/{Name}/{id}/user-rights/{userId}";
-            var rights1 = rights.Select(p => new ValueRights<TRightEnum>() { Context = p.Key, Right = p.Value }).ToArray();
-            var request = this.CreateRequestWithBody(Method.PUT, uri, token, new { rights = rights1, add = overwrite });
+            var rightPairs = rights.Select(p => new ValueRights<TRightEnum>() { Context = p.Key, Right = p.Value }).ToArray();
+            var request = this.CreateRequestWithBody(Method.PUT, uri, token, new { rights = rightPairs, add = overwrite });
             return ExecuteAsync(request);
         }
 
@@ -207,8 +207,8 @@ namespace Ixsato.Licence.ClientServices.REST
             var uri = $"api/{Name}/{id}/group-rights/{groupId}";
             // Same flattening as SetUserRights; a null rights argument throws before any request
             // is made.
-            var rights1 = rights.Select(p => new ValueRights<TRightEnum>() { Context = p.Key, Right = p.Value }).ToArray();
-            var request = this.CreateRequestWithBody(Method.PUT, uri, token, new { rights = rights1, add = overwrite });
+            var rightPairs = rights.Select(p => new ValueRights<TRightEnum>() { Context = p.Key, Right = p.Value }).ToArray();
+            var request = this.CreateRequestWithBody(Method.PUT, uri, token, new { rights = rightPairs, add = overwrite });
             Execute(request);
         }
 
@@ -219,10 +219,10 @@ namespace Ixsato.Licence.ClientServices.REST
         public Task SetGroupRightsAsync(Token token, int id, int groupId, IDictionary<TRightEnum, RightAccess> rights, bool? overwrite = null)
         {
             var uri = $"api/{Name}/{id}/group-rights/{groupId}";
-            var rights1 = rights.Select(p => new ValueRights<TRightEnum>() { Context = p.Key, Right = p.Value }).ToArray();
+            var rightPairs = rights.Select(p => new ValueRights<TRightEnum>() { Context = p.Key, Right = p.Value }).ToArray();
             // The request body has the same shape as for user rights: a pairs array plus the "add"
             // flag.
-            var request = this.CreateRequestWithBody(Method.PUT, uri, token, new { rights = rights1, add = overwrite });
+            var request = this.CreateRequestWithBody(Method.PUT, uri, token, new { rights = rightPairs, add = overwrite });
             return ExecuteAsync(request);
         }
 
