@@ -158,7 +158,7 @@ namespace Ixsato.Licence.Common.Licence
             lock (_lock)
             {
                 var fileMutex = new Mutex(false, _fileInfo.FullName.Replace(Path.DirectorySeparatorChar, '_'));
-                if (!fileMutex.WaitOne(10000))
+                if (!fileMutex.WaitOne(MutexTimeout))
                     throw new IOException(_fileInfo.FullName);
                 try
                 {
