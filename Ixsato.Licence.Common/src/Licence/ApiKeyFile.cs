@@ -239,13 +239,9 @@ public partial class ApiKeyFile
         var formatter = new BinaryFormatter();
         formatter.FilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
         formatter.Binder = new RestrictedSerializationBinder(typeof(ApiKey));
-        var deSerializationContext = new StreamingContext(StreamingContextStates.File);
-        formatter.Context = deSerializationContext;
+        formatter.Context = new StreamingContext(StreamingContextStates.File);
 
-        object result;
-        result = formatter.Deserialize(stream);
-
-        return result as ApiKey;
+        return formatter.Deserialize(stream) as ApiKey;
     }
 
     #endregion

@@ -60,8 +60,7 @@ namespace Ixsato.Licence.Common.Utils
 
                 try
                 {
-                    var stream = new FileStream(fileInfo.FullName, mode, access, share);
-                    return stream;
+                    return new FileStream(fileInfo.FullName, mode, access, share);
                 }
                 catch (IOException ex)
                 {
