@@ -69,7 +69,7 @@ namespace Ixsato.Licence.Common.Helpers
 		/// </summary>
 		public static T Deserialize<T>(Stream xmlStream, Stream xsdStream, Encoding encoding = null, bool throwError = true) where T : class
 		{
-			T lic = default(T);
+			T result = default(T);
 
 			if (xmlStream != null)
 			{
@@ -102,7 +102,7 @@ namespace Ixsato.Licence.Common.Helpers
 
 					using (XmlReader xmlReader = XmlReader.Create(xmlStream))
 					{
-						lic = (T)xs.Deserialize(xmlReader);
+						result = (T)xs.Deserialize(xmlReader);
 					}
 				}
 				else
@@ -116,7 +116,7 @@ namespace Ixsato.Licence.Common.Helpers
 				}
 			}
 
-			return lic;
+			return result;
 		}
 
 		/// <summary>

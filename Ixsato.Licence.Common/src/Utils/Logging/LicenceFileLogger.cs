@@ -700,9 +700,9 @@ public sealed class LicenceFileLogger : ILicenceLogger, IDisposable
             var dir = new DirectoryInfo(logDir);
             // Matches only names starting with the application id and an underscore, independent
             // of LogFilePattern.
-            var serials = dir.GetFiles(_applicationId + "_*.log");
+            var logFiles = dir.GetFiles(_applicationId + "_*.log");
 
-            foreach (var file in serials)
+            foreach (var file in logFiles)
             {
                 var name = Path.GetFileNameWithoutExtension(file.Name);
                 if (name.Length < 10) continue;
