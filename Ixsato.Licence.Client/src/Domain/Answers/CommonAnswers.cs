@@ -1,6 +1,7 @@
-// The answers below and RequestResult are defined once, in Ixsato.Licence.Common.Licence (004).
-// Their names stand here for the whole of 001; ConnectionAnswer, BorrowSharedLicenceAnswer and the
-// enums, which 004 also has, stay 001's own (Domain.Answers, Domain.Enums).
+// The answers below and RequestResult are defined once, in Ixsato.Licence.Common.Licence.
+// Their names stand here for the whole of Ixsato.Licence.Client; ConnectionAnswer,
+// BorrowSharedLicenceAnswer and the enums, which Ixsato.Licence.Common also has, stay this
+// project's own (Domain.Answers, Domain.Enums).
 global using CreateAccountAnswer = Ixsato.Licence.Common.Licence.CreateAccountAnswer;
 global using DisconnectionAnswer = Ixsato.Licence.Common.Licence.DisconnectionAnswer;
 global using LoadLicenceFileAnswer = Ixsato.Licence.Common.Licence.LoadLicenceFileAnswer;

@@ -5,8 +5,8 @@ using Ixsato.Licence.Common.Helpers;
 namespace Ixsato.Licence.Client.Infrastructure.Storage;
 
 /// <summary>
-/// Reads a licence file: the XML form of 004's ApplicationLicence list (ArrayOfApplicationLicence),
-/// one AppId, UserId and base64 Licence per entry, kept in file order.
+/// Reads a licence file: the XML form of Ixsato.Licence.Common's ApplicationLicence list
+/// (ArrayOfApplicationLicence), one AppId, UserId and base64 Licence per entry, kept in file order.
 /// </summary>
 public class FeatureSortationParser : ILicenceFileParser
 {

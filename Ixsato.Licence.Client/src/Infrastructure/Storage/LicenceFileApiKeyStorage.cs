@@ -4,8 +4,8 @@ using Ixsato.Licence.Common.Licence;
 namespace Ixsato.Licence.Client.Infrastructure.Storage;
 
 /// <summary>
-/// Reads the API key from 004's API key file: LicenceManager.ApiKeyFilePath, or ApiKey.key under
-/// fileRoot when one is set.
+/// Reads the API key from Ixsato.Licence.Common's API key file: LicenceManager.ApiKeyFilePath, or
+/// ApiKey.key under fileRoot when one is set.
 /// </summary>
 public class LicenceFileApiKeyStorage : IApiKeyStorage
 {

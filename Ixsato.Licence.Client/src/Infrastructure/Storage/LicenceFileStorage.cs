@@ -4,8 +4,8 @@ using Ixsato.Licence.Common.Licence;
 namespace Ixsato.Licence.Client.Infrastructure.Storage;
 
 /// <summary>
-/// Keeps the licence in 004's licence file: LicenceManager.GetLicenceFilePath(appId), or the file of
-/// that name under fileRoot when one is set.
+/// Keeps the licence in Ixsato.Licence.Common's licence file:
+/// LicenceManager.GetLicenceFilePath(appId), or the file of that name under fileRoot when one is set.
 /// </summary>
 public class LicenceFileStorage : ILicenceStorage
 {

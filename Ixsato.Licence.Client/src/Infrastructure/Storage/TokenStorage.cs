@@ -9,8 +9,9 @@ using TokenFile = Ixsato.Licence.Common.Licence.TokenFile;
 namespace Ixsato.Licence.Client.Infrastructure.Storage;
 
 /// <summary>
-/// Keeps the sign-in token in 004's encrypted token file, LicenceManager.TokenFilePath. The file
-/// holds the token's five server fields, and its state only as connected or disconnected.
+/// Keeps the sign-in token in Ixsato.Licence.Common's encrypted token file,
+/// LicenceManager.TokenFilePath. The file holds the token's five server fields, and its state only
+/// as connected or disconnected.
 /// </summary>
 public class TokenStorage : ITokenStorage
 {
