@@ -27,9 +27,6 @@ namespace Ixsato.Licence.Client.Application.UseCases.ReleaseSharedLicence
             _session.SessionReleaseCheckPostBypass();
             return _session.SessionReleaseCheckCreateGenericTokenFulfillment(AcquismtRelease: true).ContinueWith((Task<RequestResult> task) =>
             {
-                // The token is read again after the request completes, because the release may
-                // have replaced it.
-                Token token2 = _session.Token;
                 RequestResult result = task.Result;
                 ReleaseBorrowedLicenceAnswer answer = new ReleaseBorrowedLicenceAnswer(result);
                 ReleaseSharedLicenceResponse result2 = new ReleaseSharedLicenceResponse(answer);
