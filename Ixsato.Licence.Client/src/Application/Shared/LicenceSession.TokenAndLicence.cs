@@ -455,17 +455,17 @@ namespace Ixsato.Licence.Client.Application.Shared
         }
 
         /// <summary>
-        /// Hands the borrowed shared licence back to the licence server. With AcquismtRelease the
-        /// borrowed licence is also dropped here: its file, the stored licence when it is that one
-        /// (the valid licence of the licence folder takes its place, if any), and the token's
+        /// Hands the borrowed shared licence back to the licence server. With dropBorrowedLicence
+        /// the borrowed licence is also dropped here: its file, the stored licence when it is that
+        /// one (the valid licence of the licence folder takes its place, if any), and the token's
         /// borrow.
         /// </summary>
-        public Task<RequestResult> SessionReleaseCheckCreateGenericTokenFulfillment(bool AcquismtRelease)
+        public Task<RequestResult> SessionReleaseCheckCreateGenericTokenFulfillment(bool dropBorrowedLicence)
         {
             return CreateGenericTokenFulfillmentAsync(async () =>
             {
                 await _licenceApi.ReleaseSharedLicenceAsync(Token, _appId);
-                if (AcquismtRelease && GetBorrowedLicenceFile() is { } borrowed)
+                if (dropBorrowedLicence && GetBorrowedLicenceFile() is { } borrowed)
                 {
                     File.Delete(borrowed.Path);
                     if (Domain.Models.Licence.Current == borrowed.Licence)

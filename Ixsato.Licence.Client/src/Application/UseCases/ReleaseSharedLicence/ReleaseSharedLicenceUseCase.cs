@@ -25,11 +25,11 @@ namespace Ixsato.Licence.Client.Application.UseCases.ReleaseSharedLicence
             TokenState tokenState = _session.TokenState;
             // This runs synchronously, before the release request is created.
             _session.SessionReleaseCheckPostBypass();
-            return _session.SessionReleaseCheckCreateGenericTokenFulfillment(AcquismtRelease: true).ContinueWith((Task<RequestResult> task) =>
+            return _session.SessionReleaseCheckCreateGenericTokenFulfillment(dropBorrowedLicence: true).ContinueWith((Task<RequestResult> task) =>
             {
                 RequestResult result = task.Result;
                 ReleaseBorrowedLicenceAnswer answer = new ReleaseBorrowedLicenceAnswer(result);
-                ReleaseSharedLicenceResponse result2 = new ReleaseSharedLicenceResponse(answer);
+                ReleaseSharedLicenceResponse response = new ReleaseSharedLicenceResponse(answer);
                 // The answer is built before this check but is discarded when the request fails,
                 // so callers only ever receive answers from non-bad requests.
                 if (!result.Success)
@@ -38,7 +38,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.ReleaseSharedLicence
                     throw new IxsatoException(result.ErrorMessage, result.Exception, context);
                 }
 
-                return result2;
+                return response;
             });
         }
     }
