@@ -88,7 +88,7 @@ public sealed class LicenceLogger : ILicenceLogger, IDisposable
         var hash = 0;
         foreach (char c in computerName + osVersion)
         {
-            hash = ((hash << 5) | (hash >> 27)) + (int)c;
+            hash = ((hash << 5) | (hash >> 27)) + c;
         }
 
         _mutexName = $"{Environment.UserName}-{hash}";
