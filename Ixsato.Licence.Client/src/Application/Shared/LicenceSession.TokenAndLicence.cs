@@ -243,7 +243,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         /// refusal is thrown.
         /// </summary>
         /// <exception cref="TokenNotSetException">The session holds no token.</exception>
-        public async Task<bool> Ping9991ServerAsync()
+        public async Task<bool> PingServerAsync()
         {
             TakeUpStoredToken();
             var token = RequireToken();
@@ -259,7 +259,7 @@ namespace Ixsato.Licence.Client.Application.Shared
             }
             catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or TimeoutException)
             {
-                _logger.Warn("LicenceSession.Ping9991ServerAsync", ex);
+                _logger.Warn("LicenceSession.PingServerAsync", ex);
                 return false;
             }
         }
@@ -431,25 +431,25 @@ namespace Ixsato.Licence.Client.Application.Shared
         /// Check before a request that needs the token.
         /// </summary>
         /// <exception cref="TokenNotSetException">The session holds no token.</exception>
-        public void SessionReleaseCheckPostBypass()
+        public void CheckTokenBeforeRequest()
         {
             RequireToken();
         }
 
-        public void SessionRefreshAccessibleLicenceTypesCheckPostBypass(ChangeOrigin changeOrigin)
+        public void CheckTokenBeforeRefresh(ChangeOrigin changeOrigin)
         {
-            SessionReleaseCheckPostBypass();
+            CheckTokenBeforeRequest();
         }
 
         /// <summary>
         /// Asks the licence server for the licence types the user can reach and keeps them; the
         /// check runs first, inside the request, so its failure comes back as the result.
         /// </summary>
-        public Task<RequestResult> SessionRefreshAccessibleLicenceTypesCheckCreateGenericTokenFulfillment(ChangeOrigin changeOrigin, Action controlledBypass)
+        public Task<RequestResult> RefreshAccessibleLicenceTypesAsync(ChangeOrigin changeOrigin, Action check)
         {
-            return CreateGenericTokenFulfillmentAsync(async () =>
+            return RunRequestAsync(async () =>
             {
-                controlledBypass();
+                check();
                 AccessibleLicenceTypes = await _licenceApi.GetAccessibleLicenceTypeAsync(Token, _appId);
             }, $"Accessible licence types updated ({changeOrigin}).");
         }
@@ -460,9 +460,9 @@ namespace Ixsato.Licence.Client.Application.Shared
         /// one (the valid licence of the licence folder takes its place, if any), and the token's
         /// borrow.
         /// </summary>
-        public Task<RequestResult> SessionReleaseCheckCreateGenericTokenFulfillment(bool dropBorrowedLicence)
+        public Task<RequestResult> ReleaseSharedLicenceAsync(bool dropBorrowedLicence)
         {
-            return CreateGenericTokenFulfillmentAsync(async () =>
+            return RunRequestAsync(async () =>
             {
                 await _licenceApi.ReleaseSharedLicenceAsync(Token, _appId);
                 if (dropBorrowedLicence && GetBorrowedLicenceFile() is { } borrowed)
@@ -605,7 +605,7 @@ namespace Ixsato.Licence.Client.Application.Shared
         /// <summary>
         /// Runs a request and hands back its result: success, or the failure with its exception.
         /// </summary>
-        private async Task<RequestResult> CreateGenericTokenFulfillmentAsync(Func<Task> request, string message)
+        private async Task<RequestResult> RunRequestAsync(Func<Task> request, string message)
         {
             try
             {
@@ -614,7 +614,7 @@ namespace Ixsato.Licence.Client.Application.Shared
             }
             catch (Exception ex)
             {
-                _logger.Error("LicenceSession.CreateGenericTokenFulfillmentAsync", ex);
+                _logger.Error("LicenceSession.RunRequestAsync", ex);
                 return RequestResult.BadRequestResult(ex.Message, ex);
             }
         }

@@ -26,7 +26,7 @@ namespace Ixsato.Licence.Client.Application.UseCases.BorrowSharedLicence
         public async Task<BorrowSharedLicenceResponse> ExecuteAsync(BorrowSharedLicenceRequest request)
         {
             // The token is checked first, as for the release.
-            _session.SessionReleaseCheckPostBypass();
+            _session.CheckTokenBeforeRequest();
             Token token = _session.Token;
 
             if (_session.GetBorrowedLicenceFile()?.Licence is { } borrowed && borrowed.IsValidOrUseable(_session.Logger, token))

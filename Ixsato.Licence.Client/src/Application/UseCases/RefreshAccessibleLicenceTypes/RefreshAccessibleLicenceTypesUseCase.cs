@@ -23,14 +23,14 @@ namespace Ixsato.Licence.Client.Application.UseCases.RefreshAccessibleLicenceTyp
             // refresh.
             var token = _session.Token;
             var tokenState = _session.TokenState;
-            // The bypass is handed to the session rather than run here, so the session decides
+            // The check is handed to the session rather than run here, so the session decides
             // whether and when it runs.
-            var controlledBypass = () =>
+            var check = () =>
             {
-                _session.SessionRefreshAccessibleLicenceTypesCheckPostBypass(request.ChangeOrigin);
+                _session.CheckTokenBeforeRefresh(request.ChangeOrigin);
             };
 
-            return _session.SessionRefreshAccessibleLicenceTypesCheckCreateGenericTokenFulfillment(request.ChangeOrigin, controlledBypass).ContinueWith(task =>
+            return _session.RefreshAccessibleLicenceTypesAsync(request.ChangeOrigin, check).ContinueWith(task =>
             {
                 var result = task.Result;
 

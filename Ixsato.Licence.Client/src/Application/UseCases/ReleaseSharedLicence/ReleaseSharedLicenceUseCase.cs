@@ -24,8 +24,8 @@ namespace Ixsato.Licence.Client.Application.UseCases.ReleaseSharedLicence
             Token token = _session.Token;
             TokenState tokenState = _session.TokenState;
             // This runs synchronously, before the release request is created.
-            _session.SessionReleaseCheckPostBypass();
-            return _session.SessionReleaseCheckCreateGenericTokenFulfillment(dropBorrowedLicence: true).ContinueWith((Task<RequestResult> task) =>
+            _session.CheckTokenBeforeRequest();
+            return _session.ReleaseSharedLicenceAsync(dropBorrowedLicence: true).ContinueWith((Task<RequestResult> task) =>
             {
                 RequestResult result = task.Result;
                 ReleaseBorrowedLicenceAnswer answer = new ReleaseBorrowedLicenceAnswer(result);

@@ -25,7 +25,7 @@ public class VerifyConnectionUseCase(LicenceSession session) : IUseCase<VerifyCo
         // server is reachable again.
         _session.IsOffline = false;
 
-        var connectionSuccess = await _session.Ping9991ServerAsync();
+        var connectionSuccess = await _session.PingServerAsync();
 
         if (!connectionSuccess)
         {
