@@ -199,25 +199,23 @@ namespace Ixsato.Licence.Common.Licence
         /// <summary>
         /// Reads the proxy file from disk
         /// </summary>
-        /// <returns>False if the file was missing or unreadable and the values were kept</returns>
-        private bool UpdateFromFile()
+        private void UpdateFromFile()
         {
             lock (_lock)
             {
                 _fileInfo.Refresh();
 
                 if (!_fileInfo.Exists)
-                    return false;
+                    return;
 
                 var proxyFileNew = ReadFile();
                 if (proxyFileNew == null)
-                    return false;
+                    return;
 
                 _server = proxyFileNew._server;
                 _port = proxyFileNew._port;
                 _login = proxyFileNew._login;
                 _password = proxyFileNew._password;
-                return true;
             }
         }
 
@@ -316,9 +314,8 @@ namespace Ixsato.Licence.Common.Licence
 
         private void File_Changed(object sender, FileSystemEventArgs e)
         {
-            // Raised only when the new values were read; a write still going on raises another event.
-            if (UpdateFromFile())
-                _changed?.Invoke(this, new());
+            UpdateFromFile();
+            _changed?.Invoke(this, new());
         }
 
 

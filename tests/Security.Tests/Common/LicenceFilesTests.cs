@@ -120,4 +120,28 @@ public class LicenceFilesTests : IDisposable
         var error = Assert.Throws<ArgumentException>(() => new ProxySettings("proxy.example.org", " "));
         Assert.Equal("Port", error.ParamName);
     }
+
+    [Fact]
+    public void ProxyFileWatchedByAnotherInstanceRaisesChangedForEachSave()
+    {
+        var path = Path.Combine(_dir, "proxy.dat");
+        var writer = new ProxyFile(path, null!);
+        var watcher = new ProxyFile(path, new object());
+        using var changed = new ManualResetEventSlim();
+        watcher.Changed += (_, _) => changed.Set();
+        watcher.StartFileWatcher();
+
+        for (var port = 9000; port < 9020; port++)
+        {
+            Thread.Sleep(50); // late events of the last save come in before the reset
+            changed.Reset();
+            // A save is refused while the watcher still reads the last one; it is tried again.
+            while (true)
+                try { writer.Port = port.ToString(); break; }
+                catch (IOException) { Thread.Sleep(20); }
+            Assert.True(changed.Wait(5000), $"no Changed for port {port}");
+        }
+        Assert.Equal("9019", watcher.Port);
+        watcher.StopFileWatcher();
+    }
 }
